@@ -1,0 +1,40 @@
+namespace Antioch.Base
+{
+    using Ralrarex.Data;
+    using Attrib = DraveTo.NodeAttribute;
+    using Contentify = DraveTo.CategoryAttribute;
+
+    [Contentify("Antioch System")]
+    [Attrib]
+    public class GiveDamage : ScriptNode
+    {
+        public int Damage
+        {
+            get;
+            set;
+        }
+
+        public GiveDamage()
+            : base()
+        {
+            this.AddInput("Fire", null);
+            this.AddReference("To", null);
+        }
+
+        /// <summary>
+        /// The input ID is ignored; any fire damages the entity the "To" reference resolves to, if
+        /// it has a Health component.
+        /// </summary>
+        public override void FireTerminal(int InputID, ScriptPayload Payload)
+        {
+            EntityRecord Target = this.ReferenceTerminals[0].GetTarget(Payload) as EntityRecord;
+
+            if (Target == null) return;
+
+            Health _health = Target.GetComponent<Health>();
+
+            if(_health != null)
+                _health.TakeDamage(this.Damage);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using Ralrarex.Data;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+
+namespace DraveTo.Scripts
+{
+	[Category("Physics")]
+	[Node]
+	public class SetGravity : ScriptNode
+	{
+		public Vector2 Gravity { get; set; }
+		[ContentSerializerAttribute(Optional = true)]
+		public float GravityForce { get; set; }
+
+		public SetGravity()
+			: base()
+		{
+			AddInput("Fire", typeof(Physics));
+			// The default points down the negative Y axis. With the default force of 80, the
+			// applied gravity is (0, -80).
+			Gravity = new Vector2(0, -1);
+			GravityForce = 80.0f;
+		}
+
+		public override void FireTerminal(int InputID, ScriptPayload Payload)
+		{
+			Gravity.Normalize();
+			// Without a Physics component in the payload, the node does nothing.
+			if (Payload.Physics != null)
+			{
+				Payload.Physics.SetGravity(Gravity * GravityForce);
+			}
+		}
+	}
+}

@@ -1,0 +1,43 @@
+namespace Antioch.Base
+{
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Audio;
+    using Microsoft.Xna.Framework.Content;
+    using Microsoft.Xna.Framework.Graphics;
+    using Microsoft.Xna.Framework.Input;
+    using Ralrarex.Data;
+    using DraveTo;
+
+    /// <summary>
+    /// Script node that turns autosave off for the game state module.
+    /// </summary>
+    [Node]
+    [Category("Antioch System")]
+    public class DisableAutosave : ScriptNode
+    {
+        #region Constructors
+
+        public DisableAutosave() : base()
+        {
+            this.AddInput("Fire");
+        }
+        #endregion
+
+        #region Public Methods
+
+        /// <summary>
+        /// Every input ID has the same effect here. Without a module present, the call does
+        /// nothing.
+        /// </summary>
+        public override void FireTerminal(int InputID, ScriptPayload Payload)
+        {
+            GameStateModule Module = Sim.GetModule<GameStateModule>();
+
+            if (Module != null)
+            {
+                Module.AutosaveEnabled = false;
+            }
+        }
+        #endregion
+    }
+}

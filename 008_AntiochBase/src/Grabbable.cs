@@ -1,0 +1,12 @@
+using DraveTo;
+
+namespace Antioch.Base
+{
+	/// <summary>
+	/// Holds no state or behavior.
+	/// </summary>
+	public class Grabbable : EntityComponent
+	{
+
+	}
+}
