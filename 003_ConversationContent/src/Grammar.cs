@@ -24,9 +24,9 @@ namespace Conversation.Content
             NonGrammarTerminals.Add(ct);
 
             IdentifierTerminal tLab = TerminalFactory.CreateCSharpIdentifier("label_decl");
-            tLab.AstNodeType = typeof(_string);
+            tLab.AstConfig.NodeType = typeof(_string);
             StringLiteral sString = TerminalFactory.CreateCSharpString("StringLiteral");
-            sString.AstNodeType = typeof(_string);
+            sString.AstConfig.NodeType = typeof(_string);
 
             var pause = new NonTerminal("pause", typeof(_pause));
             var ngoto = new NonTerminal("goto", typeof(_goto));
@@ -64,7 +64,7 @@ namespace Conversation.Content
 
             var convo = new NonTerminal("conversation", typeof(_conversation));
             // At least one line is required; blank lines count as lines.
-            convo.Rule = Grammar.MakePlusRule(convo, line);
+            convo.Rule = MakePlusRule(convo, line);
             Root = convo;
 
             // Each statement becomes a direct child of the conversation node, which the compile

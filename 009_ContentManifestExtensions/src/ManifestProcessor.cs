@@ -21,9 +21,8 @@ namespace ContentManifestExtensions
     {
         public override Manifest Process(string input, ContentProcessorContext context)
         {
-            // Cuts at the last backslash, so the input must be a full path containing one; with
-            // none, LastIndexOf gives -1 and Substring throws.
-            string contentRoot = input.Substring(0, input.LastIndexOf('\\'));
+            // The content project is looked for in the manifest's own folder.
+            string contentRoot = Path.GetDirectoryName(input);
             string[] contentProjFiles = Directory.GetFiles(contentRoot, "*.contentproj");
             
             // Exactly one content project must sit beside the manifest; none or several stops the

@@ -20,10 +20,10 @@ namespace Conversation.Pipeline
             /////////////////
             var label_decl = TerminalFactory.CreateCSharpIdentifier("label_decl");
             // Label names and literals both become _string so nodes read them through AsString.
-            label_decl.AstNodeType = typeof(_string);
+            label_decl.AstConfig.NodeType = typeof(_string);
 
             var StringLiteral = TerminalFactory.CreateCSharpString("StringLiteral");
-            StringLiteral.AstNodeType = typeof(_string);
+            StringLiteral.AstConfig.NodeType = typeof(_string);
 
             /////////////////
             // Non Terminals

@@ -1,0 +1,17 @@
+// Stand-in for the XNA Framework: the time of one frame, made by the host.
+using System;
+
+namespace Microsoft.Xna.Framework
+{
+    public class GameTime
+    {
+        public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime)
+        {
+            TotalGameTime = totalGameTime;
+            ElapsedGameTime = elapsedGameTime;
+        }
+
+        public TimeSpan TotalGameTime { get; private set; }
+        public TimeSpan ElapsedGameTime { get; private set; }
+    }
+}

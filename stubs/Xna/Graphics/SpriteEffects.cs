@@ -1,0 +1,8 @@
+// Stand-in for the XNA Framework (graphics): sprite mirroring flags.
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public enum SpriteEffects
+    {
+        None = 0
+    }
+}
