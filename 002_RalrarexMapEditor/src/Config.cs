@@ -122,6 +122,22 @@ namespace Ralrarex.MapEditor
             set;
         }
 
+        [Category("Textures")]
+        [ContentSerializer(Optional = true)]
+        public bool UseTextureCache
+        {
+            get;
+            set;
+        }
+
+        [Category("Textures")]
+        [ContentSerializer(Optional = true)]
+        public string TextureCacheLocation
+        {
+            get;
+            set;
+        }
+
         #endregion
         #region Max Numbers
 
@@ -151,6 +167,8 @@ namespace Ralrarex.MapEditor
             EngineFolder = "";
             Executable = "";
             Episode = "";
+            UseTextureCache = false;
+            TextureCacheLocation = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "RalrarexTextureCache");
             Assemblies = new List<AssemblyConfig>();
             GridSpacing = new Vector2(4.0f, 4.0f);
             GridSize = new Vector2(32.0f, 32.0f);

@@ -45,6 +45,7 @@ namespace Ralrarex.MapEditor
 
             // Set the full path for the project so that defult build directories work
             Project.FullPath = AppData + "\\Ralrarex\\Editor\\Build\\default_contentproj.xml";
+            Project.SetProperty("OutputPath", OutputDirectory);
         }
 
         public void AddContent(string filename, string name, string importer, string processor)

@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using DraveTo.Renderer;
 using Ralrarex.Data;
-using Ralrarex.Context;
-using Ralrarex.Serialize;
 using DraveTo;
 using Ralrarex.Renderer;
 using Ralrarex.SpriteBatchExtensions;
@@ -34,7 +32,7 @@ namespace Ralrarex.MapEditor
         {
             this.EditorState = EditorState;
             // The camera is sized to the control; SizeChanged keeps that size in step afterwards.
-            EditorState.Camera = new Engine.Renderer.Camera(new Vector2(Size.Width, Size.Height));
+            EditorState.Camera = new DraveTo.Renderer.Camera(new Vector2(Size.Width, Size.Height));
 
             EditorState.Camera.zoom = 8;
             EditorState.OnInvalidateMap += Invalidate;
@@ -185,8 +183,8 @@ namespace Ralrarex.MapEditor
                 if (E.AttachedElements[i] is EditorPolygon)
                 {
                     EditorPolygon p = E.AttachedElements[i] as EditorPolygon;
-                    // Only collision polygons and circles appear in the preview.
-                    if (p.Type == EditorPolygon.Types.CollisionWalkthrough || p.Type == EditorPolygon.Types.CollisionWall)
+                    // Only polygons and circles that are drawn appear in the preview.
+                    if (p.Type == EditorPolygon.Types.Draw || p.Type == EditorPolygon.Types.Both)
                     {
                         RenderContext.Color = p.Color;
                         RenderContext.DrawRuntimePolygon(p, EditorState.GetTexture(p.Texture), false);
@@ -196,7 +194,7 @@ namespace Ralrarex.MapEditor
                 if (E.AttachedElements[i] is Circle)
                 {
                     Circle c = E.AttachedElements[i] as Circle;
-                    if(c.Type == Circle.Types.CollisionWalkthrough || c.Type == Circle.Types.CollisionWall)
+                    if(c.Type == Circle.Types.Draw || c.Type == Circle.Types.Both)
                     {
                         RenderContext.Color = c.Color;
                         RenderContext.DrawCircle(c);
@@ -242,8 +240,8 @@ namespace Ralrarex.MapEditor
                 DrawData.DrawTexturedPolygons = showTexturedPolygonsToolStripMenuItem.Checked;
                 DrawData.DrawSpriteOutlines = showSpriteOutlinesToolStripMenuItem.Checked;
 
-                // The preview draws only EntityRecords, in three passes: Bottom, then NonExistant,
-                // then Top. Within each depth, map order is kept.
+                // The preview draws only EntityRecords, in three passes: BackGround, then MiddleGround,
+                // then ForeGround. Within each depth, map order is kept.
                 if (truePreviewToolStripMenuItem.Checked)
                 {
                     Renderer.BeginScene(EditorState.Camera);
@@ -261,7 +259,7 @@ namespace Ralrarex.MapEditor
                         {
                             EntityRecord e = EditorState.Map.Elements[i] as EntityRecord;
 
-                            if (e.DrawDepth == EntityRecord._DrawDepth.Bottom)
+                            if (e.DrawDepth == EntityRecord._DrawDepth.BackGround)
                             {
                                 TruePreview_DrawEntity(e, RenderContext);
                             }
@@ -274,7 +272,7 @@ namespace Ralrarex.MapEditor
                         {
                             EntityRecord e = EditorState.Map.Elements[i] as EntityRecord;
 
-                            if (e.DrawDepth == EntityRecord._DrawDepth.NonExistant)
+                            if (e.DrawDepth == EntityRecord._DrawDepth.MiddleGround)
                             {
                                 TruePreview_DrawEntity(e, RenderContext);
                             }
@@ -287,7 +285,7 @@ namespace Ralrarex.MapEditor
                         {
                             EntityRecord e = EditorState.Map.Elements[i] as EntityRecord;
 
-                            if (e.DrawDepth == EntityRecord._DrawDepth.Top)
+                            if (e.DrawDepth == EntityRecord._DrawDepth.ForeGround)
                             {
                                 TruePreview_DrawEntity(e, RenderContext);
                             }
@@ -304,7 +302,7 @@ namespace Ralrarex.MapEditor
                     // null, and the throw ends this frame in the catch below.
                     for (int i = 0; i < EditorState.Map.Elements.Count; i++)
                     {
-                        (EditorState.Map.Elements[i] as EditorDrawable).Draw(i, DrawData, SelectionType.NonSelected);
+                        (EditorState.Map.Elements[i] as EditorDrawable).Draw(i, DrawData, SelectionType.NotSelected);
                     }
 
                     // Highlights are drawn after all elements so they sit on top. Multi-selection
@@ -312,7 +310,7 @@ namespace Ralrarex.MapEditor
                     DrawSelection(EditorState.Selected, SelectionType.Selected);
                     foreach (Selection i in EditorState.MultiSelection)
                     {
-                        DrawSelection(i, SelectionType.SelectedRed);
+                        DrawSelection(i, SelectionType.MultiSelected);
                     }
 
                     if (InputState == InputStates.DraggingTerminal || InputState == InputStates.DraggingReference || InputState == InputStates.DraggingAnchorReference)
@@ -331,7 +329,7 @@ namespace Ralrarex.MapEditor
                         // origin.
                         EntityRecord Record = EditorState.GetTopObject(EditorState.Selected) as EntityRecord;
                         Vector2 Position = Vector2.Zero;
-                        if (Record != null && EditorState.Selected.Type != Selection.Types.Element)
+                        if (Record != null && EditorState.Selected.Type != Selection.Types.MapElement)
                         {
                             Position = Record.Position;
                         }
@@ -358,7 +356,7 @@ namespace Ralrarex.MapEditor
                         float Pad = 8 * EditorState.Camera.zoom / 16;
                         switch (L.Type)
                         {
-                            case LabelType.NameLabel:
+                            case LabelType.Name:
                                 // The name label is centred on its point.
                                 SpriteBatch.DrawString(LabelFont, L.Text, L.Position, Color.White, 0, Size / 2, EditorState.Camera.zoom / 16, SpriteEffects.None, 0);
                                 break;
@@ -418,39 +416,35 @@ namespace Ralrarex.MapEditor
                 case Selection.Types.None:
                     return;
 
-                case Selection.Types.Element:
+                case Selection.Types.MapElement:
                     (Owner as EditorDrawable).Draw(Selected.TopIndex, DrawData, Type);
                     break;
 
-                case Selection.Types.Verticie:
-                    //Don't draw vertex selection
-                    break;
-
-                case Selection.Types.Dynamic:
+                case Selection.Types.Anchor:
                     Dynamic Dyn = Owner as Dynamic;
                     if (Type == SelectionType.Selected)
                     {
                         // Only the primary selection also highlights its parent; multi-selection
                         // entries highlight just the selected part.
-                        Dyn.Draw(Selected.TopIndex, DrawData, SelectionType.ParentSelected);
+                        Dyn.Draw(Selected.TopIndex, DrawData, SelectionType.WorkingSet);
                     }
                     Dyn.DrawSelectedAnchor(DrawData, Selected.MiddleIndex, Type);
 
 
                     break;
 
-                case Selection.Types.Entity:
+                case Selection.Types.EntityElement:
                     if (Type == SelectionType.Selected)
                     {
-                        (Owner as EditorDrawable).Draw(Selected.TopIndex, DrawData, SelectionType.ParentSelected);
+                        (Owner as EditorDrawable).Draw(Selected.TopIndex, DrawData, SelectionType.WorkingSet);
                     }
                     (Owner as EntityRecord).DrawSelectedAttachment(DrawData, Selected.MiddleIndex, Type);
                     break;
 
-                case Selection.Types.EntityVertex:
+                case Selection.Types.Vertex:
                     if (Type == SelectionType.Selected)
                     {
-                        (Owner as EditorDrawable).Draw(Selected.TopIndex, DrawData, SelectionType.ParentSelected);
+                        (Owner as EditorDrawable).Draw(Selected.TopIndex, DrawData, SelectionType.WorkingSet);
                     }
                     (Owner as EntityRecord).DrawVertexSelection(DrawData, Selected.MiddleIndex, Selected.BottomIndex, Type);
                     break;
@@ -557,7 +551,7 @@ namespace Ralrarex.MapEditor
                     if (t is Vertex)
                     {
                         VertexTranslateTag vtt = o as VertexTranslateTag;
-                        vtt.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.Entity, sel.TopIndex, sel.MiddleIndex, 0)) as EditorPolygon;
+                        vtt.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.EntityElement, sel.TopIndex, sel.MiddleIndex, 0)) as EditorPolygon;
                     }
 
                     MultiSelectTransforms.Add(new TransformItem() { TransformationTag = o, Transformee = t });
@@ -597,7 +591,7 @@ namespace Ralrarex.MapEditor
                 if (Translatee is Data.Vertex)
                 {
                     VertexTranslateTag tag = TransformationTag as VertexTranslateTag;
-                    tag.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.Entity, EditorState.Selected.TopIndex, EditorState.Selected.MiddleIndex, 0)) as HasVerticies;
+                    tag.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.EntityElement, EditorState.Selected.TopIndex, EditorState.Selected.MiddleIndex, 0)) as HasVerticies;
                 }
             }
         }
@@ -785,7 +779,7 @@ namespace Ralrarex.MapEditor
                                     DidSomething = true;
 
                                 }
-                                else if (Inner is Data.Line && EditorState.Selected.Type == Selection.Types.EntityVertex)
+                                else if (Inner is Data.Line && EditorState.Selected.Type == Selection.Types.Vertex)
                                 {
                                     Data.Line Ln = Inner as Data.Line;
                                     Vector2 From = Ln[EditorState.Selected.BottomIndex].Position;

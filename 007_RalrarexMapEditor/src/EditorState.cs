@@ -22,12 +22,12 @@ namespace Ralrarex.MapEditor
     {
         ContentBuilder Builder;
 
-        ContentManager Content;
+        public EpisodeContentManager Content;
 
         internal void InitializeTextureBuildSystem()
         {
             Builder = new ContentBuilder();
-            Content = new ContentManager(Services, Builder.OutputDirectory);
+            Content = new EpisodeContentManager(Services, Builder.OutputDirectory, "");
         }
 
         public void LoadTextures(string[] FileNames)
@@ -53,7 +53,7 @@ namespace Ralrarex.MapEditor
         /// Each file name gets one LoadRecord. A texture comes from the cache folder when a
         /// loadable .xnb is there; otherwise it is built from the map directory. Files found in
         /// neither place still get a slot with a null texture, so TextureTable stays index-aligned
-        /// with Map.Textures.
+        /// with Textures.
         /// </summary>
         public void LoadTexturesRelative(List<string> FileNames)
         {
@@ -107,7 +107,7 @@ namespace Ralrarex.MapEditor
                     if (File.Exists(FullPath))
                     {
                         Record.Exists = true;
-                        Builder.Add(Path.Combine(Directory, Filename), Record.AssetName, null, null);
+                        Builder.AddContent(Path.Combine(Directory, Filename), Record.AssetName, null, null);
                         BuildCount++;
                     }
                 }
@@ -116,7 +116,8 @@ namespace Ralrarex.MapEditor
             // the cache.
             if (BuildCount > 0)
             {
-                string BuildResult = Builder.Build();
+                System.Text.StringBuilder Log = new System.Text.StringBuilder();
+                string BuildResult = Builder.Build(Text => Log.Append(Text)) ? null : Log.ToString();
                 if (!string.IsNullOrEmpty(BuildResult))
                 {
                     OnConsoleOutput(BuildResult + "\r\n");
@@ -157,14 +158,14 @@ namespace Ralrarex.MapEditor
                 // A name already in the map reuses its slot, so a reload replaces the texture in
                 // place and existing indices stay valid. New names are appended to both lists
                 // together.
-                if (Map.Textures.Contains(Record.Filename))
+                if (Textures.Contains(Record.Filename))
                 {
-                    TextureTable[Map.Textures.IndexOf(Record.Filename)] = Record.Asset;
+                    TextureTable[Textures.IndexOf(Record.Filename)] = Record.Asset;
                 }
                 else
                 {
                     TextureTable.Add(Record.Asset);
-                    Map.Textures.Add(Record.Filename);
+                    Textures.Add(Record.Filename);
                 }
             }
             LoadingLock--;
@@ -325,7 +326,7 @@ namespace Ralrarex.MapEditor
                 {
                     if (PointInItem(Element.GetDimensions(), Element.GetPosition(), Position))
                     {
-                        Selections.Add(new Selection(Selection.Types.Entity, i, 0, 0));
+                        Selections.Add(new Selection(Selection.Types.MapElement, i, 0, 0));
                     }
 
                     EntityRecord Record = Element as EntityRecord;
@@ -345,7 +346,7 @@ namespace Ralrarex.MapEditor
                                 {
                                     if (PointInItem(new Vector2(1, 1), eX[k].Position, RelativePosition))
                                     {
-                                        Selections.Add(new Selection(Selection.Types.PolyPoint, i, j, k));
+                                        Selections.Add(new Selection(Selection.Types.Vertex, i, j, k));
                                     }
                                 }
                             }
@@ -357,7 +358,7 @@ namespace Ralrarex.MapEditor
                     Dynamic dX = Element as Dynamic;
                     if (PointInItem(Element.GetDimensions(), Element.GetPosition(), Position))
                     {
-                        Selections.Add(new Selection(Selection.Types.Entity, i, 0, 0));
+                        Selections.Add(new Selection(Selection.Types.MapElement, i, 0, 0));
                     }
                     for (int j = 0; j < dX.Anchors.Count; j++)
                     {
@@ -386,7 +387,7 @@ namespace Ralrarex.MapEditor
         /// </summary>
         internal void PerformOperation(Operation operation)
         {
-            if (operation.Do(this) == Operation.ReturnCode.OK)
+            if (operation.Do(this) == Operation.ReturnCode.AddToUndoStack)
             {
                 Changes = true; // The state of the map has changed
                 Operations.Add(operation);
@@ -443,8 +444,8 @@ namespace Ralrarex.MapEditor
             // (23,40) becomes (1.4375,2.5), then (1,2) because Math.Round rounds halves to even by
             // default, giving (16,32).
             V /= _config.GridSpacing;
-            V.X = (float)Math.Round(V.X);
-            V.Y = (float)Math.Round(V.Y);
+            V.X = (float)System.Math.Round(V.X);
+            V.Y = (float)System.Math.Round(V.Y);
             V *= _config.GridSpacing;
             return V;
         }
@@ -475,6 +476,27 @@ namespace Ralrarex.MapEditor
         /// Maps indicies to textures in NON-RELATIVE notation.
         /// </summary>
         public List<Texture2D> TextureTable = new List<Texture2D>();
+
+        /// <summary>
+        /// The texture file names, relative to the map directory, index-aligned with TextureTable.
+        /// </summary>
+        public List<string> Textures = new List<string>();
+
+        /// <summary>
+        /// The loaded texture whose asset name (file name without extension) is Name; null for
+        /// other names.
+        /// </summary>
+        public Texture2D GetTexture(string Name)
+        {
+            for (int i = 0; i < Textures.Count; i++)
+            {
+                if (GetAssetName(Textures[i]) == Name)
+                {
+                    return TextureTable[i];
+                }
+            }
+            return null;
+        }
 
         
 
@@ -560,8 +582,8 @@ namespace Ralrarex.MapEditor
         /// </summary>
         private static string PrepareConfigFile()
         {
-            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Ralrarex\\Editor");
-            string configLocation = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Ralrarex\\Editor\\config.txt";
+            System.IO.Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrarex", "Editor"));
+            string configLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrarex", "Editor", "config.txt");
             return configLocation;
         }
 
@@ -618,22 +640,22 @@ namespace Ralrarex.MapEditor
              * CHANGE STATE
              *************************/
             Map = TmpMap;
-            SelectedTexture = -1;
+            SelectedTexture = null;
             SelectItem(Selection.None);
             Operations.Clear();
             TextureTable.Clear();
             MultiSelection.Clear();
             // The texture names are copied and the list is cleared, so LoadTexturesRelative
             // re-adds each name in its original order. This rebuilds TextureTable in step with
-            // Map.Textures.
-            List<string> TmpList = new List<string>(Map.Textures);
-            Map.Textures.Clear();
+            // Textures.
+            List<string> TmpList = new List<string>(Textures);
+            Textures.Clear();
             LoadTexturesRelative(TmpList);
 
             /*****************************
              * POST PROCESS
              *****************************/
-            Map.PostProcess(null, 0, Vector2.Zero, null);
+            Map.PostProcess(null, Vector2.Zero, null);
             foreach (MapElement e in Map.Elements)
             {
                 object[] attributes = e.GetType().GetCustomAttributes(true);
@@ -659,12 +681,13 @@ namespace Ralrarex.MapEditor
         {
             // Clears selection, undo history and textures for a fresh map, then rebuilds the tree
             // and notifies controls.
-            SelectedTexture = -1;
+            SelectedTexture = null;
             SelectItem(Selection.None);
             MultiSelection.Clear();
             Operations.Clear();
             if (OnOperationStackChange != null) { OnOperationStackChange(Operations); }
             TextureTable.Clear();
+            Textures.Clear();
             _RebuildTree();
             if (OnMapLoaded != null) { OnMapLoaded(); } // For updating various controls.
         }
@@ -732,9 +755,9 @@ namespace Ralrarex.MapEditor
         {
             switch (Selection.Type)
             {
-                case Selection.Types.Entity: return Map.Elements[Selection.TopIndex];
+                case Selection.Types.MapElement: return Map.Elements[Selection.TopIndex];
                 case Selection.Types.EntityElement: return (Map.Elements[Selection.TopIndex] as EntityRecord).AttachedElements[Selection.MiddleIndex];
-                case Selection.Types.PolyPoint: return ((Map.Elements[Selection.TopIndex] as EntityRecord).AttachedElements[Selection.MiddleIndex] as EditorPolygon).Data[Selection.BottomIndex];
+                case Selection.Types.Vertex: return ((Map.Elements[Selection.TopIndex] as EntityRecord).AttachedElements[Selection.MiddleIndex] as EditorPolygon).Data[Selection.BottomIndex];
                 case Selection.Types.Anchor: return (Map.Elements[Selection.TopIndex] as Dynamic).Anchors[Selection.MiddleIndex];
             }
             return null;
@@ -752,12 +775,12 @@ namespace Ralrarex.MapEditor
             switch (Selection.Type)
             {
                 case Selection.Types.EntityElement: 
-                case Selection.Types.PolyPoint: return (Map.Elements[Selection.TopIndex] as EntityRecord).AttachedElements[Selection.MiddleIndex];
+                case Selection.Types.Vertex: return (Map.Elements[Selection.TopIndex] as EntityRecord).AttachedElements[Selection.MiddleIndex];
             }
             return null;
         }
 
-        public int SelectedTexture;
+        public string SelectedTexture;
 
         /// <summary>
         /// Prevent recursive reloads.
@@ -787,7 +810,7 @@ namespace Ralrarex.MapEditor
 
         internal Action<List<Operation>> OnOperationStackChange;
 
-        public Camera Camera;
+        public DraveTo.Renderer.Camera Camera;
 
         public Vector2 RawMousePosition, MouseDelta;
 

@@ -8,12 +8,12 @@ namespace Ralrarex.MapEditor
 	{	
 		static float Sin( float angle )
 		{
-			return (float)Math.Sin( (double)angle );
+			return (float)System.Math.Sin( (double)angle );
 		}
 		
 		static float Cos( float angle )
 		{
-			return (float)Math.Cos( (double)angle );
+			return (float)System.Math.Cos( (double)angle );
 		}
 		
 		public static EditorPolygon CreateGear( float radius, int numberOfTeeth, float tipPercentage, float toothHeight )

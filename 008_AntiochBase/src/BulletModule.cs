@@ -81,13 +81,13 @@ namespace Antioch.Base
         private bool BulletCollisionFilter(Physics Physics, Bullet _bullet)
         {
             // Environment shapes block every bullet, except polygons whose physics type is not
-            // Environment, which are ignored.
+            // Normal (sensors), which are ignored.
             if (Physics.CollisionGroup == Physics.CollisionGroups.Environment)
             {
                 PolygonPhysics polygon = Physics as PolygonPhysics;
                 if (polygon != null)
                 {
-                    if (polygon.PhysicsType != PolygonPhysicsType.Environment)
+                    if (polygon.PhysicsType != PolygonPhysicsType.Normal)
                     {
                         return false;
                     }

@@ -44,12 +44,11 @@ namespace Antioch.Base
             _stickMenu.Update(Input.QueryButton(EventBasedInput.Buttons.DNU_LEFTSTICK, 0));
             
 
-            // MakeChoice runs before this mode is popped, and it may push another mode, so the pop
-            // here could remove that mode instead of this one.
+            // This mode is popped before MakeChoice, which may push another mode.
             if (Input.QueryButton(EventBasedInput.Buttons.A, 0).LastEvent == EventBasedInput.EventTypes.Pressed)
             {
-                Module.MakeChoice(_stickMenu.Place);
                 Sim.GetModule<GameStateModule>().PopInputMode();
+                Module.MakeChoice(_stickMenu.Place);
             }
            
         }
@@ -76,12 +75,11 @@ namespace Antioch.Base
 
         public void Update(EventBasedInput Input, Simulation Sim)
         {
-            // StopWaiting also calls Advance before the pop, so the order of the two calls matters
-            // in the same way as for choices.
+            // Popped before StopWaiting, whose Advance may push another mode, as for choices.
             if (Input.QueryButton(EventBasedInput.Buttons.A, 0).LastEvent == EventBasedInput.EventTypes.Pressed)
             {
-                Module.StopWaiting();
                 Sim.GetModule<GameStateModule>().PopInputMode();
+                Module.StopWaiting();
             }
 
         }
@@ -99,6 +97,7 @@ namespace Antioch.Base
         /// Index of the owner node's output terminal fired when the conversation exits.
         /// </summary>
         public int ExitCode;
+        public int SingleKey;
 
         private SpriteBatch Batch;
         private SpriteFont Font;

@@ -27,37 +27,37 @@ namespace Antioch.Base
                 OpCode Op = (OpCode)Conv.Code[InstrPtr];
                 switch (Op)
                 {
-                    case OpCode.PutLine:
+                    case OpCode.Display:
                         Module.AddSpeechLine(Conv.StringTable[Conv.Code[InstrPtr + 1]]);
                         InstrPtr += 2;
                         break;
-                    case OpCode.WaitForInput:
+                    case OpCode.Pause:
                         InstrPtr++;
                         return ReturnCode.WaitForInput;
-                    case OpCode.Jump:
+                    case OpCode.Goto:
                         // Jump sets the pointer to its operand as an absolute index into Code.
                         InstrPtr = Conv.Code[InstrPtr + 1];
                         break;
-                    case OpCode.AddChoice:
+                    case OpCode.Option:
                         // The second operand is the code index to resume at if this choice is
                         // picked.
                         Module.AddChoice(Conv.StringTable[Conv.Code[InstrPtr + 1]], Conv.Code[InstrPtr + 2]);
                         InstrPtr += 3;
                         break;
-                    case OpCode.WaitForChoice:
+                    case OpCode.Choose:
                         // InstrPtr is not advanced; the caller must call Jump with the chosen
                         // target before running again.
                         return ReturnCode.MakeChoice;
 
-                    case OpCode.ClearText:
+                    case OpCode.Clear:
                         Module.ClearSpeechLines();
                         InstrPtr++;
                         break;
-                    case OpCode.SetActor:
+                    case OpCode.Actor:
                         Module.SetActor(Conv.StringTable[Conv.Code[InstrPtr + 1]]);
                         InstrPtr += 2;
                         break;
-                    case OpCode.SingleKey:
+                    case (OpCode)8:
                         Module.SingleKey = Conv.Code[InstrPtr + 1];
                         InstrPtr += 2;
                         break;

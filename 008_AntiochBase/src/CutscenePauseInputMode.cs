@@ -19,7 +19,7 @@ namespace Antioch.Base
         {
             // Fires only on a press of A on pad 0, then pops this mode so input returns to the
             // previous one.
-            if (Input.QueryButton(EventBasedInput.Buttons.A, 0).LastEvent == EventBasedButtonEvent.DownEvent)
+            if (Input.QueryButton(EventBasedInput.Buttons.A, 0).LastEvent == EventBasedInput.EventTypes.Pressed)
             {
                 WaitNode.OutputTerminals[0].Fire(Payload, -1);
                 Sim.GetModule<GameStateModule>().PopInputMode();

@@ -85,6 +85,7 @@ namespace Antioch.Base
 		{
 			// A copy is taken so later map changes don't alter the caller's save state.
 			MapEnteredSaveState = new SaveableState(gameState);
+			ActiveSaveState = null; // Rebuilt from gameState, not from the game being left.
 			AutosaveEnabled = Autosave;
 
 			BeginChangeMap(MapEnteredSaveState.MapName, MapEnteredSaveState.NodeToFire);
@@ -209,14 +210,14 @@ namespace Antioch.Base
 			MapData Map = null;
 			// The element handler records the script node named NodeToFire while the map is
 			// imported. When the import fails, it falls back to "MainMenu" without that lookup.
-			if (!Sim.ImportMap(ref Map, ActiveSaveState.MapName, Vector2.Zero, true, (MapElement A) =>
+			if (!Sim.ImportMap(out Map, ActiveSaveState.MapName, Vector2.Zero, true, (MapElement A) =>
 				{
 					Sim.DefaultElementHandler(A);
 					if (A is ScriptNode && (A as ScriptNode).Name == ActiveSaveState.NodeToFire) { NodeToFire = A as ScriptNode; }
 				}))
 			{
 				// Failed to import map. Import the MainMenu map, that's our sane default.
-				Sim.ImportMap(ref Map, "MainMenu", Vector2.Zero, true, Sim.DefaultElementHandler);
+				Sim.ImportMap(out Map, "MainMenu", Vector2.Zero, true, Sim.DefaultElementHandler);
 			}
 			// A full collection clears the old map's garbage before play resumes.
 			GC.Collect();

@@ -1,5 +1,4 @@
 using Ralrarex.Data;
-using Ralrarex.Systems.Content;
 using Conversation;
 using DraveTo;
 

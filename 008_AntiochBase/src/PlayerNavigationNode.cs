@@ -97,7 +97,7 @@ namespace Antioch.Base
 
             // The two gold lines are 2 units long at Angle plus and minus 45 degrees, a V that
             // shows the node's direction in the editor.
-            if (Selected == SelectionType.Primary || Selected == SelectionType.Secondary)
+            if (Selected == Ralrarex.Data.SelectionType.Selected || Selected == Ralrarex.Data.SelectionType.MultiSelected)
             {
                 Context.Renderer.Color = Color.Gold.ToVector4();
                 Context.Renderer.DrawLine(Position, Position + Vector2.Transform(new Vector2(0, 2), Matrix.CreateRotationZ(Angle - MathHelper.PiOver4)), 0.2f);

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 
-using Ralrarex.Systems;
 using DraveTo;
 using Ralrarex.Data;
 
@@ -49,7 +48,7 @@ namespace Antioch.Base
                 EntityRecord PlayerEntity = null;
 
                 MapData NewChunk = null;
-                Sim.ImportMap(ref NewChunk, this.TemplateName, this.Position, false,
+                Sim.ImportMap(out NewChunk, this.TemplateName, this.Position, false,
                     delegate(MapElement A)
                     {
                         // Every element still goes through the default handler, so the template is

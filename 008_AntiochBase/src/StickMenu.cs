@@ -51,7 +51,7 @@ namespace Antioch.Base
 
         public void Update(EventBasedInput.EventTypes type, Vector2 delta, TimeSpan duration)
         {
-            if (type == EventBasedInput.EventTypes.Clicked)
+            if (type == EventBasedInput.EventTypes.Pressed)
             {
                 // A fresh press moves one step immediately; a negative Y moves forward and any
                 // other value moves back.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DraveTo;
-using Ralrarex.Converters;
 using Ralrarex.Data;
 using XnaVector2 = Microsoft.Xna.Framework.Vector2;
 

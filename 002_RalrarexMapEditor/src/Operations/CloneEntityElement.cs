@@ -31,7 +31,7 @@ namespace Ralrarex.MapEditor.Operations
 
             // The index is taken before the add, so it equals the copy's final position at the end
             // of the list.
-            this.ItemAdded = new Selection(Selection.Types.Entity, Selected.TopIndex, Entity.AttachedElements.Count, 0);
+            this.ItemAdded = new Selection(Selection.Types.EntityElement, Selected.TopIndex, Entity.AttachedElements.Count, 0);
             Entity.AttachedElements.Add(copy);
 
             // rebuild and select
@@ -50,7 +50,7 @@ namespace Ralrarex.MapEditor.Operations
             // rebuild tree
             ES.RebuildNode(ItemAdded.TopIndex);
             // recreate selection list
-            ES.SelectItem(new Selection(Selection.Types.Object, ItemAdded.TopIndex, 0, 0));
+            ES.SelectItem(new Selection(Selection.Types.MapElement, ItemAdded.TopIndex, 0, 0));
         }
 
         #endregion

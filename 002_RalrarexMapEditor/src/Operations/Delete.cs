@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DraveTo;
-using Ralrarex.Converters;
 using Ralrarex.Data;
 using XnaVector2 = Microsoft.Xna.Framework.Vector2;
 
@@ -53,10 +52,10 @@ namespace Ralrarex.MapEditor.Operations
                 // remove object itself
                 switch (_object.Type)
                 {
-                    case Selection.Types.Object:
+                    case Selection.Types.MapElement:
                         ES.Map.Elements.RemoveAt(_object.TopIndex);
                         break;
-                    case Selection.Types.Entity:
+                    case Selection.Types.EntityElement:
                         (ES.Map.Elements[_object.TopIndex] as EntityRecord).AttachedElements.RemoveAt(_object.MiddleIndex);
                         break;
                     case Selection.Types.Vertex:
@@ -90,10 +89,10 @@ namespace Ralrarex.MapEditor.Operations
                 // add object itself
                 switch (_object.Type)
                 {
-                    case Selection.Types.Object:
+                    case Selection.Types.MapElement:
                         ES.Map.Elements.Insert(_object.TopIndex, (MapElement)o);
                         break;
-                    case Selection.Types.Entity:
+                    case Selection.Types.EntityElement:
                         (ES.Map.Elements[_object.TopIndex] as EntityRecord).AttachedElements.Insert(_object.MiddleIndex, (EntityElement)o);
                         break;
                     case Selection.Types.Vertex:

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Ralrarex.Data;
 using DraveTo;
-using Ralrarex.Converters;
 using Microsoft.Xna.Framework;
 
 namespace Ralrarex.MapEditor.Operations
@@ -33,7 +32,7 @@ namespace Ralrarex.MapEditor.Operations
             // The vertex order from the factory is reversed before the polygon is attached.
             p.Reverse();
             Entity.AttachedElements.Add(p);
-            this.ItemAdded = new Selection(Selection.Types.Entity, Selected.TopIndex, Entity.AttachedElements.Count - 1, 0);
+            this.ItemAdded = new Selection(Selection.Types.EntityElement, Selected.TopIndex, Entity.AttachedElements.Count - 1, 0);
             ES.RebuildNode(ItemAdded.TopIndex);
             ES.SelectItem(ItemAdded);
             // done
@@ -48,7 +47,7 @@ namespace Ralrarex.MapEditor.Operations
             // rebuild tree
             ES.RebuildNode(ItemAdded.TopIndex);
             // recreate selection list
-            ES.SelectItem(new Selection(Selection.Types.Object, ItemAdded.TopIndex, 0, 0));
+            ES.SelectItem(new Selection(Selection.Types.MapElement, ItemAdded.TopIndex, 0, 0));
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Ralrarex.Data;
 using DraveTo;
-using Ralrarex.Converters;
 using XnaVector2 = Microsoft.Xna.Framework.Vector2;
 
 namespace Ralrarex.MapEditor.Operations

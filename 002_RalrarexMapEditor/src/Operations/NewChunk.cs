@@ -42,7 +42,7 @@ namespace Ralrarex.MapEditor.Operations
 
             // The new chunk is always appended, so its middle index is the last slot of the
             // attached list.
-            this.ItemAdded = new Selection(Selection.Types.Entity, Selected.TopIndex, Entity.AttachedElements.Count - 1, 0);
+            this.ItemAdded = new Selection(Selection.Types.EntityElement, Selected.TopIndex, Entity.AttachedElements.Count - 1, 0);
             ES.RebuildNode(ItemAdded.TopIndex);
             ES.SelectItem(ItemAdded);
             // done
@@ -57,7 +57,7 @@ namespace Ralrarex.MapEditor.Operations
             // rebuild tree
             ES.RebuildNode(ItemAdded.TopIndex);
             // recreate selection list
-            ES.SelectItem(new Selection(Selection.Types.Object, ItemAdded.TopIndex, 0, 0));
+            ES.SelectItem(new Selection(Selection.Types.MapElement, ItemAdded.TopIndex, 0, 0));
         }
 
         #endregion

@@ -42,7 +42,7 @@ namespace Ralrarex.MapEditor.Operations
 
             // The circle was appended, so its index is Count - 1. Undo removes by this index, so
             // later steps must be undone first.
-            ItemAdded = new Selection(Selection.Types.Circle, Selected.TopIndex, (ES.Map.Elements[Selected.TopIndex] as EntityRecord).AttachedElements.Count - 1, 0);
+            ItemAdded = new Selection(Selection.Types.EntityElement, Selected.TopIndex, (ES.Map.Elements[Selected.TopIndex] as EntityRecord).AttachedElements.Count - 1, 0);
             ES.RebuildNode(ItemAdded.TopIndex);
             ES.SelectItem(ItemAdded);
             return ReturnCode.AddToUndoStack;
@@ -55,7 +55,7 @@ namespace Ralrarex.MapEditor.Operations
             Entity.AttachedElements.RemoveAt(ItemAdded.MiddleIndex);
             ES.RebuildNode(ItemAdded.TopIndex);
             // Selection falls back to the whole top-level item.
-            ES.SelectItem(new Selection(Selection.Types.Chunk, ItemAdded.TopIndex, 0, 0));
+            ES.SelectItem(new Selection(Selection.Types.MapElement, ItemAdded.TopIndex, 0, 0));
         }
     }
 }

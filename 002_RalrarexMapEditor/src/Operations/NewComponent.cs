@@ -32,7 +32,7 @@ namespace Ralrarex.MapEditor.Operations
             // The component gets a back-reference to its owning entity.
             c.Me = Entity;
 
-            this.ItemAdded = new Selection(Selection.Types.Entity, Selected.TopIndex, (ES.Map.Elements[Selected.TopIndex] as EntityRecord).AttachedElements.Count - 1, 0);
+            this.ItemAdded = new Selection(Selection.Types.EntityElement, Selected.TopIndex, (ES.Map.Elements[Selected.TopIndex] as EntityRecord).AttachedElements.Count - 1, 0);
             ES.RebuildNode(ItemAdded.TopIndex);
             ES.SelectItem(ItemAdded);
             // done
@@ -46,7 +46,7 @@ namespace Ralrarex.MapEditor.Operations
             // rebuild tree
             ES.RebuildNode(ItemAdded.TopIndex);
             // recreate selection list
-            ES.SelectItem(new Selection(Selection.Types.Object, ItemAdded.TopIndex, 0, 0));
+            ES.SelectItem(new Selection(Selection.Types.MapElement, ItemAdded.TopIndex, 0, 0));
         }
 
         #endregion

@@ -37,7 +37,7 @@ namespace Ralrarex.MapEditor.Operations
 
             // MiddleIndex is the new spline's slot at the end of AttachedElements, and Undo
             // removes that slot.
-            ItemAdded = new Selection(Selection.Types.PartProperties, Selected.TopIndex, Entity.AttachedElements.Count - 1, 0);
+            ItemAdded = new Selection(Selection.Types.EntityElement, Selected.TopIndex, Entity.AttachedElements.Count - 1, 0);
 
             ES.RebuildNode(ItemAdded.TopIndex);
             ES.SelectItem(ItemAdded);
@@ -50,7 +50,7 @@ namespace Ralrarex.MapEditor.Operations
             (ES.Map.Elements[ItemAdded.TopIndex] as EntityRecord).AttachedElements.RemoveAt(ItemAdded.MiddleIndex);
             ES.RebuildNode(ItemAdded.TopIndex);
             // After undo, the selection falls back to the owning entity.
-            ES.SelectItem(new Selection(Selection.Types.Item, ItemAdded.TopIndex, 0, 0));
+            ES.SelectItem(new Selection(Selection.Types.MapElement, ItemAdded.TopIndex, 0, 0));
         }
     }
 }

@@ -6,8 +6,6 @@ using Ralrarex.Renderer;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Ralrarex.Xml;
-using Ralrarex.Path;
 using Ralrarex.Animation;
 
 namespace DraveTo

@@ -6,8 +6,6 @@ using Ralrarex.Renderer;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Ralrarex.Xml;
-using Ralrarex.Path;
 using Box2D.XNA;
 using Ralrarex.Data.Dynamics;
 using Ralrarex.Math;

@@ -105,7 +105,7 @@ namespace DraveTo
                         if (poly.DecomposedRuntimePolygons != null)
                         {
                             // Convex polygons
-                            foreach (Data.RuntimePolygon p in poly.DecomposedRuntimePolygons)
+                            foreach (RuntimePolygon p in poly.DecomposedRuntimePolygons)
                             {
                                 _polygonShape.Set(p.ToArray(), p.Count);
 

@@ -1,7 +1,4 @@
-using Ralrarex.Collections;
 using Ralrarex.Data;
-using Ralrarex.Path;
-using Ralrarex.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,6 +1,4 @@
-using Ralrarex.MapEditor.Gui;
 using Ralrarex.Data;
-using Ralrarex.Data.Collidables;
 
 namespace Ralrarex.MapEditor.Operations
 {

@@ -3,7 +3,6 @@ using DraveTo;
 using Ralrarex.Data;
 using Ralrarex.Math;
 using Microsoft.Xna.Framework;
-using Ralrarex.Systems;
 
 namespace Antioch.Base.PlayerStates
 {

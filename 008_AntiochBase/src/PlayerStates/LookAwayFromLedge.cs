@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using DraveTo;
+using Ralrarex.Data;
 using Ralrarex.Math;
 
 namespace Antioch.Base.PlayerStates

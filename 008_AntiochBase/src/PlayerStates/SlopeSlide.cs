@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using DraveTo;
+using Ralrarex.Data;
 using Ralrarex.Math;
 
 namespace Antioch.Base.PlayerStates

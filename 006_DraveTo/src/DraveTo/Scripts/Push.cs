@@ -1,4 +1,3 @@
-using Ralrarex.Collections;
 using Ralrarex.Data;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;

@@ -74,7 +74,7 @@ namespace DraveTo.Scripts
             TriedLoad = true;
             try
             {
-                Sim.ImportMap(out Template, TemplateName, Position, Mirrored: false, Action: ElementHandler);
+                Sim.ImportMap(out Template, TemplateName, Position, IsBaseMap: false, ElementHandler: ElementHandler);
                 Template.EnumerateTargets();
                 // This single instance is attached to every entity this node creates.
                 EntityData = new TemplatedEntityData() { Creator = this };

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Ralrarex.Renderer;
-using DraveTo.Selection;
 using System.Drawing.Design;
 
 namespace Ralrarex.Animation

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Ralrarex.Math;
 using Ralrarex.Renderer;
 using DraveTo;
-using DraveTo.Selection;
 using Microsoft.Xna.Framework.Content;
 
 namespace Ralrarex.Data

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Ralrarex.Renderer;
 using DraveTo;
-using DraveTo.Selection;
 using Ralrarex.Math;
 using System.Drawing.Design;
 
@@ -117,9 +116,9 @@ namespace Ralrarex.Data
             return PointInside(Position, new Vector2(Scale * AspectRatio, Scale), Angle, Point);
         }
 
-        public Types SelectionType()
+        public Selection.Types SelectionType()
         {
-            return Types.EntityElement;
+            return Selection.Types.EntityElement;
         }
 
 		[ContentSerializerIgnore]

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Ralrarex.Renderer;
-using DraveTo.Selection;
 
 namespace Ralrarex.Data
 {

@@ -78,6 +78,12 @@ namespace Ralrarex.Data
             ConnectedCollide = false;
         }
 
+        // Each joint type builds its definition; null means PhysicsModule makes no joint.
+        public virtual JointDef GetJointDef()
+        {
+            return null;
+        }
+
         public void DrawSelectedAnchor(EditorDrawData Context, int Anchor, SelectionType Type)
         {
             Context.Renderer.Color = EditorDrawData.DrawColor(Type);

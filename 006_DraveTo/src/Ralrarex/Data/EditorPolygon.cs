@@ -262,7 +262,7 @@ namespace Ralrarex.Data
 			Texture2D Tex = Context.GetTexture(Texture);
 			// Textures are dropped while the polygon is selected or hovered, or when textured
 			// drawing is off, so the selection color shows.
-			if (!Context.DrawTexturedPolygons || Selected != Ralrarex.Data.SelectionType.Unselected) Tex = null;
+			if (!Context.DrawTexturedPolygons || Selected != Ralrarex.Data.SelectionType.NotSelected) Tex = null;
 			Context.Renderer.DrawEditorPolygon(this, Tex, Context.DrawDecomposedPolygons);
 
 			if (Selected == Ralrarex.Data.SelectionType.Selected)

@@ -1,11 +1,7 @@
-using Ralrarex.Collections;
 using Ralrarex.Data;
-using Ralrarex.Path;
-using Ralrarex.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Ralrarex.Serialization;
 using DraveTo;
 using System.Drawing.Design;
 using Ralrarex.Math;

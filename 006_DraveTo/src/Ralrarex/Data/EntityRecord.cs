@@ -291,14 +291,14 @@ namespace Ralrarex.Data
         public void DrawSelectedAttachment(EditorDrawData Context, int ID, SelectionType Type)
         {
             Context.Renderer.PushMatrix(Matrix.CreateTranslation(Position.X, Position.Y, 0.0f));
-            ((AttachedElements[ID] as EditorDrawable).Draw(ID, Context, Type));
+            (AttachedElements[ID] as EditorDrawable).Draw(ID, Context, Type);
             Context.Renderer.PopMatrix();
         }
 
         public void DrawVertexSelection(EditorDrawData Context, int PolyID, int VertexID, SelectionType Type)
         {
             Context.Renderer.PushMatrix(Matrix.CreateTranslation(Position.X, Position.Y, 0.0f));
-            ((AttachedElements[PolyID] as EditorDrawable).Draw(PolyID, Context, Ralrarex.Data.SelectionType.WorkingSet));
+            (AttachedElements[PolyID] as EditorDrawable).Draw(PolyID, Context, Ralrarex.Data.SelectionType.WorkingSet);
 
             HasVerticies DrawPoly = AttachedElements[PolyID] as HasVerticies;
             if (DrawPoly != null)

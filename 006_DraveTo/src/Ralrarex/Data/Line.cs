@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Ralrarex.Math;
-using Ralrarex.UserInterface;
 using DraveTo;
 using Microsoft.Xna.Framework.Content;
 
@@ -183,7 +182,7 @@ namespace Ralrarex.Data
             Decomposed = null;
         }
 
-        [System.ComponentModel.Editor(typeof(DraveTo.TextureEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        [System.ComponentModel.Editor(typeof(TextureEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string Texture { get; set; }
 
         public int Count { get { return 2; } }
@@ -354,7 +353,7 @@ namespace Ralrarex.Data
                 UpdateDecomposedCache();
 
             Context.Renderer.Color = EditorDrawData.DrawColor(Selected);
-            if (Selected == Ralrarex.Data.SelectionType.None)
+            if (Selected == Ralrarex.Data.SelectionType.NotSelected)
                 Context.Renderer.DrawElementLine(this, Context.GetTexture(Texture));
             if (Selected == Ralrarex.Data.SelectionType.Selected)
                 DrawPoints(Context);

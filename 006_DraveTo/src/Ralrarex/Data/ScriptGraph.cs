@@ -4,7 +4,7 @@ using Ralrarex.Renderer;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using DraveTo.Selection;
+using Engine = DraveTo;
 
 namespace Ralrarex.Data
 {

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Content;
 using System.Reflection;
 
 using Ralrarex.Renderer;
+using Engine = DraveTo;
 
 namespace Ralrarex.Data
 {
@@ -234,7 +235,7 @@ namespace Ralrarex.Data
         }
 
         //The following methods wrap terminals into standard information nodes stored in a list.
-        public void AddOutput(string Name, Type Type)
+        public void AddOutput(string Name, Type Type = null)
         {
             // The info list and the terminal list grow together, so index i of one always
             // describes index i of the other; Draw relies on this when labeling.
@@ -242,7 +243,7 @@ namespace Ralrarex.Data
             OutputTerminals.Add(new OutputTerminal());
         }
 
-        public void AddInput(string Name, Type Type)
+        public void AddInput(string Name, Type Type = null)
         {
             InputTerminalInfo.Add(new TerminalInfo(Name, Type));
             // LocalID is the input's position within this node, used to find where a wire ends
@@ -250,7 +251,7 @@ namespace Ralrarex.Data
             InputTerminals.Add(new InputTerminal() { Me = this, LocalID = InputTerminals.Count });
         }
 
-        public void AddReference(string Name, Type Type)
+        public void AddReference(string Name, Type Type = null)
         {
             ReferenceTerminalInfo.Add(new TerminalInfo(Name, Type));
             ReferenceTerminals.Add(new ReferenceTerminal());
@@ -315,7 +316,7 @@ namespace Ralrarex.Data
         {
             // Width is at least 5 and height is at least 3, growing by one per terminal; four
             // inputs give a height of 5.
-            return new Vector2(Math.Max(ReferenceTerminals.Count, 5), Math.Max(Math.Max(InputTerminals.Count + 1, OutputTerminals.Count + 1), 3));
+            return new Vector2(System.Math.Max(ReferenceTerminals.Count, 5), System.Math.Max(System.Math.Max(InputTerminals.Count + 1, OutputTerminals.Count + 1), 3));
         }
 
         public void DrawConnection(RenderContext Context, Vector2 P0, Vector2 P1, Vector2 P2, Vector2 P3)

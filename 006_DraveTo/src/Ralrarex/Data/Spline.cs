@@ -351,7 +351,7 @@ namespace Ralrarex.Data
 
             Texture2D tex = null;
             
-            if (Selected == Ralrarex.Data.SelectionType.None)
+            if (Selected == Ralrarex.Data.SelectionType.NotSelected)
                 tex = Context.GetTexture(Texture);
             Context.Renderer.DrawSpline(this, tex);
 
