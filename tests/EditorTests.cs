@@ -14,6 +14,7 @@ using Xunit;
 
 // The editor as 007 Program.cs starts it, without Application.Run: EditorState, the main window
 // with its panels, NewMap. The config lives under a temporary application-data folder.
+[Collection("Editor")]
 public class EditorTests : IDisposable
 {
     readonly string appData = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));

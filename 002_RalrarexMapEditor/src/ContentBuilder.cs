@@ -48,6 +48,18 @@ namespace Ralrarex.MapEditor
             Project.SetProperty("OutputPath", OutputDirectory);
         }
 
+        /// <summary>
+        /// A content project of its own (the Build panel's episode), built into OutputPath.
+        /// </summary>
+        public ContentBuilder(string ProjectFile, string OutputPath)
+        {
+            XmlTextReader r = new XmlTextReader(ProjectFile);
+            Project = new Project(r);
+            r.Close();
+            Project.FullPath = Path.GetFullPath(ProjectFile);
+            Project.SetProperty("OutputPath", OutputPath);
+        }
+
         public void AddContent(string filename, string name, string importer, string processor)
         {
             // Only the first returned item gets the metadata below.

@@ -89,6 +89,7 @@ namespace Ralrarex.MapEditor
                         try
                         {
                             Record.Asset = TempContent.Load<Texture2D>(Record.AssetName);
+                            OnConsoleOutput("Loaded " + Record.AssetName + " from the cache.\r\n");
                         }
                         catch (ContentLoadException)
                         {
@@ -109,6 +110,10 @@ namespace Ralrarex.MapEditor
                         Record.Exists = true;
                         Builder.AddContent(Path.Combine(Directory, Filename), Record.AssetName, null, null);
                         BuildCount++;
+                    }
+                    else
+                    {
+                        OnConsoleOutput(FullPath + " not found.\r\n");
                     }
                 }
             }
@@ -312,8 +317,8 @@ namespace Ralrarex.MapEditor
 
         /// <summary>
         /// Returns every hit in element order, not just the top one. Attached elements are tested
-        /// in coordinates relative to their entity. Polygon points are hit-tested only for the
-        /// attached element that is currently selected, as a 1x1 box around each point.
+        /// in coordinates relative to their entity. Points of polygons, lines and splines are hit-tested
+        /// only for the attached element that is currently selected, as a 1x1 box around each point.
         /// </summary>
         internal List<Selection> GetElementStack(Vector2 Position)
         {
@@ -339,7 +344,7 @@ namespace Ralrarex.MapEditor
                         }
                         if (Selected.TopIndex == i && Selected.MiddleIndex == j)
                         {
-                            EditorPolygon eX = Record.AttachedElements[j] as EditorPolygon;
+                            HasVerticies eX = Record.AttachedElements[j] as HasVerticies;
                             if (eX != null)
                             {
                                 for (int k = 0; k < eX.Count; k++)
@@ -645,10 +650,16 @@ namespace Ralrarex.MapEditor
             Operations.Clear();
             TextureTable.Clear();
             MultiSelection.Clear();
-            // The texture names are copied and the list is cleared, so LoadTexturesRelative
-            // re-adds each name in its original order. This rebuilds TextureTable in step with
-            // Textures.
-            List<string> TmpList = new List<string>(Textures);
+            // The elements name their textures by asset name: the file of each name under the new
+            // map's folder is rebuilt, and TextureTable is refilled in step with Textures. A name
+            // with no such file keeps its pattern (name.*), reported missing with an empty slot.
+            List<string> TmpList = new List<string>();
+            foreach (string Pattern in Map.Elements.OfType<EntityRecord>().SelectMany(E => E.AttachedElements).OfType<TexturedObject>()
+                .Where(T => !string.IsNullOrEmpty(T.Texture)).Select(T => T.Texture + ".*").Distinct())
+            {
+                string[] Found = System.IO.Directory.Exists(Path.GetDirectoryName(Path.Combine(Directory, Pattern))) ? System.IO.Directory.GetFiles(Directory, Pattern) : new string[0];
+                TmpList.Add(Found.Length > 0 ? GetRelativeResourceName(Found[0]) : Pattern);
+            }
             Textures.Clear();
             LoadTexturesRelative(TmpList);
 
@@ -757,7 +768,7 @@ namespace Ralrarex.MapEditor
             {
                 case Selection.Types.MapElement: return Map.Elements[Selection.TopIndex];
                 case Selection.Types.EntityElement: return (Map.Elements[Selection.TopIndex] as EntityRecord).AttachedElements[Selection.MiddleIndex];
-                case Selection.Types.Vertex: return ((Map.Elements[Selection.TopIndex] as EntityRecord).AttachedElements[Selection.MiddleIndex] as EditorPolygon).Data[Selection.BottomIndex];
+                case Selection.Types.Vertex: return ((Map.Elements[Selection.TopIndex] as EntityRecord).AttachedElements[Selection.MiddleIndex] as HasVerticies)[Selection.BottomIndex];
                 case Selection.Types.Anchor: return (Map.Elements[Selection.TopIndex] as Dynamic).Anchors[Selection.MiddleIndex];
             }
             return null;

@@ -1,11 +1,13 @@
 using System.Windows.Forms;
 using DraveTo;
+using Ralrarex.Data;
 
 namespace Ralrarex.MapEditor.Controls
 {
     /// <summary>
     /// The Properties panel: a property grid on the selected object. After a value changes, the
-    /// EditorInitializationAttributes of the object's type are told and the map is redrawn.
+    /// EditorInitializationAttributes of the object's type are told, the map is marked changed and
+    /// redrawn. A texture name is picked from the loaded textures.
     /// </summary>
     public class Properties : UserControl
     {
@@ -24,6 +26,34 @@ namespace Ralrarex.MapEditor.Controls
         {
             this.ES = ES;
             ES.OnSelection += SelectionChanged;
+            TextureEditor.InvokeTextureBrowser = BrowseTexture;
+        }
+
+        /// <summary>
+        /// The chosen asset name, or Current when none is chosen.
+        /// </summary>
+        private string BrowseTexture(string Current)
+        {
+            Form Dialog = new Form();
+            Dialog.Text = "Textures";
+            ListBox Names = new ListBox();
+            Names.Dock = DockStyle.Fill;
+            foreach (string Name in ES.Textures)
+            {
+                Names.Items.Add(EditorState.GetAssetName(Name));
+            }
+            Names.SelectedItem = Current;
+            Button OK = new Button();
+            OK.Text = "OK";
+            OK.Dock = DockStyle.Bottom;
+            OK.DialogResult = DialogResult.OK;
+            Dialog.Controls.Add(Names);
+            Dialog.Controls.Add(OK);
+            if (Dialog.ShowDialog(this) == DialogResult.OK && Names.SelectedItem != null)
+            {
+                return (string)Names.SelectedItem;
+            }
+            return Current;
         }
 
         private void SelectionChanged()
@@ -38,6 +68,7 @@ namespace Ralrarex.MapEditor.Controls
             {
                 (Attribute as EditorInitializationAttribute).OnPropertyChange(Element, new EditorStateInterface(ES));
             }
+            ES.Changes = true;
             ES.OnInvalidateMap();
         }
     }

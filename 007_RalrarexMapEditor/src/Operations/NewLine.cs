@@ -5,8 +5,8 @@ using Microsoft.Xna.Framework;
 namespace Ralrarex.MapEditor.Operations
 {
     /// <summary>
-    /// Adds a line from a selected line vertex to a new point, both in entity-local coordinates,
-    /// drawn like the selected line, and selects it.
+    /// Adds a line between two points in entity-local coordinates to the selected entity, drawn
+    /// like the selected line if a line is selected, and selects it.
     /// </summary>
     class NewLine : Operation
     {
@@ -26,12 +26,12 @@ namespace Ralrarex.MapEditor.Operations
         {
             Entity = ES.GetTopObject(Selected) as EntityRecord;
             Line Source = ES.GetMiddleObject(Selected) as Line;
-            if (Entity == null || Source == null)
+            if (Entity == null)
             {
                 return ReturnCode.DoNotAddToUndoStack;
             }
 
-            Line Line = new Line(Source);
+            Line Line = Source == null ? new Line() : new Line(Source);
             Line[0].Position = From;
             Line[1].Position = To;
             Entity.AttachedElements.Add(Line);
