@@ -26,7 +26,6 @@ namespace Antioch
 		ActionIconModule Icons;
 		RenderContext RenderContext;
 		EventBasedInput Input = new EventBasedInput();
-		TimeSpan Time;
 		static readonly TimeSpan FrameTime = TimeSpan.FromSeconds(1 / 60.0);
 
 		public Game(string ContentFolder, string Episode, string SaveFile)
@@ -80,8 +79,7 @@ namespace Antioch
 		{
 			while (GameState.State == GameStateModule.States.Loading || GameState.State == GameStateModule.States.Autosave) Thread.Sleep(1);
 			Keyboard.State = new KeyboardState(Held);
-			Time += FrameTime;
-			Input.Update(new GameTime(Time, FrameTime), PlayerIndex.One);
+			Input.Update(new GameTime(FrameTime), PlayerIndex.One);
 
 			GameState.UpdateLock.WaitOne();
 			if (GameState.State != GameStateModule.States.Loading)

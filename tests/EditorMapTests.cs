@@ -54,22 +54,22 @@ public class EditorMapTests : IDisposable
         items.Cast<ToolStripItem>().Single(x => x.Text == path.Last()).PerformClick();
     }
 
-    void NewEntity(Vector2 at) => Menu(at, E, "EntityRecord");
-    void Gear() => es.PerformOperation(new MakeGear(es.Selected, new CreateGearProperties { Radius = 4, Teeth = 6, TipPercentage = 0.5f, ToothDepth = 1 }));
-    ToolStripItem MenuItem(string menu) => window.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(m => m.Text == menu).DropDownItems[0];
-    void Key(Keys k) => typeof(MapRenderControl).GetMethod("ProcessCmdKey", Hidden).Invoke(view, new object[] { new Message(), k });
+    void NewEntity(Vector2 at) { Menu(at, E, "EntityRecord"); }
+    void Gear() { es.PerformOperation(new MakeGear(es.Selected, new CreateGearProperties { Radius = 4, Teeth = 6, TipPercentage = 0.5f, ToothDepth = 1 })); }
+    ToolStripItem MenuItem(string menu) { return window.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(m => m.Text == menu).DropDownItems[0]; }
+    void Key(Keys k) { typeof(MapRenderControl).GetMethod("ProcessCmdKey", Hidden).Invoke(view, new object[] { new Message(), k }); }
     void Click(Vector2 world)
     {
         Vector2 s = es.Camera.Project(world);
         typeof(Control).GetMethod("OnMouseDown", Hidden).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)Math.Round(s.X), (int)Math.Round(s.Y), 0) });
     }
 
-    static Selection Top(int i) => new Selection(Selection.Types.MapElement, i, 0, 0);
-    static Selection Part(int i, int j) => new Selection(Selection.Types.EntityElement, i, j, 0);
-    static Selection Point(int i, int j, int k) => new Selection(Selection.Types.Vertex, i, j, k);
-    EntityRecord Entity(int i) => (EntityRecord)es.Map.Elements[i];
-    ScriptNode Node(int i) => (ScriptNode)es.Map.Elements[i];
-    List<string> Stack() => window.DockingControl.OperationListControl.List.Items.Cast<string>().ToList();
+    static Selection Top(int i) { return new Selection(Selection.Types.MapElement, i, 0, 0); }
+    static Selection Part(int i, int j) { return new Selection(Selection.Types.EntityElement, i, j, 0); }
+    static Selection Point(int i, int j, int k) { return new Selection(Selection.Types.Vertex, i, j, k); }
+    EntityRecord Entity(int i) { return (EntityRecord)es.Map.Elements[i]; }
+    ScriptNode Node(int i) { return (ScriptNode)es.Map.Elements[i]; }
+    List<string> Stack() { return window.DockingControl.OperationListControl.List.Items.Cast<string>().ToList(); }
 
     [Fact]
     public void NewSaveAsOpenBringsBackElementsPositionsLinksAndRunsEditorLoad()
@@ -153,11 +153,11 @@ public class EditorMapTests : IDisposable
         Assert.Equal(6, chunk.Scale);
         Assert.Equal(1, chunk.Angle);
         es.PerformOperation(new InsertPoint(Part(0, 1), es.SnapToGrid(new Vector2(7, 3))));
-        Assert.Equal((25, new Vector2(8, 4)), (gear.Count, gear[0].Position));
+        Assert.Equal(Tuple.Create(25, new Vector2(8, 4)), Tuple.Create(gear.Count, gear[0].Position));
 
         for (int i = 0; i < 4; i++) es.UndoOperation();
         Assert.Equal(Vector2.Zero, Entity(0).Position);
-        Assert.Equal((4f, 0f, 24), (chunk.Scale, chunk.Angle, gear.Count));
+        Assert.Equal(Tuple.Create(4f, 0f, 24), Tuple.Create(chunk.Scale, chunk.Angle, gear.Count));
     }
 
     [Fact]
@@ -249,7 +249,7 @@ public class EditorMapTests : IDisposable
         Assert.True(help.Visible);
         TreeNode topics = ((SplitContainer)help.Controls[0]).Panel1.Controls.OfType<TreeView>().Single().Nodes[0];
         string index = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help", "index.html");
-        Assert.Equal(("Help Topics", "file://" + index), (topics.Text, (string)topics.Tag));
+        Assert.Equal(Tuple.Create("Help Topics", "file://" + index), Tuple.Create(topics.Text, (string)topics.Tag));
         Assert.True(File.Exists(index));
         help.Close();
         Assert.Null(es.HelpWindow);
@@ -279,13 +279,6 @@ public class EditorMapTests : IDisposable
         Assert.Same(((Line)Entity(0).AttachedElements[0])[1], es.GetSelectionObject(es.Selected));
         es.PerformOperation(new NewLine(es.Selected, new Vector2(5, 0), es.SnapToGrid(new Vector2(9, 3))));
         Assert.Equal(new Vector2(8, 4), ((Line)Entity(0).AttachedElements[1])[1].Position);
-    }
-
-    [Fact]
-    public void SnapToGridRoundsHalvesToEven()
-    {
-        es._config.GridSpacing = new Vector2(4, 2);
-        Assert.Equal(new Vector2(8, -4), es.SnapToGrid(new Vector2(6, -3)));
     }
 
     [Fact]

@@ -33,23 +33,25 @@ public class EditorTests : IDisposable
         if (Directory.Exists(appData)) Directory.Delete(appData, true);
     }
 
-    static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+    static IEnumerable<Control> All(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))); }
 
-    static T Find<T>(Control c) where T : Control => All(c).OfType<T>().Single();
+    static T Find<T>(Control c) where T : Control { return All(c).OfType<T>().Single(); }
 
-    static (EditorState, DockingWindow) Start()
+    EditorState es;
+    DockingWindow window;
+
+    void Start()
     {
-        EditorState es = new EditorState();
-        DockingWindow window = new DockingWindow();
+        es = new EditorState();
+        window = new DockingWindow();
         window.SetEditorState(es);
         es.NewMap();
-        return (es, window);
     }
 
     [Fact]
     public void StartShowsSixPanelsAndLogsMissingConfig()
     {
-        var (es, window) = Start();
+        Start();
 
         Assert.Equal("untitled.map - Ralrarex Map Editor", window.Text);
         MainDockingControl main = Find<MainDockingControl>(window);
@@ -66,7 +68,7 @@ public class EditorTests : IDisposable
     [Fact]
     public void ConfigIsSavedAndReadBackAndEditedInItsPanel()
     {
-        var (es, window) = Start();
+        Start();
         Assert.Same(es._config, Find<PropertyGrid>(Find<ConfigEditor>(window)).SelectedObject);
         es._config.GridSpacing = new Vector2(8, 2);
         es._config.UseTextureCache = true;
@@ -81,7 +83,7 @@ public class EditorTests : IDisposable
     [Fact]
     public void PanelsFollowTheMapTheUndoStackAndTheSelection()
     {
-        var (es, window) = Start();
+        Start();
         TreeView tree = Find<EntityList>(window).TreeView;
         ListBox stack = Find<OperationList>(window).List;
         PropertyGrid grid = Find<Properties>(window).Grid;

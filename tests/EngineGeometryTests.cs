@@ -22,8 +22,10 @@ public class EngineGeometryTests
         return p;
     }
 
-    static float Area(IList<Vector2> p) =>
-        Enumerable.Range(0, p.Count).Sum(i => p[i].X * p[(i + 1) % p.Count].Y - p[i].Y * p[(i + 1) % p.Count].X) / 2;
+    static float Area(IList<Vector2> p)
+    {
+        return Enumerable.Range(0, p.Count).Sum(i => p[i].X * p[(i + 1) % p.Count].Y - p[i].Y * p[(i + 1) % p.Count].X) / 2;
+    }
 
     // Every piece convex and counter-clockwise (each corner turns left), at most 8 points,
     // the pieces together as large as the whole.
@@ -38,7 +40,7 @@ public class EngineGeometryTests
                 Assert.True((b.X - a.X) * (c.Y - b.Y) - (b.Y - a.Y) * (c.X - b.X) > 0);
             }
         }
-        Assert.Equal(area, pieces.Sum(Area), 3);
+        Assert.Equal(area, pieces.Sum(p => Area(p)), 3);
     }
 
     [Fact]

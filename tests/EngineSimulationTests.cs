@@ -20,7 +20,6 @@ using Ralrarex.Data;
 using Ralrarex.Renderer;
 using Ralrarex.Math;
 using Xunit;
-using static DraveTo.PolygonPhysicsType;
 using Filter = DraveTo.Scripts.Filter;
 using Timer = DraveTo.Scripts.Timer;
 
@@ -43,9 +42,9 @@ public class EngineSimulationTests : IDisposable
     MapData live;
     Simulation sim;
 
-    public EngineSimulationTests() => Directory.CreateDirectory(dir);
-    string P(string name) => Path.Combine(dir, name);
-    public void Dispose() => Directory.Delete(dir, true);
+    public EngineSimulationTests() { Directory.CreateDirectory(dir); }
+    string P(string name) { return Path.Combine(dir, name); }
+    public void Dispose() { Directory.Delete(dir, true); }
 
     static void Save<T>(string file, T asset) { using (var w = XmlWriter.Create(file)) IntermediateSerializer.Serialize(w, asset, null); }
 
@@ -73,18 +72,20 @@ public class EngineSimulationTests : IDisposable
         Step();
     }
 
-    bool Import(string map) => sim.ImportMap(out live, map, Vector2.Zero, true, sim.DefaultElementHandler);
+    bool Import(string map) { return sim.ImportMap(out live, map, Vector2.Zero, true, sim.DefaultElementHandler); }
     void Step(int n = 1) { for (int i = 0; i < n; i++) sim.Update(1 / 60f); }
-    T L<T>(T original) where T : class => live.Elements[Array.IndexOf(src, original)] as T;
-    void Fire(ScriptNode n, int input = 0, EntityRecord sender = null) =>
+    T L<T>(T original) where T : class { return live.Elements[Array.IndexOf(src, original)] as T; }
+    void Fire(ScriptNode n, int input = 0, EntityRecord sender = null)
+    {
         L(n).InputTerminals[input].Fire(sender == null ? new ScriptPayload() : ScriptPayload.CreatePayload(L(sender)), -1);
-    static void W(ScriptNode from, int output, ScriptNode to) => from.OutputTerminals[output].Target = to.InputTerminals[0];
+    }
+    static void W(ScriptNode from, int output, ScriptNode to) { from.OutputTerminals[output].Target = to.InputTerminals[0]; }
     static T R<T>(T node, params ReferenceTarget[] targets) where T : ScriptNode
     {
         for (int i = 0; i < targets.Length; i++) node.ReferenceTerminals[i].Target = targets[i];
         return node;
     }
-    static Sink[] Sinks(int n) => Enumerable.Range(0, n).Select(i => new Sink()).ToArray();
+    static Sink[] Sinks(int n) { return Enumerable.Range(0, n).Select(i => new Sink()).ToArray(); }
 
     static EntityRecord E(float x, float y, params EntityElement[] parts)
     {
@@ -93,7 +94,7 @@ public class EngineSimulationTests : IDisposable
         return e;
     }
 
-    static EntityRecord Box(float x, float y, BodyType type = BodyType.Static, PolygonPhysicsType kind = Normal, float w = 2, float h = 2)
+    static EntityRecord Box(float x, float y, BodyType type = BodyType.Static, PolygonPhysicsType kind = PolygonPhysicsType.Normal, float w = 2, float h = 2)
     {
         var poly = new EditorPolygon { Type = EditorPolygon.Types.Physics };
         foreach (var v in new[] { new Vector2(-w, -h), new Vector2(w, -h), new Vector2(w, h), new Vector2(-w, h) }) poly.Add(v / 2);
@@ -132,13 +133,14 @@ public class EngineSimulationTests : IDisposable
         Step(10);
         Assert.True(sim.Entities[1].Position.Y < 10);       // the crate falls
 
-        Assert.Equal(4, sim.EpisodeContent.GetTexture("crate").Width);
         Assert.Null(sim.EpisodeContent.GetTexture("missing"));
         var rc = new RenderContext(new GraphicsDevice()) { Renderer = new Renderer(new GraphicsDevice(), sim.EpisodeContent) };
         rc.Renderer.BeginScene(sim.CameraModule.Camera);
         sim.Draw(rc);
         rc.Renderer.EndScene();
         Assert.Equal(Matrix.Identity, rc.TopMatrix);    // pushes and pops paired
+        File.Delete(Path.Combine(P("out"), "Demo", "crate.xnb"));
+        Assert.Equal(4, sim.EpisodeContent.GetTexture("crate").Width);  // the crate's chunk fetched it by name in Draw
     }
 
     [Fact]
@@ -231,9 +233,9 @@ public class EngineSimulationTests : IDisposable
     {
         // The box lands; the sensors at x = 1.2 overlap it, the one at 0 its centre.
         EntityRecord ground = Box(0, 0, w: 20), box = Box(0, 2, BodyType.Dynamic),
-            side = Box(1.2f, 2.5f, kind: Sensor, w: 1, h: 1),
-            edge = Box(1.2f, 2.5f, kind: CenterSensor, w: 1, h: 1),
-            centre = Box(0, 2.5f, kind: CenterSensor, w: 1);
+            side = Box(1.2f, 2.5f, kind: PolygonPhysicsType.Sensor, w: 1, h: 1),
+            edge = Box(1.2f, 2.5f, kind: PolygonPhysicsType.CenterSensor, w: 1, h: 1),
+            centre = Box(0, 2.5f, kind: PolygonPhysicsType.CenterSensor, w: 1);
         var s = Sinks(4);
         W(box.GetComponent<Physics>(), 0, s[0]); W(side.GetComponent<Physics>(), 0, s[1]);
         W(edge.GetComponent<Physics>(), 0, s[2]); W(centre.GetComponent<Physics>(), 0, s[3]);
@@ -250,7 +252,7 @@ public class EngineSimulationTests : IDisposable
     {
         File.WriteAllBytes(P("t.xnb"), Png);
         Save(P("anim.xnb"), new AnimationSetData { Animations = new Dictionary<string, AnimationData> {
-            ["Run"] = new AnimationData { Rate = 60, Frames = new List<string> { "t", "t" } } } });
+            { "Run", new AnimationData { Rate = 60, Frames = new List<string> { "t", "t" } } } } });
         var physics = new ActorPhysics { Dimensions = new Vector2(1, 2) };
         EntityRecord actor = E(0, 3, physics, new ActorController(), new AnimatedSprite { Animation = "anim" }), load = Box(5, 2, BodyType.Dynamic, w: 1, h: 1);
         var crushed = new Sink(); W(physics, 1, crushed);

@@ -44,7 +44,7 @@ public class GameTests : IDisposable
         if (File.Exists(save)) File.Delete(save);
     }
 
-    Game Start() => new Game(Built.Value, "Antioch", save);
+    Game Start() { return new Game(Built.Value, "Antioch", save); }
 
     // Runs the steps; records the player's state each frame.
     void Run(Game game, string steps)
@@ -66,13 +66,13 @@ public class GameTests : IDisposable
         if (game.GameState.Player == null) return null;
         object machine = typeof(PlayerController).GetField("Machine", BindingFlags.NonPublic | BindingFlags.Instance)
             .GetValue(game.GameState.Player.GetComponent<PlayerController>());
-        object state = machine?.GetType().GetProperty("CurrentState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(machine);
-        return state?.GetType().Name;
+        object state = machine == null ? null : machine.GetType().GetProperty("CurrentState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(machine);
+        return state == null ? null : state.GetType().Name;
     }
 
-    static Vector2 Player(Game game) => game.GameState.Player.Position;
-    static EntityRecord Entity(Game game, string name) => game.Sim.Entities.First(e => e.Name == name);
-    static Dictionary<string, int> Variables(Game game) => game.GameState.ActiveSaveState.Variables;
+    static Vector2 Player(Game game) { return game.GameState.Player.Position; }
+    static EntityRecord Entity(Game game, string name) { return game.Sim.Entities.First(e => e.Name == name); }
+    static Dictionary<string, int> Variables(Game game) { return game.GameState.ActiveSaveState.Variables; }
 
     const string Talk = "75:Right 5: 1:Space 5:";                           // to the guide's choice
     const string ToYard = "100:Left 1:Left+Space 30:Left 10: 1:Up 35: 100:Left"; // up the ledge, to the door
@@ -256,11 +256,12 @@ public class GameTests : IDisposable
     {
         Game game = Start();
         Run(game, "2:");
-        var cases = new (SaveState_If._Condition, int, bool)[] {
-            (SaveState_If._Condition.Equal, 5, true), (SaveState_If._Condition.Greater, 5, false), (SaveState_If._Condition.GreaterEqual, 5, true),
-            (SaveState_If._Condition.LessThan, 6, true), (SaveState_If._Condition.LessThanEqual, 4, false), (SaveState_If._Condition.NotEqual, 5, false) };
-        foreach (var (condition, value, then) in cases)
+        var cases = new[] {
+            Tuple.Create(SaveState_If._Condition.Equal, 5, true), Tuple.Create(SaveState_If._Condition.Greater, 5, false), Tuple.Create(SaveState_If._Condition.GreaterEqual, 5, true),
+            Tuple.Create(SaveState_If._Condition.LessThan, 6, true), Tuple.Create(SaveState_If._Condition.LessThanEqual, 4, false), Tuple.Create(SaveState_If._Condition.NotEqual, 5, false) };
+        foreach (var c in cases)
         {
+            SaveState_If._Condition condition = c.Item1; int value = c.Item2; bool then = c.Item3;
             var test = new SaveState_If { Variable = "v", Condition = condition, Value = value, Sim = game.Sim };
             var set = new SaveState_SetVariable { Variable = "v", Value = 5, Sim = game.Sim };
             var mark = new SaveState_ToggleBoolean { Variable = "then", Sim = game.Sim };

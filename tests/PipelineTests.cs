@@ -21,7 +21,7 @@ public class PipelineTests : IDisposable
     readonly string dir = Path.Combine(Path.GetTempPath(), "pipeline-" + Guid.NewGuid().ToString("N"));
     readonly StringBuilder log = new StringBuilder();
 
-    public void Dispose() => Directory.Delete(dir, true);
+    public void Dispose() { Directory.Delete(dir, true); }
 
     string Write(string name, string text)
     {

@@ -27,6 +27,7 @@ namespace Ralrarex.MapEditor
             File.DropDownItems.Add("Load Textures...", null, LoadTextures_Click);
             ToolStripMenuItem Edit = new ToolStripMenuItem("Edit");
             Edit.DropDownItems.Add("Undo", null, Undo_Click);
+            Edit.DropDownItems.Add("Clear Undo List", null, ClearUndoList_Click);
             ToolStripMenuItem Help = new ToolStripMenuItem("Help");
             Help.DropDownItems.Add("Help", null, Help_Click);
             MenuBar.Items.AddRange(new ToolStripItem[] { File, Edit, Help });
@@ -127,6 +128,11 @@ namespace Ralrarex.MapEditor
         private void Undo_Click(object sender, EventArgs e)
         {
             ES.UndoOperation();
+        }
+
+        private void ClearUndoList_Click(object sender, EventArgs e)
+        {
+            ES.ClearUndoList();
         }
 
         private void Help_Click(object sender, EventArgs e)

@@ -386,7 +386,7 @@ namespace Ralrarex.MapEditor
         }
 
         /// <summary>
-        /// Only operations that return OK are recorded and mark the map changed. Once the stack is
+        /// Only operations that return AddToUndoStack are recorded and mark the map changed. Once the stack is
         /// over MaxUndoStackSize, the oldest entry is dropped, so it can no longer be undone. The
         /// map is redrawn whatever the result.
         /// </summary>

@@ -26,8 +26,6 @@ namespace Box2D.XNA
 
 	public struct ContactImpulse
 	{
-		/// <summary>Normal impulse applied this step, per point.</summary>
-		public float[] normalImpulses;
 	}
 
 	/// <summary>One overlapping pair of fixture children (a loop has one child per segment).</summary>
@@ -37,7 +35,6 @@ namespace Box2D.XNA
 		internal int _childA, _childB;
 		internal Vector2 _normal, _point;
 		internal float _depth;
-		internal bool _touching;
 		internal float _normalImpulse, _tangentImpulse;
 
 		internal Contact(Fixture fixtureA, int childA, Fixture fixtureB, int childB)
@@ -67,11 +64,6 @@ namespace Box2D.XNA
 		public Fixture GetFixtureB()
 		{
 			return _fixtureB;
-		}
-
-		public bool IsTouching()
-		{
-			return _touching;
 		}
 
 		public void GetWorldManifold(out WorldManifold worldManifold)

@@ -223,7 +223,6 @@ namespace Box2D.XNA
 				else
 				{
 					contact = found;
-					contact._touching = true;
 					begun.Add(contact);
 				}
 				current.Add(contact.Key, contact);
@@ -246,7 +245,6 @@ namespace Box2D.XNA
 				if (contact.IsSolid)
 				{
 					ContactImpulse impulse = new ContactImpulse();
-					impulse.normalImpulses = new float[] { contact._normalImpulse };
 					ContactListener.PostSolve(contact, ref impulse);
 				}
 			}
@@ -254,7 +252,6 @@ namespace Box2D.XNA
 
 		void End(Contact contact)
 		{
-			contact._touching = false;
 			if (ContactListener != null)
 				ContactListener.EndContact(contact);
 		}

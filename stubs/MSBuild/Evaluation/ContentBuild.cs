@@ -67,8 +67,7 @@ namespace Microsoft.Build.Evaluation
             Assembly loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == item.Include);
             if (loaded != null)
                 return loaded;
-            string hintPath = item.GetMetadata("HintPath");
-            return Assembly.LoadFrom(hintPath != null ? SourcePath(hintPath) : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, item.Include + ".dll"));
+            return Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, item.Include + ".dll"));
         }
 
         private void BuildItem(ProjectItem item)

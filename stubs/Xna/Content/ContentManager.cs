@@ -20,11 +20,9 @@ namespace Microsoft.Xna.Framework.Content
 
         public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
         {
-            ServiceProvider = serviceProvider;
             RootDirectory = rootDirectory;
         }
 
-        public IServiceProvider ServiceProvider { get; private set; }
         public string RootDirectory { get; set; }
 
         /// <summary>

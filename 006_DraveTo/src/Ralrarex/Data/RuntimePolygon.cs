@@ -21,8 +21,6 @@ namespace Ralrarex.Data
 		public bool IsLoop { get; set; }
 		public bool DrawLine { get; set; }
 
-		private EntityRecord Owner;
-
 		public RuntimePolygon()
 		{
 		}
@@ -182,7 +180,6 @@ namespace Ralrarex.Data
 
 		public void SetOwner(EntityRecord Owner)
 		{
-			this.Owner = Owner;
 		}
 
 		public void Initialize(EntityRecord Owner, ContentManager Content)
