@@ -3,6 +3,7 @@ using System;
 
 namespace Microsoft.Xna.Framework
 {
+    [System.ComponentModel.TypeConverter(typeof(VectorConverter))]
     public struct Vector2
     {
         public float X;

@@ -1,6 +1,7 @@
 // Stand-in for the XNA Framework (math): a four-component vector (colours and tints).
 namespace Microsoft.Xna.Framework
 {
+    [System.ComponentModel.TypeConverter(typeof(VectorConverter))]
     public struct Vector4
     {
         public float X;
