@@ -30,7 +30,8 @@ namespace Ralrarex.MapEditor.Controls
         }
 
         /// <summary>
-        /// The chosen asset name, or Current when none is chosen.
+        /// The chosen asset name, or Current when none is chosen. The choice is also the editor's
+        /// selected texture, which new chunks take.
         /// </summary>
         private string BrowseTexture(string Current)
         {
@@ -51,7 +52,8 @@ namespace Ralrarex.MapEditor.Controls
             Dialog.Controls.Add(OK);
             if (Dialog.ShowDialog(this) == DialogResult.OK && Names.SelectedItem != null)
             {
-                return (string)Names.SelectedItem;
+                ES.SelectedTexture = (string)Names.SelectedItem;
+                return ES.SelectedTexture;
             }
             return Current;
         }
