@@ -1,6 +1,5 @@
 // Stand-in for the Box2D.XNA physics engine: rigid bodies. They move by their velocity, impulses and
 // their own gravity; they do not spin from collisions.
-using System;
 using Microsoft.Xna.Framework;
 
 namespace Box2D.XNA
@@ -121,23 +120,19 @@ namespace Box2D.XNA
 		}
 
 		/// <summary>
-		/// Copies the definition and its shape; the new fixture heads the list. The mass becomes
-		/// density × area over all fixtures, 1 when that is zero.
+		/// The new fixture heads the list. The mass becomes density × area over all fixtures, 1 when
+		/// that is zero.
 		/// </summary>
 		public Fixture CreateFixture(FixtureDef def)
 		{
 			Fixture fixture = new Fixture(this, def);
-			for (Fixture f = _fixtureList; f != null; f = f._next)
-			{
-				fixture.MarkSharedEdges(f);
-			}
 			fixture._next = _fixtureList;
 			_fixtureList = fixture;
 
 			float mass = 0.0f;
 			for (Fixture f = _fixtureList; f != null; f = f._next)
 			{
-				mass += f._density * f._shape.Area();
+				mass += f._mass;
 			}
 			_mass = mass > 0 ? mass : 1.0f;
 			return fixture;

@@ -11,19 +11,14 @@ namespace Box2D.XNA
 		internal Vector2[] V;
 		internal float R;
 		internal Vector2 Min, Max;
-		/// <summary>
-		/// Per edge: shared with another polygon of the same body, so never a contact normal.
-		/// </summary>
-		internal bool[] Internal;
 
-		internal Hull(Vector2[] local, bool[] internalEdges, float radius, Vector2 position, float angle)
+		internal Hull(Vector2[] local, float radius, Vector2 position, float angle)
 		{
 			V = new Vector2[local.Length];
 			for (int i = 0; i < local.Length; i++)
 			{
 				V[i] = position + Collision.Rotate(local[i], angle);
 			}
-			Internal = internalEdges;
 			R = radius;
 			Min = V[0];
 			Max = V[0];
@@ -57,7 +52,6 @@ namespace Box2D.XNA
 		/// Penetration down to this depth is left in place, so resting contacts stay touching.
 		/// </summary>
 		internal const float Slop = 0.005f;
-		const float FeatureTolerance = 0.01f;
 
 		internal static Vector2 Rotate(Vector2 v, float angle)
 		{
@@ -76,20 +70,15 @@ namespace Box2D.XNA
 			return twice / 2.0f;
 		}
 
-		internal static bool BoundsOverlap(Vector2 minA, Vector2 maxA, Vector2 minB, Vector2 maxB)
-		{
-			return minA.X <= maxB.X && minB.X <= maxA.X && minA.Y <= maxB.Y && minB.Y <= maxA.Y;
-		}
-
 		/// <summary>
 		/// True when the pieces overlap; normal is unit from a to b, depth how far b must move along it
-		/// to separate, point the middle of the touching region.
+		/// to separate, point where they touch.
 		/// </summary>
 		internal static bool Collide(Hull a, Hull b, out Vector2 normal, out Vector2 point, out float depth)
 		{
 			normal = point = Vector2.Zero;
 			depth = 0;
-			if (!BoundsOverlap(a.Min, a.Max, b.Min, b.Max))
+			if (a.Min.X > b.Max.X || b.Min.X > a.Max.X || a.Min.Y > b.Max.Y || b.Min.Y > a.Max.Y)
 				return false;
 			if (a.R == 0 && b.R == 0)
 				return Separate(a, b, out normal, out point, out depth);
@@ -102,15 +91,13 @@ namespace Box2D.XNA
 		}
 
 		/// <summary>
-		/// Separating axes over the edge normals of both pieces; the least overlap wins, except that
-		/// no normal leads out through an internal edge (a seam inside one body) while another can.
+		/// Separating axes over the edge normals of both pieces; the least overlap wins. The point is
+		/// b's vertex deepest into a.
 		/// </summary>
 		static bool Separate(Hull a, Hull b, out Vector2 normal, out Vector2 point, out float depth)
 		{
 			normal = point = Vector2.Zero;
 			depth = float.MaxValue;
-			Vector2 seamNormal = Vector2.Zero;
-			float seamDepth = float.MaxValue;
 			for (int pass = 0; pass < 2; pass++)
 			{
 				Hull owner = pass == 0 ? a : b;
@@ -125,45 +112,20 @@ namespace Box2D.XNA
 					float forward = aMax - bMin, backward = bMax - aMin;
 					if (forward <= 0 || backward <= 0)
 						return false;
-					for (int sign = 1; sign >= -1; sign -= 2)
-					{
-						if (Seam(a, axis * sign) || Seam(b, -axis * sign))
-							Least(sign > 0 ? forward : backward, axis * sign, ref seamDepth, ref seamNormal);
-						else
-							Least(sign > 0 ? forward : backward, axis * sign, ref depth, ref normal);
-					}
+					Least(forward, axis, ref depth, ref normal);
+					Least(backward, -axis, ref depth, ref normal);
 				}
 			}
 			if (depth == float.MaxValue)
-			{
-				if (seamDepth == float.MaxValue)
-					return false;
-				depth = seamDepth;
-				normal = seamNormal;
-			}
+				return false;
 
-			// The point lies between a's face toward b and b's face toward a, in the middle of the
-			// stretch along the tangent that both faces share.
-			Vector2 tangent = new Vector2(-normal.Y, normal.X);
-			float levelA, aLow, aHigh, levelB, bLow, bHigh;
-			Face(a, normal, tangent, out levelA, out aLow, out aHigh);
-			Face(b, -normal, tangent, out levelB, out bLow, out bHigh);
-			float middle = (Math.Max(aLow, bLow) + Math.Min(aHigh, bHigh)) / 2.0f;
-			point = tangent * middle + normal * ((levelA - levelB) / 2.0f);
+			point = b.V[0];
+			foreach (Vector2 p in b.V)
+			{
+				if (Vector2.Dot(p, normal) < Vector2.Dot(point, normal))
+					point = p;
+			}
 			return true;
-		}
-
-		/// <summary>
-		/// Whether pushing out of h along direction would cross one of its internal edges.
-		/// </summary>
-		static bool Seam(Hull h, Vector2 direction)
-		{
-			for (int i = 0; h.Internal != null && i < h.EdgeCount; i++)
-			{
-				if (h.Internal[i] && Vector2.Dot(h.Normal(i), direction) > 0.9999f)
-					return true;
-			}
-			return false;
 		}
 
 		static void Least(float overlap, Vector2 axis, ref float least, ref Vector2 leastAxis)
@@ -187,26 +149,6 @@ namespace Box2D.XNA
 			}
 		}
 
-		/// <summary>
-		/// The vertices furthest along direction: their level and their span along tangent.
-		/// </summary>
-		static void Face(Hull h, Vector2 direction, Vector2 tangent, out float level, out float low, out float high)
-		{
-			float min;
-			Project(h, direction, out min, out level);
-			low = float.MaxValue;
-			high = float.MinValue;
-			foreach (Vector2 p in h.V)
-			{
-				if (Vector2.Dot(p, direction) >= level - FeatureTolerance)
-				{
-					float t = Vector2.Dot(p, tangent);
-					low = Math.Min(low, t);
-					high = Math.Max(high, t);
-				}
-			}
-		}
-
 		/// <summary>Any piece a against the circle b.</summary>
 		static bool Round(Hull a, Hull b, out Vector2 normal, out Vector2 point, out float depth)
 		{
@@ -215,20 +157,17 @@ namespace Box2D.XNA
 			depth = 0;
 			if (a.V.Length >= 3)
 			{
-				// Centre inside the polygon: out through the nearest face that is not a seam.
+				// Centre inside the polygon: out through the nearest face.
 				float nearest = float.MinValue;
 				bool inside = true;
-				for (int pass = 0; pass < 2 && nearest == float.MinValue; pass++)
+				for (int i = 0; i < a.EdgeCount; i++)
 				{
-					for (int i = 0; i < a.EdgeCount; i++)
+					float s = Vector2.Dot(a.Normal(i), c - a.V[i]);
+					inside &= s < 0;
+					if (s > nearest)
 					{
-						float s = Vector2.Dot(a.Normal(i), c - a.V[i]);
-						inside &= s < 0;
-						if (s > nearest && (pass == 1 || a.Internal == null || !a.Internal[i]))
-						{
-							nearest = s;
-							normal = a.Normal(i);
-						}
+						nearest = s;
+						normal = a.Normal(i);
 					}
 				}
 				if (inside)

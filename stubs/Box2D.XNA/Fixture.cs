@@ -1,6 +1,5 @@
 // Stand-in for the Box2D.XNA physics engine: fixtures, a shape attached to a body with its material
 // and collision filter.
-using System;
 using Microsoft.Xna.Framework;
 
 namespace Box2D.XNA
@@ -26,65 +25,25 @@ namespace Box2D.XNA
 	{
 		internal Body _body;
 		internal Fixture _next;
-		internal Shape _shape;
-		internal float _density;
+		/// <summary>Density × area of the shape.</summary>
+		internal float _mass;
 		internal float _friction;
 		internal bool _isSensor;
 		internal Filter _filter;
 
-		// Local children and, per polygon edge, whether another polygon of the body shares it.
+		// The shape's local children and radius, taken at creation.
 		Vector2[][] _children;
-		bool[][] _internal;
-
-		// World-space children, rebuilt when the body has moved since they were made.
-		Hull[] _hulls;
-		Vector2 _hullPosition;
-		float _hullAngle;
+		float _radius;
 
 		internal Fixture(Body body, FixtureDef def)
 		{
 			_body = body;
-			_shape = def.shape.Clone();
-			_density = def.density;
+			_mass = def.density * def.shape.Area();
 			_friction = def.friction;
 			_isSensor = def.isSensor;
 			_filter = def.filter;
-			_children = _shape.Children();
-			_internal = new bool[_children.Length][];
-			for (int i = 0; i < _children.Length; i++)
-			{
-				_internal[i] = new bool[_children[i].Length];
-			}
-		}
-
-		/// <summary>
-		/// Marks the polygon edges this fixture and other share, as pieces of one decomposed outline
-		/// do, so that bodies slide across the seam between them.
-		/// </summary>
-		internal void MarkSharedEdges(Fixture other)
-		{
-			for (int a = 0; a < _children.Length; a++)
-			{
-				for (int b = 0; b < other._children.Length; b++)
-				{
-					Vector2[] p = _children[a], q = other._children[b];
-					if (p.Length < 3 || q.Length < 3)
-						continue;
-					for (int i = 0; i < p.Length; i++)
-					{
-						for (int j = 0; j < q.Length; j++)
-						{
-							if (Near(p[i], q[(j + 1) % q.Length]) && Near(p[(i + 1) % p.Length], q[j]))
-								_internal[a][i] = other._internal[b][j] = true;
-						}
-					}
-				}
-			}
-		}
-
-		static bool Near(Vector2 a, Vector2 b)
-		{
-			return (a - b).LengthSquared() < 1e-8f;
+			_children = def.shape.Children();
+			_radius = def.shape is CircleShape ? def.shape._radius : 0.0f;
 		}
 
 		public Body GetBody()
@@ -117,37 +76,17 @@ namespace Box2D.XNA
 			return false;
 		}
 
+		/// <summary>The children in world space, where the body is now.</summary>
 		internal Hull[] Hulls
 		{
 			get
 			{
-				Vector2 position = _body.Position;
-				float angle = _body.Rotation;
-				if (_hulls == null || position.X != _hullPosition.X || position.Y != _hullPosition.Y || angle != _hullAngle)
+				Hull[] hulls = new Hull[_children.Length];
+				for (int i = 0; i < _children.Length; i++)
 				{
-					_hulls = new Hull[_children.Length];
-					for (int i = 0; i < _children.Length; i++)
-					{
-						float radius = _shape is CircleShape ? _shape._radius : 0.0f;
-						_hulls[i] = new Hull(_children[i], _internal[i], radius, position, angle);
-					}
-					_hullPosition = position;
-					_hullAngle = angle;
+					hulls[i] = new Hull(_children[i], _radius, _body.Position, _body.Rotation);
 				}
-				return _hulls;
-			}
-		}
-
-		/// <summary>Bounds of all children together.</summary>
-		internal void GetBounds(out Vector2 min, out Vector2 max)
-		{
-			Hull[] hulls = Hulls;
-			min = new Vector2(float.MaxValue);
-			max = new Vector2(float.MinValue);
-			foreach (Hull h in hulls)
-			{
-				min = new Vector2(Math.Min(min.X, h.Min.X), Math.Min(min.Y, h.Min.Y));
-				max = new Vector2(Math.Max(max.X, h.Max.X), Math.Max(max.Y, h.Max.Y));
+				return hulls;
 			}
 		}
 

@@ -1,6 +1,5 @@
 // Stand-in for the Box2D.XNA physics engine: joints. Each keeps its definition and its two bodies;
 // only the revolute joint acts, holding its two anchor points together.
-using System;
 using Microsoft.Xna.Framework;
 
 namespace Box2D.XNA
@@ -10,11 +9,10 @@ namespace Box2D.XNA
 		public Body bodyA;
 		public Body bodyB;
 		public bool collideConnected;
-
-		internal abstract Joint Create();
 	}
 
-	public abstract class Joint
+	/// <summary>A joint of a kind that does not act: distance, prismatic and gear joints.</summary>
+	public class Joint
 	{
 		internal JointDef _def;
 		/// <summary>
@@ -70,11 +68,6 @@ namespace Box2D.XNA
 			bodyB = b;
 			localAnchorA = Collision.Rotate(anchor - a.Position, -a.Rotation);
 			localAnchorB = Collision.Rotate(anchor - b.Position, -b.Rotation);
-		}
-
-		internal override Joint Create()
-		{
-			return new RevoluteJoint(this);
 		}
 	}
 
@@ -132,58 +125,28 @@ namespace Box2D.XNA
 		}
 	}
 
+	/// <summary>The anchors are not kept: the distance joint does not act.</summary>
 	public class DistanceJointDef : JointDef
 	{
 		public float frequencyHz, dampingRatio;
-		internal Vector2 _anchorA, _anchorB;
 
 		public void Initialize(Body a, Body b, Vector2 anchorA, Vector2 anchorB)
 		{
 			bodyA = a;
 			bodyB = b;
-			_anchorA = anchorA;
-			_anchorB = anchorB;
-		}
-
-		internal override Joint Create()
-		{
-			return new DistanceJoint(this);
 		}
 	}
 
-	public class DistanceJoint : Joint
-	{
-		internal DistanceJoint(DistanceJointDef def)
-			: base(def)
-		{
-		}
-	}
-
+	/// <summary>The anchor and axis are not kept: the prismatic joint does not act.</summary>
 	public class PrismaticJointDef : JointDef
 	{
 		public bool enableLimit, enableMotor;
 		public float lowerTranslation, upperTranslation, motorSpeed, maxMotorForce;
-		internal Vector2 _anchor, _axis;
 
 		public void Initialize(Body a, Body b, Vector2 anchor, Vector2 axis)
 		{
 			bodyA = a;
 			bodyB = b;
-			_anchor = anchor;
-			_axis = axis;
-		}
-
-		internal override Joint Create()
-		{
-			return new PrismaticJoint(this);
-		}
-	}
-
-	public class PrismaticJoint : Joint
-	{
-		internal PrismaticJoint(PrismaticJointDef def)
-			: base(def)
-		{
 		}
 	}
 
@@ -191,18 +154,5 @@ namespace Box2D.XNA
 	{
 		public Joint joint1, joint2;
 		public float ratio;
-
-		internal override Joint Create()
-		{
-			return new GearJoint(this);
-		}
-	}
-
-	public class GearJoint : Joint
-	{
-		internal GearJoint(GearJointDef def)
-			: base(def)
-		{
-		}
 	}
 }

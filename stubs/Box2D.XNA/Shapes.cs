@@ -1,5 +1,6 @@
 // Stand-in for the Box2D.XNA physics engine: collision shapes, given in body-local coordinates.
-// A fixture keeps its own copy of the shape, so callers may refill one shape object for many fixtures.
+// A fixture takes what it needs from the shape when it is made, so callers may refill one shape
+// object for many fixtures.
 using System;
 using Microsoft.Xna.Framework;
 
@@ -8,12 +9,6 @@ namespace Box2D.XNA
 	public abstract class Shape
 	{
 		public float _radius;
-
-		/// <summary>Copy kept by a fixture.</summary>
-		internal virtual Shape Clone()
-		{
-			return (Shape)MemberwiseClone();
-		}
 
 		/// <summary>Area for the mass (density × area); lines have none.</summary>
 		internal virtual float Area()
@@ -39,13 +34,6 @@ namespace Box2D.XNA
 			_vertices = new Vector2[count];
 			Array.Copy(vertices, _vertices, count);
 			_count = count;
-		}
-
-		internal override Shape Clone()
-		{
-			PolygonShape copy = (PolygonShape)MemberwiseClone();
-			copy._vertices = (Vector2[])_vertices.Clone();
-			return copy;
 		}
 
 		internal override float Area()
@@ -102,13 +90,6 @@ namespace Box2D.XNA
 	{
 		public Vector2[] _vertices;
 		public int _count;
-
-		internal override Shape Clone()
-		{
-			LoopShape copy = (LoopShape)MemberwiseClone();
-			copy._vertices = (Vector2[])_vertices.Clone();
-			return copy;
-		}
 
 		internal override Vector2[][] Children()
 		{

@@ -75,10 +75,11 @@ namespace Box2D.XNA
 			return _bodyList;
 		}
 
-		/// <summary>Makes the joint matching the definition's type.</summary>
+		/// <summary>Only a revolute joint acts; other kinds keep their definition.</summary>
 		public Joint CreateJoint(JointDef def)
 		{
-			Joint joint = def.Create();
+			RevoluteJointDef revolute = def as RevoluteJointDef;
+			Joint joint = revolute != null ? new RevoluteJoint(revolute) : new Joint(def);
 			_joints.Add(joint);
 			return joint;
 		}
@@ -111,10 +112,6 @@ namespace Box2D.XNA
 				}
 			}
 
-			foreach (Contact contact in _contacts.Values)
-			{
-				contact._normalImpulse = contact._tangentImpulse = 0;
-			}
 			foreach (Joint joint in _joints)
 			{
 				joint.BeginStep();
@@ -169,10 +166,11 @@ namespace Box2D.XNA
 				Vector2 min = new Vector2(float.MaxValue), max = new Vector2(float.MinValue);
 				for (Fixture f = b._fixtureList; f != null; f = f._next)
 				{
-					Vector2 fMin, fMax;
-					f.GetBounds(out fMin, out fMax);
-					min = new Vector2(Math.Min(min.X, fMin.X), Math.Min(min.Y, fMin.Y));
-					max = new Vector2(Math.Max(max.X, fMax.X), Math.Max(max.Y, fMax.Y));
+					foreach (Hull h in f.Hulls)
+					{
+						min = new Vector2(Math.Min(min.X, h.Min.X), Math.Min(min.Y, h.Min.Y));
+						max = new Vector2(Math.Max(max.X, h.Max.X), Math.Max(max.Y, h.Max.Y));
+					}
 				}
 				float reach = Math.Min(max.X - min.X, max.Y - min.Y) / 2.0f;
 				if (reach > 0)
@@ -212,20 +210,9 @@ namespace Box2D.XNA
 			var begun = new List<Contact>();
 			foreach (Contact found in FindContacts())
 			{
-				Contact contact;
-				if (_contacts.TryGetValue(found.Key, out contact))
-				{
-					_contacts.Remove(found.Key);
-					contact._normal = found._normal;
-					contact._point = found._point;
-					contact._depth = found._depth;
-				}
-				else
-				{
-					contact = found;
-					begun.Add(contact);
-				}
-				current.Add(contact.Key, contact);
+				if (!_contacts.Remove(found.Key))
+					begun.Add(found);
+				current.Add(found.Key, found);
 			}
 
 			foreach (Contact ended in _contacts.Values)
@@ -283,10 +270,7 @@ namespace Box2D.XNA
 			{
 				for (Fixture fb = b._fixtureList; fb != null; fb = fb._next)
 				{
-					Vector2 minA, maxA, minB, maxB;
-					fa.GetBounds(out minA, out maxA);
-					fb.GetBounds(out minB, out maxB);
-					if (!fa.ShouldCollide(fb) || !Collision.BoundsOverlap(minA, maxA, minB, maxB))
+					if (!fa.ShouldCollide(fb))
 						continue;
 					Hull[] hullsA = fa.Hulls, hullsB = fb.Hulls;
 					for (int i = 0; i < hullsA.Length; i++)
@@ -325,13 +309,9 @@ namespace Box2D.XNA
 				{
 					foreach (Hull h in f.Hulls)
 					{
-						Vector2 end = point1 + (point2 - point1) * maxFraction;
-						Vector2 min = new Vector2(Math.Min(point1.X, end.X), Math.Min(point1.Y, end.Y));
-						Vector2 max = new Vector2(Math.Max(point1.X, end.X), Math.Max(point1.Y, end.Y));
 						float fraction;
 						Vector2 normal;
-						if (!Collision.BoundsOverlap(min, max, h.Min, h.Max)
-							|| !Collision.RayCast(h, point1, point2, maxFraction, out fraction, out normal))
+						if (!Collision.RayCast(h, point1, point2, maxFraction, out fraction, out normal))
 							continue;
 						float value = callback(f, point1 + (point2 - point1) * fraction, normal, fraction);
 						if (value == 0)

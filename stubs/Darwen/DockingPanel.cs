@@ -26,13 +26,12 @@ namespace Darwen.Windows.Forms.Controls.Docking
 
         FlowLayoutPanel Strip = new FlowLayoutPanel();
         Panel Content = new Panel();
-        DockedControlCollection _dockedControls;
 
         internal DockedControl Current;
 
         internal DockingPanel(DockStyle Edge)
         {
-            _dockedControls = new DockedControlCollection(this);
+            DockedControls = new DockedControlCollection(this);
             Dock = Edge;
             Strip.Dock = Edge;
             Strip.WrapContents = false;
@@ -52,7 +51,7 @@ namespace Darwen.Windows.Forms.Controls.Docking
             Show(null);
         }
 
-        public DockedControlCollection DockedControls { get { return _dockedControls; } }
+        public DockedControlCollection DockedControls { get; private set; }
 
         internal void Add(DockedControl Docked)
         {

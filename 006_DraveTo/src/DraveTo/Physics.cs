@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Box2D.XNA;
 using Ralrarex.Data;
 
@@ -58,7 +57,7 @@ namespace DraveTo
 		/// </summary>
 		public virtual void OnContact(Physics Other, Vector2 Normal, Vector2 Position)
 		{
-			OutputTerminals[0].Fire(new ScriptPayload() { SenderRef = Other.Me, Physics = Other });
+			OutputTerminals[0].Fire(ScriptPayload.CreatePayload(Other));
 		}
 
 		public bool TestPoint(Vector2 WorldPoint)

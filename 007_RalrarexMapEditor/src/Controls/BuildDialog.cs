@@ -17,17 +17,12 @@ namespace Ralrarex.MapEditor.Controls
 
         internal Button BuildButton = new Button();
 
-        internal TextBox Log = new TextBox();
+        internal TextBox Log = OutputControl.NewLog();
 
         EditorState ES;
 
         public BuildDialog()
         {
-            Log.Multiline = true;
-            Log.ReadOnly = true;
-            Log.ScrollBars = ScrollBars.Both;
-            Log.WordWrap = false;
-            Log.Dock = DockStyle.Fill;
             Controls.Add(Log);
             Settings.Dock = DockStyle.Top;
             Settings.AutoSize = true;

@@ -106,18 +106,9 @@ namespace Ralrarex.MapEditor.Controls
 
         private void MakeGear_Click(object sender, EventArgs e)
         {
-            Form Dialog = new Form();
-            Dialog.Text = "Make Gear";
             PropertyGrid Grid = new PropertyGrid();
-            Grid.Dock = DockStyle.Fill;
             Grid.SelectedObject = GearSettings;
-            Button OK = new Button();
-            OK.Text = "OK";
-            OK.Dock = DockStyle.Bottom;
-            OK.DialogResult = DialogResult.OK;
-            Dialog.Controls.Add(Grid);
-            Dialog.Controls.Add(OK);
-            if (Dialog.ShowDialog(this) == DialogResult.OK)
+            if (Properties.ShowOKDialog(this, "Make Gear", Grid))
             {
                 ES.PerformOperation(new MakeGear(ES.Selected, GearSettings));
             }

@@ -8,16 +8,19 @@ namespace Ralrarex.MapEditor.Controls
     /// </summary>
     public class OutputControl : UserControl
     {
-        internal TextBox Log = new TextBox();
+        internal TextBox Log = NewLog();
 
         public OutputControl()
         {
-            Log.Multiline = true;
-            Log.ReadOnly = true;
-            Log.ScrollBars = ScrollBars.Both;
-            Log.WordWrap = false;
-            Log.Dock = DockStyle.Fill;
             Controls.Add(Log);
+        }
+
+        /// <summary>
+        /// A read-only log box filling its panel; the Build panel's log is one too.
+        /// </summary>
+        internal static TextBox NewLog()
+        {
+            return new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Dock = DockStyle.Fill };
         }
 
         internal void SetEditorState(EditorState ES)

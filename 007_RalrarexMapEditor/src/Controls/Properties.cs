@@ -35,27 +35,36 @@ namespace Ralrarex.MapEditor.Controls
         /// </summary>
         private string BrowseTexture(string Current)
         {
-            Form Dialog = new Form();
-            Dialog.Text = "Textures";
             ListBox Names = new ListBox();
-            Names.Dock = DockStyle.Fill;
             foreach (string Name in ES.Textures)
             {
                 Names.Items.Add(EditorState.GetAssetName(Name));
             }
             Names.SelectedItem = Current;
-            Button OK = new Button();
-            OK.Text = "OK";
-            OK.Dock = DockStyle.Bottom;
-            OK.DialogResult = DialogResult.OK;
-            Dialog.Controls.Add(Names);
-            Dialog.Controls.Add(OK);
-            if (Dialog.ShowDialog(this) == DialogResult.OK && Names.SelectedItem != null)
+            if (ShowOKDialog(this, "Textures", Names) && Names.SelectedItem != null)
             {
                 ES.SelectedTexture = (string)Names.SelectedItem;
                 return ES.SelectedTexture;
             }
             return Current;
+        }
+
+        /// <summary>
+        /// Shows Content in a dialog with an OK button (Make Gear's settings too); true when OK was
+        /// pressed.
+        /// </summary>
+        internal static bool ShowOKDialog(Control Owner, string Title, Control Content)
+        {
+            Form Dialog = new Form();
+            Dialog.Text = Title;
+            Content.Dock = DockStyle.Fill;
+            Button OK = new Button();
+            OK.Text = "OK";
+            OK.Dock = DockStyle.Bottom;
+            OK.DialogResult = DialogResult.OK;
+            Dialog.Controls.Add(Content);
+            Dialog.Controls.Add(OK);
+            return Dialog.ShowDialog(Owner) == DialogResult.OK;
         }
 
         private void SelectionChanged()

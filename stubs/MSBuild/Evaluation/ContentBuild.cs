@@ -145,14 +145,14 @@ namespace Microsoft.Build.Evaluation
         }
 
         /// <summary>
-        /// A name given in a project matches a type's name, full name or display name.
+        /// A name given in a project matches a type's name or display name.
         /// </summary>
         private static bool IsNamed(Type type, string name)
         {
             ContentImporterAttribute importer = ImporterAttribute(type);
             ContentProcessorAttribute processor = (ContentProcessorAttribute)Attribute.GetCustomAttribute(type, typeof(ContentProcessorAttribute));
             string displayName = importer != null ? importer.DisplayName : processor != null ? processor.DisplayName : null;
-            return name != null && (type.Name == name || type.FullName == name || displayName == name);
+            return name != null && (type.Name == name || displayName == name);
         }
 
         private static ContentImporterAttribute ImporterAttribute(Type type)

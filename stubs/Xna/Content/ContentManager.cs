@@ -1,5 +1,5 @@
 // Stand-in for the XNA Framework (content): loads what the content build wrote to
-// <RootDirectory>/<name>.xnb and keeps each asset by name.
+// <root directory>/<name>.xnb and keeps each asset by name.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,6 +12,7 @@ namespace Microsoft.Xna.Framework.Content
     public class ContentManager
     {
         private Dictionary<string, object> loadedAssets = new Dictionary<string, object>();
+        private string rootDirectory;
 
         public ContentManager(IServiceProvider serviceProvider)
             : this(serviceProvider, string.Empty)
@@ -20,10 +21,8 @@ namespace Microsoft.Xna.Framework.Content
 
         public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
         {
-            RootDirectory = rootDirectory;
+            this.rootDirectory = rootDirectory;
         }
-
-        public string RootDirectory { get; set; }
 
         /// <summary>
         /// A texture is the image file's bytes (its size is read from the header), a font only has
@@ -37,7 +36,7 @@ namespace Microsoft.Xna.Framework.Content
                 return (T)asset;
             }
 
-            string fileName = Path.Combine(RootDirectory, assetName + ".xnb");
+            string fileName = Path.Combine(rootDirectory, assetName + ".xnb");
             if (!File.Exists(fileName))
             {
                 throw new ContentLoadException("Error loading \"" + assetName + "\". File not found.");

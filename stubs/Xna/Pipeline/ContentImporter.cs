@@ -22,17 +22,12 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
     [AttributeUsage(AttributeTargets.Class)]
     public class ContentImporterAttribute : Attribute
     {
-        private string[] _fileExtensions;
-
         public ContentImporterAttribute(params string[] fileExtensions)
         {
-            _fileExtensions = fileExtensions;
+            FileExtensions = fileExtensions;
         }
 
-        public string[] FileExtensions
-        {
-            get { return _fileExtensions; }
-        }
+        public string[] FileExtensions { get; private set; }
 
         public string DisplayName { get; set; }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Ralrarex.Math;
-using DraveTo;
 
 namespace Ralrarex.Data
 {

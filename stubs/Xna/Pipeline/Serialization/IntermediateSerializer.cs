@@ -218,7 +218,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate
 
         private static bool IsText(Type type)
         {
-            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || IsVector(type);
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || IsVector(type);
         }
 
         private static string ToText(object value)
@@ -230,9 +230,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate
                 return (bool)value ? "true" : "false";
             if (value is float || value is double)
                 return ((IFormattable)value).ToString("R", CultureInfo.InvariantCulture);
-            // Flag combinations are written space-separated: "A B".
-            if (value is Enum)
-                return value.ToString().Replace(",", "");
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
@@ -241,7 +238,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate
             if (type == typeof(string))
                 return text;
             if (type.IsEnum)
-                return Enum.Parse(type, text.Trim().Replace(' ', ','));
+                return Enum.Parse(type, text.Trim());
             if (IsVector(type))
             {
                 object vector = Activator.CreateInstance(type);
