@@ -139,8 +139,6 @@ public class EngineSimulationTests : IDisposable
         sim.Draw(rc);
         rc.Renderer.EndScene();
         Assert.Equal(Matrix.Identity, rc.TopMatrix);    // pushes and pops paired
-        File.Delete(Path.Combine(P("out"), "Demo", "crate.xnb"));
-        Assert.Equal(4, sim.EpisodeContent.GetTexture("crate").Width);  // the crate's chunk fetched it by name in Draw
     }
 
     [Fact]

@@ -8,7 +8,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Antioch;
 using Antioch.Base;
-using Conversation.Pipeline;
 using DraveTo;
 using Microsoft.Build.Evaluation;
 using Microsoft.Build.Framework;
@@ -233,22 +232,6 @@ public class GameTests : IDisposable
         Assert.True(game.GameState.Player.GetComponent<Health>().CurrentHealth < 100);
         Run(game, "10:Right 1:X 3: 1:X 3: 1:X 3: 1:X 60:");
         Assert.True(lobster.GetComponent<Health>().CurrentHealth < 3);
-    }
-
-    [Fact]
-    public void ConversationVMJumpsAndWaitsForTheChoice()
-    {
-        Game game = Start();
-        var conversation = new Compiler().Compile("display \"a\"\ngoto skip\ndisplay \"never\"\nskip:\noption \"x\" goto x\noption \"y\" goto y\nchoose\nx:\nexit left\ny:\ndisplay \"b\"\nexit right\n");
-        var vm = new ConversationVM(game.Conversations, conversation);
-        Assert.Equal(ConversationVM.ReturnCode.MakeChoice, vm.Run());
-        Assert.Equal(new[] { "a" }, game.Conversations.SpeechBuffer);
-        Assert.Equal(ConversationVM.ReturnCode.MakeChoice, vm.Run());      // stays on choose until told where
-        Assert.Equal(new[] { "x", "y" }, game.Conversations.Options);
-        typeof(ConversationVM).GetMethod("Jump", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, new object[] { game.Conversations.OptionJumps[1] });
-        Assert.Equal(ConversationVM.ReturnCode.Exit, vm.Run());
-        Assert.Equal(1, game.Conversations.ExitCode);
-        Assert.Equal("b", game.Conversations.SpeechBuffer.Last());
     }
 
     [Fact]

@@ -57,7 +57,7 @@ namespace Antioch.Base
                         Module.SetActor(Conv.StringTable[Conv.Code[InstrPtr + 1]]);
                         InstrPtr += 2;
                         break;
-                    case (OpCode)8:
+                    case OpCode.SingleKey:
                         Module.SingleKey = Conv.Code[InstrPtr + 1];
                         InstrPtr += 2;
                         break;

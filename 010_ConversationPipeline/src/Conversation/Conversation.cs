@@ -12,7 +12,8 @@ namespace Conversation
         Choose  = 4,
         Exit    = 5,
         Clear   = 6,
-        Actor   = 7
+        Actor   = 7,
+        SingleKey = 8
     }
 
     /// <summary>

@@ -1,3 +1,5 @@
+// Stand-in for the engine's missing renderer, kept plain as the graphics stand-in draws nothing:
+// sprites go to the SpriteBatch; lines, strips and polygons draw nothing.
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
