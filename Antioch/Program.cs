@@ -85,6 +85,7 @@ namespace Antioch
 			if (GameState.State != GameStateModule.States.Loading)
 			{
 				Icons.PreUpdate();
+				Sim.GetModule<UseActionModule>().ClearUseAction();
 				Sim.Update((float)FrameTime.TotalSeconds);
 				GameState.Input(Input);
 			}

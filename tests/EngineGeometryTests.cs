@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Xml;
 using DraveTo;
 using DraveTo.Renderer;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content.Pipeline;
-using Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate;
 using Ralrarex.Data;
 using Xunit;
 
-// The engine's geometry: polygon decomposition as the map processor and the editor run it,
+// The engine's geometry: polygon decomposition as the editor runs it when it saves a map,
 // line and spline quads and boxes, the camera, and the editor's selection hit tests.
 public class EngineGeometryTests
 {
@@ -41,28 +37,6 @@ public class EngineGeometryTests
             }
         }
         Assert.Equal(area, pieces.Sum(p => Area(p)), 3);
-    }
-
-    [Fact]
-    public void MapProcessorSwapsPolygonsForConvexPiecesThatSurviveTheSerializer()
-    {
-        var map = new MapData();
-        var entity = new EntityRecord();
-        entity.AttachedElements.Add(Polygon(0, 0, 2, 0, 2, 1, 1, 1, 1, 2, 0, 2)); // an L
-        map.Elements.Add(entity);
-
-        new MapProcessor().Process(map, new ContentProcessorContext());
-        var text = new StringWriter();
-        using (var writer = XmlWriter.Create(text)) IntermediateSerializer.Serialize(writer, map, ".");
-        using (var reader = XmlReader.Create(new StringReader(text.ToString())))
-            map = IntermediateSerializer.Deserialize<MapData>(reader, ".");
-
-        var all = ((EntityRecord)map.Elements[0]).AttachedElements.Cast<RuntimePolygon>().ToList();
-        Assert.Equal(6, all[0].Count);
-        Assert.False(all[0].Decomposed);
-        Assert.Equal(2, all.Count - 1);
-        Assert.All(all.Skip(1), p => Assert.True(p.Decomposed && !p.DrawLine));
-        AssertConvexCover(all.Skip(1).ToList(), 3);
     }
 
     [Fact]

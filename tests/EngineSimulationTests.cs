@@ -48,7 +48,7 @@ public class EngineSimulationTests : IDisposable
 
     static void Save<T>(string file, T asset) { using (var w = XmlWriter.Create(file)) IntermediateSerializer.Serialize(w, asset, null); }
 
-    static void SaveMap(string file, params MapElement[] elements)
+    internal static void SaveMap(string file, params MapElement[] elements)
     {
         var map = new MapData(); map.Elements.AddRange(elements); map.PreProcess();
         Save(file, map);
@@ -79,7 +79,7 @@ public class EngineSimulationTests : IDisposable
     {
         L(n).InputTerminals[input].Fire(sender == null ? new ScriptPayload() : ScriptPayload.CreatePayload(L(sender)), -1);
     }
-    static void W(ScriptNode from, int output, ScriptNode to) { from.OutputTerminals[output].Target = to.InputTerminals[0]; }
+    internal static void W(ScriptNode from, int output, ScriptNode to) { from.OutputTerminals[output].Target = to.InputTerminals[0]; }
     static T R<T>(T node, params ReferenceTarget[] targets) where T : ScriptNode
     {
         for (int i = 0; i < targets.Length; i++) node.ReferenceTerminals[i].Target = targets[i];
@@ -94,7 +94,7 @@ public class EngineSimulationTests : IDisposable
         return e;
     }
 
-    static EntityRecord Box(float x, float y, BodyType type = BodyType.Static, PolygonPhysicsType kind = PolygonPhysicsType.Normal, float w = 2, float h = 2)
+    internal static EntityRecord Box(float x, float y, BodyType type = BodyType.Static, PolygonPhysicsType kind = PolygonPhysicsType.Normal, float w = 2, float h = 2)
     {
         var poly = new EditorPolygon { Type = EditorPolygon.Types.Physics };
         foreach (var v in new[] { new Vector2(-w, -h), new Vector2(w, -h), new Vector2(w, h), new Vector2(-w, h) }) poly.Add(v / 2);

@@ -8,8 +8,10 @@ using System.Xml;
 using System.Xml.Serialization;
 using Antioch;
 using Antioch.Base;
+using Box2D.XNA;
 using Conversation.Pipeline;
 using DraveTo;
+using DraveTo.Scripts;
 using Microsoft.Build.Evaluation;
 using Microsoft.Build.Framework;
 using Microsoft.Build.Logging;
@@ -22,19 +24,29 @@ using Xunit;
 // the content-build host. Keys are scripted as "frames:keys" steps, e.g. "30:Left+Space".
 public class GameTests : IDisposable
 {
-    static readonly Lazy<string> Built = new Lazy<string>(() =>
+    static readonly Lazy<string> Built = new Lazy<string>(() => Build());
+
+    // The sample episode with maps Map0, Map1, ... saved as the editor saves them and built with MapProcessor.
+    static string Build(params MapElement[][] maps)
     {
         string source = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "Antioch", "Content"));
         string dir = Path.Combine(Path.GetTempPath(), "antioch-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         foreach (string file in Directory.GetFiles(source))
             File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-        var project = new Project(XmlReader.Create(Path.Combine(dir, "Antioch.contentproj")));
-        project.FullPath = Path.Combine(dir, "Antioch.contentproj");
+        string proj = Path.Combine(dir, "Antioch.contentproj"), text = File.ReadAllText(proj);
+        for (int i = 0; i < maps.Length; i++)
+        {
+            EngineSimulationTests.SaveMap(Path.Combine(dir, "Map" + i + ".xml"), maps[i]);
+            text = text.Insert(text.LastIndexOf("</ItemGroup>"), string.Format("<Compile Include='Map{0}.xml'><Name>Map{0}</Name><Importer>XmlImporter</Importer><Processor>MapProcessor</Processor></Compile>", i));
+        }
+        File.WriteAllText(proj, text);
+        var project = new Project(XmlReader.Create(proj));
+        project.FullPath = proj;
         project.SetProperty("OutputPath", Path.Combine(dir, "out"));
         Assert.True(project.Build(new ConsoleLogger(LoggerVerbosity.Normal, s => { }, c => { }, () => { })));
         return Path.Combine(dir, "out");
-    });
+    }
 
     readonly string save = Path.Combine(Path.GetTempPath(), "antioch-save-" + Guid.NewGuid().ToString("N") + ".xml");
     readonly List<string> states = new List<string>();
@@ -45,6 +57,19 @@ public class GameTests : IDisposable
     }
 
     Game Start() { return new Game(Built.Value, "Antioch", save); }
+
+    // Plays Map0 from its SpawnPlayer (0, 2.1), over a floor polygon from x -40 to 60 whose top is y 0.
+    Game Play(params MapElement[][] maps)
+    {
+        EntityRecord floor = EngineSimulationTests.Box(10, -1, w: 100, h: 2);
+        var polygon = (EditorPolygon)floor.AttachedElements[0];
+        polygon.Type = EditorPolygon.Types.Both; polygon.Texture = "portraits/guide";
+        maps[0] = maps[0].Concat(new MapElement[] { floor, new SpawnPlayer { TemplateName = "Player", EntityName = "Player", Name = "SpawnPlayer", Position = new Vector2(0, 2.1f) } }).ToArray();
+        Game game = new Game(Build(maps), "Antioch", save);
+        Run(game, "2:");
+        game.GameState.BeginChangeMap("Map0", "SpawnPlayer");
+        return game;
+    }
 
     // Runs the steps; records the player's state each frame.
     void Run(Game game, string steps)
@@ -296,5 +321,60 @@ public class GameTests : IDisposable
         Run(game, "20:");
         Assert.Equal(2, lobster.CurrentHealth);
         Assert.Empty((System.Collections.IList)typeof(BulletModule).GetField("ActiveBullets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bullets));
+    }
+
+    [Fact]
+    public void PolygonFloorOfABuiltMapHoldsThePlayer()
+    {
+        Game game = Play(new MapElement[0]);
+        Run(game, "90:");
+        Assert.Equal(2, Player(game).Y, 1);
+    }
+
+    [Fact]
+    public void GravityFieldsOverrideTheMapGravityWhileABodyIsInThem()
+    {
+        EntityRecord up = EngineSimulationTests.Box(0, 3, BodyType.Dynamic), across = EngineSimulationTests.Box(20, 3, BodyType.Dynamic),
+            field = EngineSimulationTests.Box(0, 5, kind: PolygonPhysicsType.Sensor, w: 10, h: 10), round = EngineSimulationTests.Box(20, 5, kind: PolygonPhysicsType.Sensor, w: 10, h: 10);
+        up.Name = "Up"; across.Name = "Across";
+        var set = new SetGravity { Gravity = new Vector2(0, 1), GravityForce = 160 }; var pull = new CircularGravity { Position = new Vector2(24, 3), GravityForce = 160 };
+        EngineSimulationTests.W(field.GetComponent<Physics>(), 0, set); EngineSimulationTests.W(round.GetComponent<Physics>(), 0, pull);
+        Game game = Play(new MapElement[] { up, across, field, round, set, pull });
+        Run(game, "10:");
+        Assert.True(Entity(game, "Up").Position.Y > 5);                    // rises
+        Assert.InRange(Entity(game, "Across").Position.X, 22, 24);         // pulled toward the node
+        Run(game, "50:");
+        Assert.True(Entity(game, "Up").Position.Y < 12);                   // above the field, the map's gravity brought it back
+    }
+
+    [Fact]
+    public void ShotTemplatedWallIsRecycledAndImportedAgainSolidAtTheNodesPlace()
+    {
+        EntityRecord wall = EngineSimulationTests.Box(0, 3, w: 1, h: 6), world = new EntityRecord(), gate = EngineSimulationTests.Box(-25, 2, kind: PolygonPhysicsType.Sensor);
+        var health = new Health { MaxHealth = 1, CurrentHealth = 1 }; var recycle = new Recycle(); var once = new Once();
+        var import = new TemplatedImport { TemplateName = "Map1", Position = new Vector2(-10, 0) };
+        wall.Name = "Wall"; wall.AttachedElements.Add(health);
+        EngineSimulationTests.W(health, 0, recycle);                      // OnDeath -> Recycle
+        EngineSimulationTests.W(world, 0, import); EngineSimulationTests.W(gate.GetComponent<Physics>(), 0, once); EngineSimulationTests.W(once, 0, import);
+        Game game = Play(new MapElement[] { world, import, gate, once }, new MapElement[] { wall, recycle });
+        Run(game, "10: 60:Left");
+        Assert.Equal(-8.5f, Player(game).X, 1);                            // against the wall
+        Run(game, "1:X 20: 80:Left");                                      // shot, recycled: gone; the gate imports it again
+        Assert.True(Player(game).X < -25);
+        Run(game, "10: 80:Right");
+        Assert.Equal(new Vector2(-10, 3), Entity(game, "Wall").Position);
+        Assert.Equal(-11.5f, Player(game).X, 1);                           // against it from the other side
+    }
+
+    [Fact]
+    public void UseActionIsOnlyArmedWhereThePlayerStands()
+    {
+        Game game = Start();
+        Run(game, "2:");
+        game.GameState.BeginChangeMap("Yard", "SpawnPlayer");
+        Run(game, "10: 45:Left 5: 60:Right 20:");                          // at the sign, then 12 past it
+        Assert.True(Player(game).X > 2);
+        Run(game, "1:Y 1:");
+        Assert.False(Variables(game).ContainsKey("pistol"));
     }
 }

@@ -33,6 +33,7 @@ namespace Box2D.XNA
 		internal float _angularVelocity;
 		internal float _linearDamping;
 		internal float _mass = 1.0f;
+		internal bool _active = true;
 		object _userData;
 
 		internal Body(BodyDef def)
@@ -97,6 +98,14 @@ namespace Box2D.XNA
 		public void ApplyLinearImpulse(Vector2 impulse, Vector2 point)
 		{
 			_linearVelocity += impulse * InverseMass;
+		}
+
+		/// <summary>
+		/// An inactive body neither moves nor touches, and rays pass it; its contacts end at the next step.
+		/// </summary>
+		public void SetActive(bool flag)
+		{
+			_active = flag;
 		}
 
 		public void SetUserData(object data)

@@ -105,7 +105,7 @@ namespace Box2D.XNA
 		{
 			for (Body b = _bodyList; b != null; b = b._next)
 			{
-				if (b._type == BodyType.Dynamic)
+				if (b._type == BodyType.Dynamic && b._active)
 				{
 					b._linearVelocity += (_gravity + b.Gravity) * dt;
 					b._linearVelocity *= 1.0f / (1.0f + dt * b._linearDamping);
@@ -131,7 +131,7 @@ namespace Box2D.XNA
 
 			for (Body b = _bodyList; b != null; b = b._next)
 			{
-				if (b._type != BodyType.Static)
+				if (b._type != BodyType.Static && b._active)
 					Advance(b, dt);
 			}
 
@@ -266,6 +266,8 @@ namespace Box2D.XNA
 		/// </summary>
 		static void AddContacts(Body a, Body b, List<Contact> found)
 		{
+			if (!a._active || !b._active)
+				return;
 			for (Fixture fa = a._fixtureList; fa != null; fa = fa._next)
 			{
 				for (Fixture fb = b._fixtureList; fb != null; fb = fb._next)
@@ -305,6 +307,8 @@ namespace Box2D.XNA
 			float maxFraction = 1.0f;
 			for (Body b = _bodyList; b != null; b = b._next)
 			{
+				if (!b._active)
+					continue;
 				for (Fixture f = b._fixtureList; f != null; f = f._next)
 				{
 					foreach (Hull h in f.Hulls)

@@ -53,6 +53,16 @@ namespace DraveTo
 		}
 
 		/// <summary>
+		/// An inactive body is out of the simulation: it neither moves nor touches.
+		/// </summary>
+		public override void SetActive(bool Active)
+		{
+			base.SetActive(Active);
+			if (_physicsBody != null)
+				_physicsBody.SetActive(Active);
+		}
+
+		/// <summary>
 		/// Normal points from this body to Other; both vectors are zero for a sensor contact.
 		/// </summary>
 		public virtual void OnContact(Physics Other, Vector2 Normal, Vector2 Position)

@@ -232,6 +232,24 @@ namespace DraveTo
 			// Uses 10 velocity and 3 position iterations, and forces are cleared after every step.
 			PhysicsSimulator.Step(ElapsedSeconds, 10, 3);
 			PhysicsSimulator.ClearForces();
+			// Map gravity is applied to every body on each update before the contacts, so gravity
+			// that a contact sets, such as by the SetGravity node, overrides it for the next step.
+			if (Sim.MapHeader != null)
+			{
+				for (Body BodyRef = PhysicsSimulator.GetBodyList(); BodyRef != null; BodyRef = BodyRef.GetNext())
+				{
+					Physics Physics = BodyRef.GetUserData() as Physics;
+					if (Physics != null)
+					{
+						Physics.SetGravity(Sim.MapHeader.Gravity * Sim.MapHeader.GravityForce);
+					}
+					else
+					{
+						BodyRef.Gravity = Sim.MapHeader.Gravity * Sim.MapHeader.GravityForce;
+					}
+				}
+			}
+
 			ProcessContacts();
 
 			// Detect actors for preventing certain rotations.
@@ -264,24 +282,6 @@ namespace DraveTo
 							SenderRef = Actors[i].Me,
 							Physics = Actors[i],
 						});
-				}
-			}
-
-			// Map gravity is applied to every body on each update. This overwrites gravity set
-			// since the last step, such as by the SetGravity node.
-			if (Sim.MapHeader != null)
-			{
-				for (Body BodyRef = PhysicsSimulator.GetBodyList(); BodyRef != null; BodyRef = BodyRef.GetNext())
-				{
-					Physics Physics = BodyRef.GetUserData() as Physics;
-					if (Physics != null)
-					{
-						Physics.SetGravity(Sim.MapHeader.Gravity * Sim.MapHeader.GravityForce);
-					}
-					else
-					{
-						BodyRef.Gravity = Sim.MapHeader.Gravity * Sim.MapHeader.GravityForce;
-					}
 				}
 			}
 
