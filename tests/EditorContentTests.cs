@@ -87,7 +87,6 @@ public class EditorContentTests : IDisposable
         Assert.Equal(new[] { "tiles/tall.gif", "gone.*" }, es.Textures);
         Assert.Equal(10, es.GetTexture("tiles/tall").Width);
         Assert.Null(es.GetTexture("gone"));
-        Assert.Contains("gone.* not found.", Output);
     }
 
     [Fact]
@@ -101,19 +100,46 @@ public class EditorContentTests : IDisposable
 
         LoadBoth();
 
-        Assert.EndsWith("Building Textures... Loaded wide from the cache.\r\nLoaded tiles/tall from the cache.\r\n", Output);
         Assert.Equal(20, es.GetTexture("wide").Height);
     }
 
     [Fact]
-    public void AMissingFileLeavesItsSlotEmptyAndSaysSo()
+    public void AMissingFileLeavesItsSlotEmpty()
     {
         es.LoadTextures(new[] { Path.Combine(map, "gone.png"), Path.Combine(map, "wide.png") });
 
-        Assert.Contains(Path.Combine(map, "gone.png") + " not found.", Output);
         Assert.Equal(new[] { "gone.png", "wide.png" }, es.Textures);
         Assert.Null(es.TextureTable[0]);
         Assert.NotNull(es.GetTexture("wide"));
+    }
+
+    [Fact]
+    public void LoadTexturesFromTheMenuWithAFileOutsideTheMapsFolderSaysSoAndChangesNothing()
+    {
+        es.PerformOperation(new NewMapElement(typeof(EntityRecord), Vector2.Zero));
+        // wide.png moves outside the map's folder: with no image left in the folder's list, Mono's
+        // file dialog makes no thumbnail (its thumbnail thread would wait on this one).
+        string green = Path.Combine(root, "other", "green.png");
+        Directory.CreateDirectory(Path.GetDirectoryName(green));
+        File.Move(Path.Combine(map, "wide.png"), green);
+        // Once the file dialog is open, both files are chosen in it as a user types them.
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
+        timer.Tick += delegate
+        {
+            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+            if (dialog == null) return;
+            timer.Stop();
+            EditorTests.All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = "\"" + Path.Combine(map, "tiles", "tall.gif") + "\" \"" + green + "\"";
+            EditorTests.All(dialog).OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+        };
+
+        ((ToolStripMenuItem)window.MainMenuStrip.Items[0]).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Load Textures...").PerformClick();
+        // Else Mono's file dialogs would start from the map's folder, deleted by then (~/.mono/mwf_config).
+        typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig").GetMethod("RemoveClassValue").Invoke(null, new object[] { "FileDialog", "LastFolder" });
+
+        Assert.EndsWith("Resources must be in subdir.\r\n", Output);
+        Assert.Empty(es.Textures);
+        Assert.Single(es.Map.Elements);
     }
 
     // The engine folder holds the game program: here a script that records its arguments.

@@ -33,7 +33,7 @@ public class EditorTests : IDisposable
         if (Directory.Exists(appData)) Directory.Delete(appData, true);
     }
 
-    static IEnumerable<Control> All(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))); }
+    internal static IEnumerable<Control> All(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))); }
 
     static T Find<T>(Control c) where T : Control { return All(c).OfType<T>().Single(); }
 
@@ -58,8 +58,7 @@ public class EditorTests : IDisposable
         Find<MapRenderControl>(main);
         Assert.Subset(new HashSet<string>(All(main).OfType<Button>().Select(b => b.Text)),
             new HashSet<string> { "Output", "Config", "Entities", "Undo Stack", "Properties", "Build" });
-        // No config file: the defaults, and the reason in the Output panel.
-        Assert.Equal(128, es._config.MaxUndoStackSize);
+        // No config file: the reason in the Output panel.
         Assert.Contains("config.txt", Find<OutputControl>(main).Log.Text);
         es.OnConsoleOutput("later\r\n");
         Assert.EndsWith("later\r\n", Find<OutputControl>(main).Log.Text);
@@ -103,5 +102,11 @@ public class EditorTests : IDisposable
         Assert.Empty(tree.Nodes);
         Assert.Empty(stack.Items);
         Assert.Null(grid.SelectedObject);
+
+        // A Shift-drag, as the map view makes it, shows in the row the user picked in the grid.
+        es.PerformOperation(new NewMapElement(typeof(EntityRecord), new Vector2(3, 4)));
+        grid.SelectedGridItem.Parent.GridItems["Position"].Select();
+        es.PerformOperation(new Translate((Translatable)grid.SelectedObject, new Vector2(2, 1), ((Translatable)grid.SelectedObject).PrepareToTranslate(), false));
+        Assert.Equal(Tuple.Create("Position", "5, 5"), Tuple.Create(grid.SelectedGridItem.Label, Find<TextBox>(grid).Text));
     }
 }

@@ -121,7 +121,16 @@ namespace Ralrarex.MapEditor
             Dialog.InitialDirectory = ES.Directory;
             if (Dialog.ShowDialog(this) == DialogResult.OK)
             {
-                ES.LoadTextures(Dialog.FileNames);
+                // GetRelativeResourceName turns down a file outside the map's folder before anything
+                // is loaded.
+                try
+                {
+                    ES.LoadTextures(Dialog.FileNames);
+                }
+                catch (Exception Exc)
+                {
+                    ES.OnConsoleOutput(Exc.Message + "\r\n");
+                }
             }
         }
 

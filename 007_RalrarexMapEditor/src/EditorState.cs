@@ -89,7 +89,6 @@ namespace Ralrarex.MapEditor
                         try
                         {
                             Record.Asset = TempContent.Load<Texture2D>(Record.AssetName);
-                            OnConsoleOutput("Loaded " + Record.AssetName + " from the cache.\r\n");
                         }
                         catch (ContentLoadException)
                         {
@@ -110,10 +109,6 @@ namespace Ralrarex.MapEditor
                         Record.Exists = true;
                         Builder.AddContent(Path.Combine(Directory, Filename), Record.AssetName, null, null);
                         BuildCount++;
-                    }
-                    else
-                    {
-                        OnConsoleOutput(FullPath + " not found.\r\n");
                     }
                 }
             }
@@ -652,7 +647,7 @@ namespace Ralrarex.MapEditor
             MultiSelection.Clear();
             // The elements name their textures by asset name: the file of each name under the new
             // map's folder is rebuilt, and TextureTable is refilled in step with Textures. A name
-            // with no such file keeps its pattern (name.*), reported missing with an empty slot.
+            // with no such file keeps its pattern (name.*) and gets an empty slot.
             List<string> TmpList = new List<string>();
             foreach (string Pattern in Map.Elements.OfType<EntityRecord>().SelectMany(E => E.AttachedElements).OfType<TexturedObject>()
                 .Where(T => !string.IsNullOrEmpty(T.Texture)).Select(T => T.Texture + ".*").Distinct())

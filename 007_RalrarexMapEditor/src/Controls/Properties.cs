@@ -26,6 +26,7 @@ namespace Ralrarex.MapEditor.Controls
         {
             this.ES = ES;
             ES.OnSelection += SelectionChanged;
+            ES.OnInvalidateMap += MapChanged;
             TextureEditor.InvokeTextureBrowser = BrowseTexture;
         }
 
@@ -70,6 +71,21 @@ namespace Ralrarex.MapEditor.Controls
         private void SelectionChanged()
         {
             Grid.SelectedObject = ES.GetSelectionObject(ES.Selected);
+        }
+
+        /// <summary>
+        /// The grid reads the values again whenever the map changes. Refresh selects the default
+        /// row, so the row that was selected is selected again.
+        /// </summary>
+        private void MapChanged()
+        {
+            GridItem Row = Grid.SelectedGridItem;
+            Grid.Refresh();
+            Row = (Row != null && Grid.SelectedGridItem != null) ? Grid.SelectedGridItem.Parent.GridItems[Row.Label] : null;
+            if (Row != null)
+            {
+                Row.Select();
+            }
         }
 
         private void Grid_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)

@@ -7,10 +7,10 @@ namespace Ralrarex.MapEditor.Operations
 	{
 		private Selection _Owner;
 		private TexturedObject Owner;
-		private int NewValue;
-		private int OldValue;
+		private string NewValue;
+		private string OldValue;
 		
-		internal AssignTexture( Selection Owner, int NewValue )
+		internal AssignTexture( Selection Owner, string NewValue )
 		{
 			this._Owner = Owner;
 			this.NewValue = NewValue;
@@ -22,9 +22,9 @@ namespace Ralrarex.MapEditor.Operations
 			Owner = ES.GetSelectionObject( _Owner ) as TexturedObject;
 			if( Owner != null )
 			{
-				OldValue = Owner.GetTexture();
-				// A negative index clears the texture instead of indexing the table.
-				Owner.SetTexture( NewValue, ( NewValue >= 0 ) ? ES.TextureTable[ NewValue ] : null );
+				OldValue = Owner.Texture;
+				// A null name, or one that no loaded texture has, passes a null texture.
+				Owner.SetTexture( NewValue, ES.GetTexture( NewValue ) );
 				// Nothing is pushed when the selection is not textured, so Undo never sees a null
 				// Owner.
 				return ReturnCode.AddToUndoStack;
@@ -34,7 +34,7 @@ namespace Ralrarex.MapEditor.Operations
 		
 		internal override void Undo( EditorState ES )
 		{
-			Owner.SetTexture( OldValue, ( OldValue >= 0 ) ? ES.TextureTable[ OldValue ] : null );
+			Owner.SetTexture( OldValue, ES.GetTexture( OldValue ) );
 		}
 	}
 }

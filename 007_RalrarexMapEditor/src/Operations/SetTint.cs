@@ -1,4 +1,3 @@
-using Ralrarex.MapEditor.Gui;
 using Ralrarex.Data;
 using Microsoft.Xna.Framework;
 
