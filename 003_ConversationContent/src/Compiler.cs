@@ -23,10 +23,10 @@ namespace Conversation.Content
             ParseTree t = p.Context.CurrentParseTree;
 
             // A null here means the script did not parse to a conversation.
-            _conversation ast = t.Root.AstNode as _conversation;
+            _conversation ast = t.Root == null ? null : t.Root.AstNode as _conversation;
 
             if (ast == null)
-                throw new InvalidOperationException();
+                throw new InvalidOperationException(string.Join("; ", t.ParserMessages.Select(m => m.Location + " " + m.Message).ToArray()));
 
             ast.Compile(this);
             Conversation conversation = new Conversation();

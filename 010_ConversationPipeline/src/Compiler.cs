@@ -22,11 +22,11 @@ namespace Conversation.Pipeline
             // Get the syntax tree.
             ParseTree tree = MyParser.Context.CurrentParseTree;
 
-            // Get the root node.
-            _conversation Root = tree.Root.AstNode as _conversation;
+            // Get the root node; a syntax error leaves the tree without one.
+            _conversation Root = tree.Root == null ? null : tree.Root.AstNode as _conversation;
             // Throws when parsing gives no conversation root, such as after a syntax error.
             if (Root == null)
-                throw new InvalidOperationException();
+                throw new InvalidOperationException(string.Join("; ", tree.ParserMessages.Select(m => m.Location + " " + m.Message).ToArray()));
 
             // Run the data through the compiler.
             Root.Compile(this);

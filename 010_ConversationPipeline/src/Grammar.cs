@@ -13,7 +13,7 @@ namespace Conversation.Pipeline
             GrammarComments = @"";
 
             // Line comments start with // and end at any of the listed line-break characters.
-            this.NonGrammarTerminals.Add(new CommentTerminal("SingleLineComment", "//", "\r", "\n", "\u2085", "\u2028", "\u2029"));
+            this.NonGrammarTerminals.Add(new CommentTerminal("SingleLineComment", "//", "\r", "\n", "\u0085", "\u2028", "\u2029"));
 
             /////////////////
             // Terminals
