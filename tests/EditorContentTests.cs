@@ -70,6 +70,13 @@ public class EditorContentTests : IDisposable
         Chunk chunk = (Chunk)((EntityRecord)es.Map.Elements[0]).AttachedElements.Last();
         Assert.Equal("wide", chunk.Texture);
         Assert.Equal(2f, chunk.AspectRatio);
+
+        // The file changes and is loaded again: its new build is shown.
+        byte[] wider = File.ReadAllBytes(Path.Combine(map, "wide.png"));
+        wider[19] = 80;
+        File.WriteAllBytes(Path.Combine(map, "wide.png"), wider);
+        es.LoadTextures(new[] { Path.Combine(map, "wide.png") });
+        Assert.Equal(Tuple.Create(80, 80), Tuple.Create(es.GetTexture("wide").Width, es.Content.GetTexture("wide").Width));
     }
 
     [Fact]

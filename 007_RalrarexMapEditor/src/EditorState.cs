@@ -68,8 +68,10 @@ namespace Ralrarex.MapEditor
                 TempContent = new ContentManager(Services, TempLocation);
             }
             OnConsoleOutput("Building Textures... ");
-            // Drops build requests from earlier calls, so only this batch is built.
+            // Drops build requests from earlier calls, so only this batch is built, and the
+            // textures loaded from earlier builds, so a rebuilt name loads its new build.
             Builder.Clear();
+            Content = new EpisodeContentManager(Services, Builder.OutputDirectory, "");
             int BuildCount = 0;
             foreach(string Filename in FileNames)
             {
