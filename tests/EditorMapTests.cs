@@ -282,6 +282,22 @@ public class EditorMapTests : IDisposable
     }
 
     [Fact]
+    public void TreeNodesAfterAnInsertedOrRemovedElementSelectTheirElements()
+    {
+        NewEntity(Vector2.Zero);
+        Menu(Vector2.Zero, "New Circle");
+        TreeNodeCollection nodes = window.DockingControl.EntityListControl.TreeView.Nodes;
+        EntityRecord first = new EntityRecord();
+        es.Map.Elements.Insert(0, first);
+        es.AddNewMapElementToTree(first, 0);
+        Assert.Equal(new object[] { Top(0), Top(1), Part(1, 0) }, new[] { nodes[0].Tag, nodes[1].Tag, nodes[1].Nodes[0].Tag });
+
+        es.Map.Elements.RemoveAt(0);
+        es.RemoveMapElementFromTree(0);
+        Assert.Equal(new object[] { Top(0), Part(0, 0) }, new[] { nodes[0].Tag, nodes[0].Nodes[0].Tag });
+    }
+
+    [Fact]
     public void UndoIsLastInFirstOutAndAFullStackDropsTheOldest()
     {
         es._config.MaxUndoStackSize = 2;

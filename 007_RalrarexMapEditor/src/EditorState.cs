@@ -233,12 +233,15 @@ namespace Ralrarex.MapEditor
         internal void AddNewMapElementToTree(MapElement Element, int TopIndex)
         {
             Tree.Insert(TopIndex, BuildElementNode(Element, TopIndex));
+            // The later nodes are rebuilt, so their tags carry their new indices.
+            for (int i = TopIndex + 1; i < Tree.Count; i++) { RebuildNode(i); }
             TreeChanged();
         }
 
         internal void RemoveMapElementFromTree(int TopIndex)
         {
             Tree.RemoveAt(TopIndex);
+            for (int i = TopIndex; i < Tree.Count; i++) { RebuildNode(i); }
             TreeChanged();
         }
 
