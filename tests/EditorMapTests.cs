@@ -154,10 +154,12 @@ public class EditorMapTests : IDisposable
         Assert.Equal(1, chunk.Angle);
         es.PerformOperation(new InsertPoint(Part(0, 1), es.SnapToGrid(new Vector2(7, 3))));
         Assert.Equal(Tuple.Create(25, new Vector2(8, 4)), Tuple.Create(gear.Count, gear[0].Position));
+        gear.UpdateDecomposedCache(); // as drawing it does
 
         for (int i = 0; i < 4; i++) es.UndoOperation();
         Assert.Equal(Vector2.Zero, Entity(0).Position);
         Assert.Equal(Tuple.Create(4f, 0f, 24), Tuple.Create(chunk.Scale, chunk.Angle, gear.Count));
+        Assert.Null(gear.DecomposedRuntimePolygons); // the next drawing decomposes the 24 points
     }
 
     [Fact]

@@ -42,6 +42,7 @@ namespace Ralrarex.MapEditor.Operations
         {
             // Undo removes by the same index, so the point must still be at that position.
             Polygon.RemoveAt(InsertIndex);
+            Polygon.ClearDecomposedCache();
         }
 
         #endregion

@@ -46,6 +46,7 @@ namespace Ralrarex.MapEditor.Operations
         internal override void Undo(EditorState ES)
         {
             Polygon.RemoveAt(InsertIndex);
+            Polygon.ClearDecomposedCache();
         }
     }
 }
