@@ -58,10 +58,11 @@ public class EditorMapTests : IDisposable
     void Gear() { es.PerformOperation(new MakeGear(es.Selected, new CreateGearProperties { Radius = 4, Teeth = 6, TipPercentage = 0.5f, ToothDepth = 1 })); }
     ToolStripItem MenuItem(string menu) { return window.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(m => m.Text == menu).DropDownItems[0]; }
     void Key(Keys k) { typeof(MapRenderControl).GetMethod("ProcessCmdKey", Hidden).Invoke(view, new object[] { new Message(), k }); }
-    void Click(Vector2 world)
+    void Click(Vector2 world) { Mouse("OnMouseDown", world); }
+    void Mouse(string on, Vector2 world)
     {
         Vector2 s = es.Camera.Project(world);
-        typeof(Control).GetMethod("OnMouseDown", Hidden).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)Math.Round(s.X), (int)Math.Round(s.Y), 0) });
+        typeof(Control).GetMethod(on, Hidden).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)Math.Round(s.X), (int)Math.Round(s.Y), 0) });
     }
 
     static Selection Top(int i) { return new Selection(Selection.Types.MapElement, i, 0, 0); }
@@ -281,6 +282,16 @@ public class EditorMapTests : IDisposable
         Assert.Same(((Line)Entity(0).AttachedElements[0])[1], es.GetSelectionObject(es.Selected));
         es.PerformOperation(new NewLine(es.Selected, new Vector2(5, 0), es.SnapToGrid(new Vector2(9, 3))));
         Assert.Equal(new Vector2(8, 4), ((Line)Entity(0).AttachedElements[1])[1].Position);
+
+        // A multi-selected line point, dragged by the view as on a Shift-press.
+        Vertex point = ((Line)Entity(0).AttachedElements[1])[1];
+        es.MultiSelection.Add(Point(0, 1, 1));
+        Mouse("OnMouseMove", new Vector2(8, 4));
+        typeof(MapRenderControl).GetMethod("_BeginMultiselectTranslate", Hidden).Invoke(view, null);
+        Mouse("OnMouseMove", new Vector2(10, 5));
+        Mouse("OnMouseUp", new Vector2(10, 5));
+        Assert.Equal(new Vector2(10, 5), point.Position);
+        Assert.Equal("Translate", Stack().Last());
     }
 
     [Fact]

@@ -534,9 +534,9 @@ namespace Ralrarex.MapEditor
 
 
         /// <summary>
-        /// Selections that are not Translatable are skipped. A selected vertex gets the polygon at
-        /// the same top and middle index as its owner. If nothing is translatable, the state stays
-        /// Idle.
+        /// Selections that are not Translatable are skipped. A selected vertex gets the polygon or
+        /// line at the same top and middle index as its owner. If nothing is translatable, the state
+        /// stays Idle.
         /// </summary>
         private void _BeginMultiselectTranslate()
         {
@@ -551,7 +551,7 @@ namespace Ralrarex.MapEditor
                     if (t is Vertex)
                     {
                         VertexTranslateTag vtt = o as VertexTranslateTag;
-                        vtt.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.EntityElement, sel.TopIndex, sel.MiddleIndex, 0)) as EditorPolygon;
+                        vtt.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.EntityElement, sel.TopIndex, sel.MiddleIndex, 0)) as HasVerticies;
                     }
 
                     MultiSelectTransforms.Add(new TransformItem() { TransformationTag = o, Transformee = t });
