@@ -55,9 +55,9 @@ namespace Ralrarex.MapEditor.Operations
 
         internal override void Undo(EditorState ES)
         {
-            // The node is rebuilt before the stored list is put back.
-            ES.RebuildNode(Selected.TopIndex);
+            // The stored list is put back before the node is rebuilt from it.
             Entity.AttachedElements = StoredList;
+            ES.RebuildNode(Selected.TopIndex);
             ES.SelectItem(ES.Selected);
         }
     }

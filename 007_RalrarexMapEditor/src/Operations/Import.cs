@@ -43,12 +43,13 @@ namespace Ralrarex.MapEditor.Operations
                 {
                     XmlReader Input;
                     Input = XmlReader.Create(MapName);
-                    Map = IntermediateSerializer.Deserialize<MapData>(Input, MapName);
-                    Input.Close();
+                    try { Map = IntermediateSerializer.Deserialize<MapData>(Input, MapName); }
+                    finally { Input.Close(); }
                 }
 
-                // Also used when built from MapData, where MapName is never set.
-                string MapNameRelative = Path.GetDirectoryName(MapName);
+                // Built from MapData, MapName is never set: its textures are named from this
+                // map's folder.
+                string MapNameRelative = NeedsLoading ? Path.GetDirectoryName(MapName) : ES.Directory;
 
                 List<string> NewList = new List<string>();
                 foreach (string Texture in Map.Textures)
@@ -115,6 +116,7 @@ namespace Ralrarex.MapEditor.Operations
         {
             // The list is restored, but textures loaded during the import stay loaded.
             ES.Map.Elements = PreImport;
+            ES._RebuildTree();
             ES.SelectItem(Selection.None);
             ES.MultiSelection.Clear();
         }
