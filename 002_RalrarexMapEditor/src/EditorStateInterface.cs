@@ -32,9 +32,10 @@ namespace Ralrarex.MapEditor
             XmlReader reader = XmlReader.Create(MapName);
             // The file is read as XNA intermediate XML into MapData, using the path as the
             // reference for resolving relative paths.
-            MapData Map = IntermediateSerializer.Deserialize<MapData>(reader, MapName);
-            // If deserialization throws, the reader is not closed here.
-            reader.Close();
+            MapData Map;
+            try { Map = IntermediateSerializer.Deserialize<MapData>(reader, MapName); }
+            // If deserialization throws, the reader is still closed here.
+            finally { reader.Close(); }
             return Map;
         }
     }

@@ -528,8 +528,8 @@ namespace Ralrarex.MapEditor
                 // Try to load the configuration file
                 configLocation = PrepareConfigFile();
                 XmlReader r = XmlReader.Create(configLocation);
-                _config = IntermediateSerializer.Deserialize<Config>(r, configLocation);
-                r.Close();
+                try { _config = IntermediateSerializer.Deserialize<Config>(r, configLocation); }
+                finally { r.Close(); }
                 _errorBuffer.Output("Loaded config file.");
             }
             catch (Exception Except)
@@ -627,8 +627,8 @@ namespace Ralrarex.MapEditor
             try
             {
                 XmlReader xr = XmlReader.Create(filename);
-                TmpMap = IntermediateSerializer.Deserialize<MapData>(xr, filename);
-                xr.Close();
+                try { TmpMap = IntermediateSerializer.Deserialize<MapData>(xr, filename); }
+                finally { xr.Close(); }
             }
             catch (Exception Exc)
             {
@@ -722,8 +722,8 @@ namespace Ralrarex.MapEditor
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
             XmlWriter w = XmlWriter.Create(FileName, settings);
-            IntermediateSerializer.Serialize<MapData>(w, Map, FileName);
-            w.Close();
+            try { IntermediateSerializer.Serialize<MapData>(w, Map, FileName); }
+            finally { w.Close(); }
             Changes = false;
         }
 
