@@ -529,6 +529,7 @@ namespace Ralrarex.MapEditor
                     }
                     break;
             }
+            Changes = false;
             InputState = InputStates.Idle;
         }
 
@@ -1119,6 +1120,12 @@ namespace Ralrarex.MapEditor
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            // Content and SpriteBatch exist once GDCInitialize has run.
+            if (disposing && (Content != null))
+            {
+                Content.Unload();
+                SpriteBatch.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -342,7 +342,7 @@ namespace Ralrarex.MapEditor
                         {
                             Selections.Add(new Selection(Record.AttachedElements[j].SelectionType(), i, j, 0));
                         }
-                        if (Selected.TopIndex == i && Selected.MiddleIndex == j)
+                        if ((Selected.Type == Selection.Types.EntityElement || Selected.Type == Selection.Types.Vertex) && Selected.TopIndex == i && Selected.MiddleIndex == j)
                         {
                             HasVerticies eX = Record.AttachedElements[j] as HasVerticies;
                             if (eX != null)

@@ -451,6 +451,7 @@ namespace Ralrarex.MapEditor
                     break;
             }
 
+            Changes = false;
             InputState = InputStates.Idle;
         }
 

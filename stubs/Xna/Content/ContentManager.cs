@@ -63,6 +63,14 @@ namespace Microsoft.Xna.Framework.Content
         }
 
         /// <summary>
+        /// Drops the loaded assets; a later Load reads the file again.
+        /// </summary>
+        public virtual void Unload()
+        {
+            loadedAssets.Clear();
+        }
+
+        /// <summary>
         /// Reads the width and height from a PNG, BMP, GIF or JPEG header.
         /// </summary>
         private static Texture2D ReadTexture(string assetName, byte[] data)

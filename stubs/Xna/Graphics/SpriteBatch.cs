@@ -7,6 +7,10 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
+        public void Dispose()
+        {
+        }
+
         public void Begin()
         {
         }
