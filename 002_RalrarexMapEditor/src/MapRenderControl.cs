@@ -529,14 +529,15 @@ namespace Ralrarex.MapEditor
                     }
                     break;
             }
+            Changes = false;
             InputState = InputStates.Idle;
         }
 
 
         /// <summary>
-        /// Selections that are not Translatable are skipped. A selected vertex gets the polygon at
-        /// the same top and middle index as its owner. If nothing is translatable, the state stays
-        /// Idle.
+        /// Selections that are not Translatable are skipped. A selected vertex gets the polygon or
+        /// line at the same top and middle index as its owner. If nothing is translatable, the state
+        /// stays Idle.
         /// </summary>
         private void _BeginMultiselectTranslate()
         {
@@ -551,7 +552,7 @@ namespace Ralrarex.MapEditor
                     if (t is Vertex)
                     {
                         VertexTranslateTag vtt = o as VertexTranslateTag;
-                        vtt.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.EntityElement, sel.TopIndex, sel.MiddleIndex, 0)) as EditorPolygon;
+                        vtt.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.EntityElement, sel.TopIndex, sel.MiddleIndex, 0)) as HasVerticies;
                     }
 
                     MultiSelectTransforms.Add(new TransformItem() { TransformationTag = o, Transformee = t });
@@ -1119,6 +1120,12 @@ namespace Ralrarex.MapEditor
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            // Content and SpriteBatch exist once GDCInitialize has run.
+            if (disposing && (Content != null))
+            {
+                Content.Unload();
+                SpriteBatch.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -68,8 +68,10 @@ namespace Ralrarex.MapEditor
                 TempContent = new ContentManager(Services, TempLocation);
             }
             OnConsoleOutput("Building Textures... ");
-            // Drops build requests from earlier calls, so only this batch is built.
+            // Drops build requests from earlier calls, so only this batch is built, and the
+            // textures loaded from earlier builds, so a rebuilt name loads its new build.
             Builder.Clear();
+            Content = new EpisodeContentManager(Services, Builder.OutputDirectory, "");
             int BuildCount = 0;
             foreach(string Filename in FileNames)
             {
@@ -231,12 +233,15 @@ namespace Ralrarex.MapEditor
         internal void AddNewMapElementToTree(MapElement Element, int TopIndex)
         {
             Tree.Insert(TopIndex, BuildElementNode(Element, TopIndex));
+            // The later nodes are rebuilt, so their tags carry their new indices.
+            for (int i = TopIndex + 1; i < Tree.Count; i++) { RebuildNode(i); }
             TreeChanged();
         }
 
         internal void RemoveMapElementFromTree(int TopIndex)
         {
             Tree.RemoveAt(TopIndex);
+            for (int i = TopIndex; i < Tree.Count; i++) { RebuildNode(i); }
             TreeChanged();
         }
 
@@ -337,7 +342,7 @@ namespace Ralrarex.MapEditor
                         {
                             Selections.Add(new Selection(Record.AttachedElements[j].SelectionType(), i, j, 0));
                         }
-                        if (Selected.TopIndex == i && Selected.MiddleIndex == j)
+                        if ((Selected.Type == Selection.Types.EntityElement || Selected.Type == Selection.Types.Vertex) && Selected.TopIndex == i && Selected.MiddleIndex == j)
                         {
                             HasVerticies eX = Record.AttachedElements[j] as HasVerticies;
                             if (eX != null)
@@ -523,8 +528,8 @@ namespace Ralrarex.MapEditor
                 // Try to load the configuration file
                 configLocation = PrepareConfigFile();
                 XmlReader r = XmlReader.Create(configLocation);
-                _config = IntermediateSerializer.Deserialize<Config>(r, configLocation);
-                r.Close();
+                try { _config = IntermediateSerializer.Deserialize<Config>(r, configLocation); }
+                finally { r.Close(); }
                 _errorBuffer.Output("Loaded config file.");
             }
             catch (Exception Except)
@@ -622,8 +627,8 @@ namespace Ralrarex.MapEditor
             try
             {
                 XmlReader xr = XmlReader.Create(filename);
-                TmpMap = IntermediateSerializer.Deserialize<MapData>(xr, filename);
-                xr.Close();
+                try { TmpMap = IntermediateSerializer.Deserialize<MapData>(xr, filename); }
+                finally { xr.Close(); }
             }
             catch (Exception Exc)
             {
@@ -717,8 +722,8 @@ namespace Ralrarex.MapEditor
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
             XmlWriter w = XmlWriter.Create(FileName, settings);
-            IntermediateSerializer.Serialize<MapData>(w, Map, FileName);
-            w.Close();
+            try { IntermediateSerializer.Serialize<MapData>(w, Map, FileName); }
+            finally { w.Close(); }
             Changes = false;
         }
 
