@@ -184,6 +184,31 @@ public class GameTests : IDisposable
     }
 
     [Fact]
+    public void AConversationExitStartsAnotherAndACutsceneWaitHandsOnToTheNextWait()
+    {
+        Game game = Start();
+        Run(game, "2:");
+        var first = new PlayConversation { Conversation = "guide", Sim = game.Sim }; var second = new PlayConversation { Conversation = "guide", Sim = game.Sim };
+        foreach (var node in new[] { first, second }) { node.AddOutput("onward"); node.AddOutput("resume"); }
+        EngineSimulationTests.W(first, 0, second);
+        first.FireTerminal(0, new ScriptPayload());
+        Run(game, "1:Space 5: 1:Space 5: 1:Space 5:");                     // on, "Go on.", on: exit "onward" starts the second
+        Assert.Equal("The gate to the east leads on.", game.Conversations.SpeechBuffer.Last());
+        Run(game, "1:Space 5: 1:Space 5: 1:Space 5: 20:Right");
+        Assert.Equal("Run", states.Last());
+
+        var begin = new CutsceneBegin { Sim = game.Sim }; var wait = new CutsceneWait { Sim = game.Sim };
+        var next = new CutsceneWait { Sim = game.Sim }; var end = new CutsceneEnd { Sim = game.Sim };
+        EngineSimulationTests.W(begin, 0, wait); EngineSimulationTests.W(wait, 0, next); EngineSimulationTests.W(next, 0, end);
+        begin.FireTerminal(0, new ScriptPayload());
+        Run(game, "1:Space 5:");
+        Assert.True(game.Sim.SupressPhysics);                              // the second wait holds
+        Run(game, "1:Space 5: 20:Left");
+        Assert.False(game.Sim.SupressPhysics);
+        Assert.Equal("Run", states.Last());
+    }
+
+    [Fact]
     public void EnteringTheYardAutosavesAndTheNextStartResumesIt()
     {
         Game game = Start();
@@ -209,7 +234,7 @@ public class GameTests : IDisposable
         SaveGame("Yard", 100, "k");
         Game game = Start();
         Run(game, Talk + " 1:Down 1:Space 5:");
-        Run(game, "70:Left 1:Space 100:Left");                             // past the cutscene into the spikes
+        Run(game, "70:Left 1:Space 1:Left+Space 99:Left");                 // past the cutscene, a jump into the spikes
         Assert.Contains("Flinch", states);                                 // OnHurt -> Hurt
         int health = game.GameState.Player.GetComponent<Health>().CurrentHealth;
         Assert.True(health < 100);
@@ -218,7 +243,7 @@ public class GameTests : IDisposable
         Assert.Equal(0, Player(game).X, 1);
         Assert.Equal(100, game.GameState.Player.GetComponent<Health>().CurrentHealth);
 
-        Run(game, "70:Left 1:Space 250:Left");                             // through the spikes, out the door
+        Run(game, "70:Left 1:Space 1:Left+Space 249:Left");                // through the spikes, out the door
         Assert.Equal("MainMenu", game.GameState.ActiveSaveState.MapName);
         health = game.GameState.Player.GetComponent<Health>().CurrentHealth;
         Assert.InRange(health, 1, 99);
@@ -240,8 +265,12 @@ public class GameTests : IDisposable
         Weapon pistol = game.GameState.Player.GetComponent<PlayerController>().SelectedWeapon;
         Run(game, "45:Left 5:");
         Assert.True(game.Sim.GetModule<ActionIconModule>().IconActive);    // on the sign
-        Run(game, "1:Y 1:");                                               // Used -> WeaponTest
-        Assert.NotSame(pistol, game.GameState.Player.GetComponent<PlayerController>().SelectedWeapon);
+        ((EventBasedInput)typeof(Game).GetField("Input", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game)).BindKey((Keys)13, EventBasedInput.Buttons.Y);
+        Run(game, "1:Y");                                                  // Used -> WeaponTest, though Enter (13), also Y, is idle
+        Weapon given = game.GameState.Player.GetComponent<PlayerController>().SelectedWeapon;
+        Assert.NotSame(pistol, given);
+        Run(game, "1:");
+        Assert.Same(given, game.GameState.Player.GetComponent<PlayerController>().SelectedWeapon); // letting go uses nothing
 
         Run(game, "30:Left");
         Assert.True(game.Sim.SupressPhysics);                              // CutsceneBegin, then CutsceneWait

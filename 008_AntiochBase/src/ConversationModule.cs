@@ -214,12 +214,11 @@ namespace Antioch.Base
             switch (State)
             {
                 case ConversationVM.ReturnCode.Exit:
-                    // The output terminal fires before CurrentConversation is cleared, so a
-                    // StartConversation called from that signal would still find the old
-                    // conversation and throw.
-                    OwnerNode.OutputTerminals[ExitCode].Fire(Payload);
+                    // The output terminal fires after CurrentConversation is cleared and this
+                    // conversation's mode popped, so that signal may start another conversation.
                     CurrentConversation = null;
                     GameState.PopInputMode();
+                    OwnerNode.OutputTerminals[ExitCode].Fire(Payload);
                     break;
                 case ConversationVM.ReturnCode.MakeChoice:
                     _choiceInput = new ConversationChoiceInputMode(this, Options.Count);

@@ -130,7 +130,7 @@ namespace Antioch.Base
         
         /// <summary>
         /// Each call adds another binding, so two bindings for one stick both write to the same
-        /// slot and the later one in the list wins each frame.
+        /// slot and the later deflected one in the list wins each frame.
         /// </summary>
         public void BindKeyStick(Sticks Stick,Keys Up, Keys Down, Keys Left, Keys Right)
         {
@@ -146,7 +146,7 @@ namespace Antioch.Base
 
         /// <summary>
         /// Pressed resets Duration to zero, Held and Released add the frame time, and idle frames
-        /// leave Duration alone but set LastEvent to None.
+        /// leave the slot as Update reset it or as another key or the pad set it this frame.
         /// </summary>
         private void ProcessButton(int player, ButtonState newState, ButtonState oldState, Buttons button, GameTime gameTime)
         {
@@ -170,7 +170,7 @@ namespace Antioch.Base
             }
             else //Neither
             {
-                ButtonStates[player, (int)button].LastEvent = EventTypes.None;  
+                // Idle: the slot keeps what Update reset it to or another input set this frame.
             }
         }
         private void ProcessStick(int player, Vector2 newState, Vector2 oldState, Sticks stick, GameTime gameTime)
@@ -179,9 +179,9 @@ namespace Antioch.Base
             // keyboard sticks only produce -1, 0 or 1.
             bool newNonzero = Math.Abs(newState.X) > 0 || Math.Abs(newState.Y) > 0;
             bool oldNonzero = Math.Abs(oldState.X) > 0 || Math.Abs(oldState.Y) > 0;
-            // The position is stored every frame, even when idle, so a poller sees the current
-            // deflection and not just the edges.
-            ButtonStates[player,(int)Buttons.DNU_LEFTSTICK + (int)stick].StickPosition = newState;
+            // A deflected position is stored every frame, so a poller sees the current deflection
+            // and not just the edges; Update zeroes it first.
+            if (newNonzero) ButtonStates[player,(int)Buttons.DNU_LEFTSTICK + (int)stick].StickPosition = newState;
 
             if (newNonzero && !oldNonzero)    //Pressed
             {
@@ -203,7 +203,7 @@ namespace Antioch.Base
             }
             else //Neither
             {
-                ButtonStates[player, (int)Buttons.DNU_LEFTSTICK + (int)stick].LastEvent = EventTypes.None;
+                // Idle: the slot keeps what Update reset it to or another input set this frame.
             }
         }
         private void ProcessTrigger(int player, float newState, float oldState, Triggers trigger, GameTime gameTime)
@@ -232,7 +232,7 @@ namespace Antioch.Base
             }
             else //Neither
             {
-                ButtonStates[player, (int)Buttons.DNU_LEFTTRIGGER + (int)trigger].LastEvent = EventTypes.None;
+                // Idle: the slot keeps what Update reset it to or another input set this frame.
             }
         }
 
@@ -243,6 +243,13 @@ namespace Antioch.Base
         public void Update(GameTime gameTime, PlayerIndex player)
         {
             int pl = (int)player;
+            // Every slot starts the frame idle, so an idle key or pad input leaves what another
+            // key or the pad sets on the same slot.
+            for (int b = 0; b <= (int)Buttons.DNU_RIGHTTRIGGER; b++)
+            {
+                ButtonStates[pl, b].LastEvent = EventTypes.None;
+                ButtonStates[pl, b].StickPosition = Vector2.Zero;
+            }
             //Player 1 has the keyboard
             if (player == PlayerIndex.One)
             {

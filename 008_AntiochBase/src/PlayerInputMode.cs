@@ -19,14 +19,14 @@ namespace Antioch.Base
 		}
 
 		/// <summary>
-		/// A button counts as pressed when it had any event this tick, not just a press.
+		/// A button counts as pressed when it was pressed or held this tick, not when released.
 		/// </summary>
 		public void Update(EventBasedInput Input, Simulation Sim)
 		{
 			// -- Handle A button.
-			bool JumpPressed = !(Input.QueryButton(EventBasedInput.Buttons.A, 0).LastEvent == EventBasedInput.EventTypes.None);
-			bool UsePressed = !(Input.QueryButton(EventBasedInput.Buttons.Y, 0).LastEvent == EventBasedInput.EventTypes.None);
-			bool FirePressed = !(Input.QueryButton(EventBasedInput.Buttons.X, 0).LastEvent == EventBasedInput.EventTypes.None);
+			bool JumpPressed = Input.QueryButton(EventBasedInput.Buttons.A, 0).LastEvent <= EventBasedInput.EventTypes.Held;
+			bool UsePressed = Input.QueryButton(EventBasedInput.Buttons.Y, 0).LastEvent <= EventBasedInput.EventTypes.Held;
+			bool FirePressed = Input.QueryButton(EventBasedInput.Buttons.X, 0).LastEvent <= EventBasedInput.EventTypes.Held;
 
 			// Pass "use" pressed down to the use action module, if a use action is active.
 			if (UsePressed)
