@@ -289,6 +289,24 @@ public class GameTests : IDisposable
     }
 
     [Fact]
+    public void AMapChangeAskedForWhileAMapImportsIsDropped()
+    {
+        Game game = Start();
+        Run(game, "2:");
+        game.GameState.BeginChangeMap("Yard", "SpawnPlayer");
+        for (bool loading = true; loading; )                               // a script asks for MainMenu under the update lock
+        {
+            game.GameState.UpdateLock.WaitOne();
+            loading = game.GameState.State == GameStateModule.States.Loading;
+            if (loading) game.GameState.BeginChangeMap("MainMenu", "SpawnPlayer");
+            game.GameState.UpdateLock.ReleaseMutex();
+        }
+        Run(game, "10:");
+        Assert.Equal("Yard", game.GameState.ActiveSaveState.MapName);
+        Assert.Equal(1, game.Sim.Entities.Count(e => e.Name == "Lobster"));
+    }
+
+    [Fact]
     public void SaveStateIfComparesAndCreatesMissingVariables()
     {
         Game game = Start();

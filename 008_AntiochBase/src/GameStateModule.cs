@@ -195,9 +195,6 @@ namespace Antioch.Base
 			// Begin the change by shutting down and starting up the simulation.
 			UpdateLock.WaitOne(); // <--- In case the change is started from inside an update loop. Safe changes only.
 			State = States.Loading;
-			// Cleared once the simulation has restarted. A new request may begin while the map is
-			// still importing.
-			PendingMapChange = false;
 			Sim.EndSimulation();
 			Sim.BeginSimulation();
 			UpdateLock.ReleaseMutex();
@@ -239,6 +236,8 @@ namespace Antioch.Base
 
 			UpdateLock.WaitOne();
 			State = States.Running;
+			// Cleared only once the map is in, so a request made while it imports is dropped.
+			PendingMapChange = false;
 			UpdateLock.ReleaseMutex();
 		}
 
