@@ -8,13 +8,13 @@ namespace Antioch.Base
     public class PushPullGrabPoint : PlayerNavigationNode
     {
         /// <summary>
-        /// Replaces the angle with the node's own Angle alone, not combined with the entity angle
-        /// as GetWorldOBB first set it. The box is 8 by 2 units, wider than tall.
+        /// Turns the box by the node's own Angle on top of the entity angle, as CanGrab measures
+        /// it. The box is 8 by 2 units, wider than tall.
         /// </summary>
         protected override void SetExtents(Ralrarex.Math.OBB OBB)
         {
             OBB.Extents = new Microsoft.Xna.Framework.Vector2(4, 1);
-            OBB.Angle = Angle;
+            OBB.Angle = Angle + Me.Angle;
         }
 
         /// <summary>
