@@ -146,11 +146,11 @@ namespace Antioch.Base
             switch (this.State)
             {
                 case ConversationVM.ReturnCode.Exit:
-                    // The terminal fires before the receiver is popped, so any script reacting to
-                    // the exit still sees this conversation's receiver on top.
-                    this.OwnerNode.OutputTerminals[this.ExitCode].Fire(this.Payload);
+                    // The terminal fires after the conversation is cleared and its receiver
+                    // popped, so a script reacting to the exit may start another conversation.
                     this.CurrentConversation = null;
                     this.GameState.PopReceiver();
+                    this.OwnerNode.OutputTerminals[this.ExitCode].Fire(this.Payload);
                     break;
                 case ConversationVM.ReturnCode.MakeChoice:
                     (this.GameState.InputReceiver as ConversationInputReceiver).MakeChoice(this.Options.Count);

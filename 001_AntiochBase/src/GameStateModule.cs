@@ -188,9 +188,6 @@ namespace Antioch.Base
 
             // Start making the new Simulation
             this.State = States.Loading;
-            // Cleared once the old simulation is gone, so script nodes in the new map may request
-            // another change.
-            this.PendingMapChange = false;
 
             // EndSimulation then BeginSimulation runs every module's BeginSimulation, which also
             // empties the input receiver stack.
@@ -203,8 +200,8 @@ namespace Antioch.Base
             this._player = null;
             this._cameraFocus = null;
 
-            // The import runs outside the lock; a node fired during import can already start
-            // another map change.
+            // The import runs outside the lock; a map change requested by a node fired during
+            // import or by the Goto node is dropped, as the change is still pending.
             ScriptNode main = this.Sim.ImportMap(this._newMapName, Vector2.Zero, this._nodeToFire, true);
             GC.Collect();
 
@@ -230,8 +227,9 @@ namespace Antioch.Base
 
             this.UpdateLock.WaitOne();
             // Running is set under the lock so the switch out of Loading is seen together with the
-            // finished map.
+            // finished map; only then may script nodes request another change.
             this.State = States.Running;
+            this.PendingMapChange = false;
             this.UpdateLock.ReleaseMutex();
         }
 

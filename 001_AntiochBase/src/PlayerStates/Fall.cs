@@ -65,12 +65,12 @@ namespace Antioch.Base.PlayerStates
 
                 switch (Machine.PlayerEntity.Facing)
                 {
-                    case Facings.West:
+                    case Ralrarex.Data.Facings.Left:
                         if (LedgeSpace.X > 0) CorrectHoldingDirection = false;
                         HandAnchor = new Vector2(-1.1f, 4);
                         break;
 
-                    case Facings.East:
+                    case Ralrarex.Data.Facings.Right:
                         if (LedgeSpace.X < 0) CorrectHoldingDirection = false;
                         HandAnchor = new Vector2(1.1f, 4);
                         break;

@@ -19,7 +19,7 @@ namespace Antioch.Base.PlayerStates
             Machine.PhysicsComponent.PhysicsBody.GetFixtureList().SetFriction(0);
             // A single impulse of JumpForce against the gravity direction. The gravity vector's
             // own length does not change the jump height.
-            Machine.PhysicsComponent.PhysicsBody.ApplyLinearImpulse(-Machine.PhysicsComponent.Gravity.Normalize() * Machine.Settings.JumpForce, Machine.PhysicsComponent.PhysicsBody.Position);
+            Machine.PhysicsComponent.PhysicsBody.ApplyLinearImpulse(-Vector.Normalize(Machine.PhysicsComponent.Gravity) * Machine.Settings.JumpForce, Machine.PhysicsComponent.PhysicsBody.Position);
         }
 
         public void Leave(StateMachine Machine)

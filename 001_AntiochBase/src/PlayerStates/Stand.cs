@@ -40,13 +40,13 @@ namespace Antioch.Base.PlayerStates
 
             if (Machine.Input.Stick.X > 0)
             {
-                Machine.PlayerEntity.Facing = Facings.East;
+                Machine.PlayerEntity.Facing = Facings.Right;
                 Machine.Transition(typeof(Run));
                 return;
             }
             if (Machine.Input.Stick.X < 0)
             {
-                Machine.PlayerEntity.Facing = Facings.West;
+                Machine.PlayerEntity.Facing = Facings.Left;
                 Machine.Transition(typeof(Run));
                 return;
             }
