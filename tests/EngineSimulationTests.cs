@@ -195,7 +195,7 @@ public class EngineSimulationTests : IDisposable
         var tele = R(new TeleportEntity(), e, b); var move = R(new MoveEntity { Speed = 120 }, walker, a);
         var s = Sinks(2); W(move, 0, s[0]); W(move, 1, s[1]);
         var push = R(new Push { Direction = new Vector2(4, 0) }, e);
-        var set = new SetGravity { Gravity = new Vector2(1, 0), GravityForce = 10 };
+        var set = new SetGravity { Gravity = new Vector2(2, 0), GravityForce = 10 };
         var pull = new CircularGravity { Position = new Vector2(1, 9), GravityForce = 5 };
         Run(e, walker, a, b, tele, move, s[0], s[1], push, set, pull);
         Body body = L(e).GetComponent<Physics>().PhysicsBody;
@@ -213,10 +213,13 @@ public class EngineSimulationTests : IDisposable
     public void ImportTemplatedImportAndRecycle()
     {
         SaveMap(P("part.xnb"), E(1, 1));
+        SaveMap(P("nodes.xnb"), new Relay());
         var import = new Import { MapName = "part", Position = new Vector2(5, 5) };
         var spawn = new TemplatedImport { TemplateName = "part" }; var recycle = new Recycle();
-        Run(import, spawn, recycle);
+        TemplatedImport none = new TemplatedImport { TemplateName = "nodes" }, missing = new TemplatedImport { TemplateName = "nowhere" };
+        Run(import, spawn, recycle, none, missing);
 
+        Fire(none); Fire(missing);              // no entity to copy: nothing
         Fire(import); Fire(spawn); Fire(spawn); Step();
         Assert.Equal(new[] { new Vector2(6, 6), new Vector2(1, 1), new Vector2(1, 1) }, sim.Entities.Select(x => x.Position));
         EntityRecord copy = sim.Entities[1];
@@ -224,6 +227,24 @@ public class EngineSimulationTests : IDisposable
         Assert.Equal(2, sim.Entities.Count);
         Fire(spawn); Step();                    // the pooled copy comes back
         Assert.Same(copy, sim.Entities[2]);
+    }
+
+    [Fact]
+    public void FirstMapRunsBeforeAnyEndRayCastsPassRejectedFixturesAndMotorsStayOff()
+    {
+        EntityRecord far = Box(3, 0), near = Box(-3, 0, kind: PolygonPhysicsType.Sensor);
+        var slide = new Ralrarex.Data.Dynamics.PrismaticJoint();
+        slide.Anchors[0].Target = far; slide.Anchors[1].Target = near;
+        SaveMap(P("m.xnb"), src = new MapElement[] { far, near, slide });
+        sim = new Simulation(null, new Settings { ContentDirectory = dir });     // begun, never ended
+        sim.CameraModule.Init(new Vector2(800, 600), 8);
+        sim.BeginSimulation();
+        Assert.True(Import("m"));
+        Step();
+
+        var ray = sim.GetModule<PhysicsModule>().RayCast(new Vector2(-10, 0), new Vector2(10, 0), p => p.Me == L(far));
+        Assert.Equal(new Vector2(2, 0), ray.Point);     // through the nearer sensor
+        Assert.False(((PrismaticJointDef)L(slide).GetJointDef()).enableMotor);
     }
 
     [Fact]

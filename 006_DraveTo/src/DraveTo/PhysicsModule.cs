@@ -110,8 +110,9 @@ namespace DraveTo
 		}
 
 		/// <summary>
-		/// Fraction is returned even when the filter rejects a fixture, so a rejected fixture still
-		/// clips the ray. The filter may receive null when a body has no Physics user data.
+		/// A fixture the filter rejects returns -1, so the ray passes through it; an accepted one
+		/// clips the ray at its fraction, so the nearest accepted hit is kept. The filter may
+		/// receive null when a body has no Physics user data.
 		/// </summary>
 		float RayCastCallback(Fixture fixture, Vector2 point, Vector2 normal, float fraction, RayCastResult result, Func<Physics, bool> Filter)
 		{
@@ -122,6 +123,7 @@ namespace DraveTo
 				result.Normal = normal;
 				result.Point = point;
 			}
+			else return -1;
 
 			return fraction;
 		}

@@ -42,8 +42,8 @@ namespace DraveTo
 
 		public bool SupressPhysics;
 
-		BufferedList<EntityRecord> _created, _destroyed;
-		BufferedList<Dynamic> _createdJoints;
+		BufferedList<EntityRecord> _created = new BufferedList<EntityRecord>(), _destroyed = new BufferedList<EntityRecord>();
+		BufferedList<Dynamic> _createdJoints = new BufferedList<Dynamic>();
 
 		public Episode LoadedEpisode { get; private set; }
 
@@ -129,9 +129,8 @@ namespace DraveTo
 			if (IsBaseMap)
 			{
 				MapHeader = Import.Header;
-				// Only the direction of gravity is kept. A zero vector normalizes to NaN
-				// components.
-				MapHeader.Gravity.Normalize();
+				// Only the direction of gravity is kept. A zero vector stays zero, for no gravity.
+				if (MapHeader.Gravity.LengthSquared() > 0) MapHeader.Gravity = Vector2.Normalize(MapHeader.Gravity);
 			}
 			return true;
 		}

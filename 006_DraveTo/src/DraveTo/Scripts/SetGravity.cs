@@ -25,7 +25,8 @@ namespace DraveTo.Scripts
 
 		public override void FireTerminal(int InputID, ScriptPayload Payload)
 		{
-			Gravity.Normalize();
+			// Only the direction is kept; a zero vector stays zero, for no gravity.
+			if (Gravity.LengthSquared() > 0) Gravity = Vector2.Normalize(Gravity);
 			// Without a Physics component in the payload, the node does nothing.
 			if (Payload.Physics != null)
 			{

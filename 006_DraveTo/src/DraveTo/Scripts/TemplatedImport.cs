@@ -63,7 +63,7 @@ namespace DraveTo.Scripts
 
         /// <summary>
         /// Runs the import at most once. After a failed load, Template stays null and every later
-        /// Fire does nothing.
+        /// Fire does nothing, as it does for a template that holds no entity record.
         /// </summary>
         void TryLoad()
         {
@@ -74,7 +74,8 @@ namespace DraveTo.Scripts
             TriedLoad = true;
             try
             {
-                Sim.ImportMap(out Template, TemplateName, Position, IsBaseMap: false, ElementHandler: ElementHandler);
+                if (!Sim.ImportMap(out Template, TemplateName, Position, IsBaseMap: false, ElementHandler: ElementHandler))
+                    return;
                 Template.EnumerateTargets();
                 // This single instance is attached to every entity this node creates.
                 EntityData = new TemplatedEntityData() { Creator = this };
@@ -95,7 +96,7 @@ namespace DraveTo.Scripts
                     {
                         TryLoad();
                     }
-                    if (Template == null)
+                    if (Template == null || Entity == null)
                     {
                         break;
                     }

@@ -42,7 +42,7 @@ namespace Ralrarex.Data.Dynamics
 			J.enableLimit = enableLimit;
 			J.lowerTranslation = lowerTranslation;
 			J.upperTranslation = upperTranslation;
-			J.enableMotor = true;
+			J.enableMotor = enableMotor;
 			J.motorSpeed = motorSpeed;
 			J.maxMotorForce = maxMotorForce;
 
