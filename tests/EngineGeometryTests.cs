@@ -87,6 +87,43 @@ public class EngineGeometryTests
         Assert.False(spline.PointInside(new Vector2(12.1f, 0)));
     }
 
+    class Grid : Snapper
+    {
+        public Vector2 SnapPosition(Vector2 V) { return SnapHelper.Snap(V, 1f); }
+        public float SnapScale(float s) { return s; }
+        public float SnapRotation(float r) { return r; }
+    }
+
+    [Fact]
+    public void LevelLinesAndSplinesScaleByTheirLengthAndASnappedLineRebuildsItsQuad()
+    {
+        var line = new Line();
+        line[1].Position = new Vector2(10, 0);
+        ((Scalable)line).ApplyScale(((Scalable)line).PrepareToScale(), 10);
+        Assert.Equal(new Vector2(15, 0), line[1].Position);
+
+        var spline = new Spline();
+        spline[1].Position = new Vector2(5, 0);
+        spline[2].Position = new Vector2(10, 0);
+        ((Scalable)spline).ApplyScale(((Scalable)spline).PrepareToScale(), 10);
+        Assert.Equal(new Vector2(15, 0), spline[2].Position);
+
+        line[1].Position = new Vector2(10.4f, 0);
+        line.UpdateDecomposedCache();
+        ((Translatable)line).Snap(new Grid());
+        Assert.Null(line.Decomposed);           // Draw builds it again from the snapped points
+    }
+
+    [Fact]
+    public void SelectionsSortByTopThenMiddleIndex()
+    {
+        var list = new List<Selection> { new Selection(Selection.Types.EntityElement, 200, 1, 0),
+            new Selection(Selection.Types.EntityElement, 1, 0, 0), new Selection(Selection.Types.EntityElement, 200, 0, 0) };
+        list.Sort();
+        Assert.Equal(new[] { 1, 200, 200 }, list.Select(x => x.TopIndex));
+        Assert.Equal(0, list[1].MiddleIndex);
+    }
+
     [Fact]
     public void CameraCentresTheNegatedOffsetAndUnProjectInvertsProject()
     {

@@ -69,8 +69,11 @@ public class Selection : IComparable<Selection>
 
 	public int CompareTo(Selection other)
 	{
-		// Ordering follows the hash value computed above.
-		return GetHashCode() - other.GetHashCode();
+		// Ordering follows the top, then the middle, then the bottom index, as the hash value
+		// above does for small indices.
+		if (TopIndex != other.TopIndex) return TopIndex.CompareTo(other.TopIndex);
+		if (MiddleIndex != other.MiddleIndex) return MiddleIndex.CompareTo(other.MiddleIndex);
+		return BottomIndex.CompareTo(other.BottomIndex);
 	}
 }
 }

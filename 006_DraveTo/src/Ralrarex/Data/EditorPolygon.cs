@@ -226,6 +226,7 @@ namespace Ralrarex.Data
 		{
 			foreach (Vertex v in Data)
 				v.Position = Snapper.SnapPosition(v.Position);
+			ClearDecomposedCache();
 		}
 
 		object Rotatable.PrepareToRotate()
@@ -303,12 +304,14 @@ namespace Ralrarex.Data
 				if (V.Y < MinY) MinY = V.Y;
 			}
 			// Delta changes the bounding-box height, and both axes scale by the same factor. E.g.
-			// height 4 and Delta 2 give a factor of 6/4 = 1.5. All vertices at one Y make Height 0
-			// and the factor non-finite.
+			// height 4 and Delta 2 give a factor of 6/4 = 1.5. All vertices at one Y use the width
+			// instead, and vertices that all coincide stay as they are.
 			float Height = MaxY - MinY;
+			if (Height == 0)
+				Height = Me.Max(V => V.X) - Me.Min(V => V.X);
 			float NewHeight = Height + Delta;
 
-			Matrix Scale_ = Matrix.CreateScale(NewHeight / Height);
+			Matrix Scale_ = Matrix.CreateScale(Height == 0 ? 1 : NewHeight / Height);
 			for (int i = 0; i < Me.Count; i++)
 				Data[i].Position = Center + Vector2.Transform(Me[i] - Center, Scale_);
 			ClearDecomposedCache();

@@ -287,7 +287,7 @@ namespace Ralrarex.Data
 
         /// <summary>
         /// Vertex must be a reference type for this foreach assignment to compile, so the stored
-        /// endpoints are changed in place.
+        /// endpoints are changed in place; the quad is then rebuilt by the next Draw.
         /// </summary>
         void Translatable.Snap(Snapper Snapper)
         {
@@ -295,6 +295,8 @@ namespace Ralrarex.Data
             {
                 v.Position = Snapper.SnapPosition(v.Position);
             }
+
+            ClearDecomposedCache();
         }
 
         #endregion
@@ -401,9 +403,9 @@ namespace Ralrarex.Data
         }
 
         /// <summary>
-        /// The scale factor comes from the vertical extent of the snapshot and is applied equally
-        /// on both axes about the midpoint. Endpoints at y = 0 and y = 4 with Delta 2 give a factor
-        /// of 6 / 4 = 1.5.
+        /// The scale factor comes from the vertical extent of the snapshot (the horizontal one for a
+        /// level line) and is applied equally on both axes about the midpoint. Endpoints at y = 0
+        /// and y = 4 with Delta 2 give a factor of 6 / 4 = 1.5.
         /// </summary>
         void Scalable.ApplyScale(object Tag, float Delta)
         {
@@ -425,8 +427,10 @@ namespace Ralrarex.Data
             }
 
             float w = maxY - minY;
+            if (w == 0)
+                w = System.Math.Abs(points[1].X - points[0].X);
             float newW = w + Delta;
-            Matrix scale = Matrix.CreateScale(newW / w);
+            Matrix scale = Matrix.CreateScale(w == 0 ? 1 : newW / w);
 
             for (int i = 0; i < points.Count; i++)
             {

@@ -294,12 +294,13 @@ namespace Ralrarex.Data
 
 
         /// <summary>
-        /// Vertices are moved in place, so the cached strip is left as it was.
+        /// Vertices are moved in place, so the cached strip is cleared for the next Draw.
         /// </summary>
         void Translatable.Snap(Snapper Snapper)
         {
             foreach (Vertex v in Data)
                 v.Position = Snapper.SnapPosition(v.Position);
+            ClearDecomposedCache();
         }
 
 
@@ -383,8 +384,8 @@ namespace Ralrarex.Data
 
         /// <summary>
         /// The scale factor is (span + Delta) / span, with span taken from the Y extent of the
-        /// points only. For example, Y from 0 to 10 with Delta 5 scales by 1.5 about the mean. When
-        /// all points share the same Y, the span is zero and the factor is not finite.
+        /// points, or the X extent when all points share the same Y. For example, Y from 0 to 10
+        /// with Delta 5 scales by 1.5 about the mean. Points that all coincide stay as they are.
         /// </summary>
         void Scalable.ApplyScale(object Tag, float Delta)
         {
@@ -406,9 +407,11 @@ namespace Ralrarex.Data
             }
 
             float Width = SelectionMax - SelectionMin;
+            if (Width == 0)
+                Width = InitialPositions.Max(P => P.X) - InitialPositions.Min(P => P.X);
             float NewWidth = Width + Delta;
 
-            Matrix M = Matrix.CreateScale(NewWidth / Width);
+            Matrix M = Matrix.CreateScale(Width == 0 ? 1 : NewWidth / Width);
 
             for (int i = 0; i < InitialPositions.Count; ++i)
                 Data[i].Position = Average + Vector2.Transform(InitialPositions[i] - Average, M);
