@@ -140,8 +140,8 @@ namespace Ralrarex.Data
 
         public new MapElement Clone()
         {
-            // base.Clone copies the attached element list property, so the clone may start out
-            // sharing the original's list.
+            // base.Clone copies properties only; the attached element list is a field, so the
+            // clone starts out with its own empty list.
             EntityRecord NewClone = (EntityRecord)base.Clone();
             foreach (EntityElement Element in AttachedElements)
             {
