@@ -41,10 +41,10 @@ namespace ContentManifestExtensions
             string xcontentRoot = xdoc.Descendants(xmlns+"ContentRootDirectory").First().Value;
             var compiledContent = xdoc.Descendants(xmlns+"Compile");
             
-            foreach (var c in compiledContent)
+            foreach (var item in compiledContent)
             {
-                string name = c.Attribute("Include").Value;
-                string assetName = c.Descendants(xmlns + "Name").First().Value;
+                string name = item.Attribute("Include").Value;
+                string assetName = item.Descendants(xmlns + "Name").First().Value;
 
                 // The manifest itself is a compiled item and is left out of its own list.
                 if (name.EndsWith(".manifest"))
@@ -67,14 +67,14 @@ namespace ContentManifestExtensions
                 e.Name = entryName;
                 e.Type = ContentType.Unknown;
                 
-                string importer = c.Descendants(xmlns + "Importer").First().Value;
+                string importer = item.Descendants(xmlns + "Importer").First().Value;
 
                 if (importer == "TextureImporter")
                     e.Type = ContentType.Texture;
                 else if (importer == "XmlImporter")
                 {
                     // Only XML items need a Processor element; a missing one throws here.
-                    string processor = c.Descendants(xmlns + "Processor").First().Value;
+                    string processor = item.Descendants(xmlns + "Processor").First().Value;
                     if (processor == "MapProcessor")
                         e.Type = ContentType.Map;
                     else
