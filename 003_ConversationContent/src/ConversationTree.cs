@@ -68,7 +68,7 @@ namespace Conversation.Content
             // than shared.
             context.StringTable.Add(ChildNodes[0].AsString);
 
-            context.Code.Add(0);
+            context.Code.Add((int)OpCode.Display);
             // The operand is the index of the string just added, e.g. the third string gives 2.
             context.Code.Add(context.StringTable.Count - 1);
         }
@@ -78,7 +78,7 @@ namespace Conversation.Content
     {
         public override void CompileFirstPass(Compiler context)
         {
-            context.Code.Add(1);
+            context.Code.Add((int)OpCode.Pause);
         }
     }
 
@@ -86,7 +86,7 @@ namespace Conversation.Content
     {
         public override void CompileFirstPass(Compiler context)
         {
-            context.Code.Add(4);
+            context.Code.Add((int)OpCode.Choose);
         }
     }
 
@@ -94,7 +94,7 @@ namespace Conversation.Content
     {
         public override void CompileFirstPass(Compiler context)
         {
-            context.Code.Add(6);
+            context.Code.Add((int)OpCode.Clear);
         }
     }
 
@@ -109,7 +109,7 @@ namespace Conversation.Content
         private int InstPtr;
         public override void CompileFirstPass(Compiler context)
         {
-            context.Code.Add(2);
+            context.Code.Add((int)OpCode.Goto);
             // Records where the target operand sits so the second pass can overwrite the
             // placeholder 0.
             InstPtr = context.Code.Count;
@@ -159,7 +159,7 @@ namespace Conversation.Content
         public override void CompileFirstPass(Compiler context)
         {
             context.StringTable.Add(ChildNodes[0].AsString);
-            context.Code.Add(3);
+            context.Code.Add((int)OpCode.Option);
             context.Code.Add(context.StringTable.Count - 1);
 
             // Layout is opcode 3, string index, then the jump target filled in by the second pass.
@@ -187,14 +187,14 @@ namespace Conversation.Content
         {
             // Exit names are stored once; later exits with the same name reuse the first index,
             // e.g. "a", "b", "a" gives 0, 1, 0.
-            int ExitPoint = context.ExitPoints.FindIndex(A => A == ChildNodes[0].AsString);
+            int ExitPoint = context.ExitPoints.FindIndex(name => name == ChildNodes[0].AsString);
             if (ExitPoint == -1)
             {
                 ExitPoint = context.ExitPoints.Count;
                 context.ExitPoints.Add(ChildNodes[0].AsString);
             }
 
-            context.Code.Add(5);
+            context.Code.Add((int)OpCode.Exit);
             context.Code.Add(ExitPoint);
         }
     }
