@@ -16,21 +16,21 @@ namespace Conversation.Content
 
         public Conversation Compile(string Script)
         {
-            Parser p = new Parser(new Grammar());
+            Parser parser = new Parser(new Grammar());
             // A parse with errors surfaces as a missing root or AST node, checked below.
-            p.Parse(Script, "<script>");
+            parser.Parse(Script, "<script>");
 
-            ParseTree t = p.Context.CurrentParseTree;
+            ParseTree tree = parser.Context.CurrentParseTree;
 
             // A null here means the script did not parse to a conversation.
-            _conversation ast = t.Root == null ? null : t.Root.AstNode as _conversation;
+            _conversation ast = tree.Root == null ? null : tree.Root.AstNode as _conversation;
 
             if (ast == null)
-                throw new InvalidOperationException(string.Join("; ", t.ParserMessages.Select(m => m.Location + " " + m.Message).ToArray()));
+                throw new InvalidOperationException(string.Join("; ", tree.ParserMessages.Select(m => m.Location + " " + m.Message).ToArray()));
 
             ast.Compile(this);
             Conversation conversation = new Conversation();
-            // Actors is never filled in the shown code, so this array is always empty.
+            // Actors is never filled, so this array is always empty.
             conversation.Actors = Actors.ToArray();
             conversation.Code = Code.ToArray();
             conversation.ExitPoints = ExitPoints.ToArray();
