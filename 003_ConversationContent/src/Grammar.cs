@@ -14,14 +14,13 @@ namespace Conversation.Content
 
             // A comment runs from "//" up to any line break character, so the break still ends the
             // statement.
-            CommentTerminal ct = new CommentTerminal("SingleLineComment", "//",
+            NonGrammarTerminals.Add(new CommentTerminal("SingleLineComment", "//",
                     "\r",
                     "\n",
                     "\u0085",
                     "\u2028",
                     "\u2029"
-                );
-            NonGrammarTerminals.Add(ct);
+                ));
 
             IdentifierTerminal tLab = TerminalFactory.CreateCSharpIdentifier("label_decl");
             tLab.AstConfig.NodeType = typeof(_string);
@@ -35,7 +34,7 @@ namespace Conversation.Content
             var choose = new NonTerminal("choose", typeof(_choose));
             var label = new NonTerminal("label", typeof(_label));
             var exit = new NonTerminal("exit", typeof(_exit));
-            var cleat = new NonTerminal("cleat", typeof(_clear));
+            var clear = new NonTerminal("cleat", typeof(_clear));
 
             pause.Rule = "pause" + NewLine;
             ngoto.Rule = "goto" + tLab + NewLine;
@@ -47,7 +46,7 @@ namespace Conversation.Content
             // A label is an identifier followed by a colon, with no keyword in front.
             label.Rule = tLab + ":" + NewLine;
             exit.Rule = "exit" + tLab + NewLine;
-            cleat.Rule = "clear" + NewLine;
+            clear.Rule = "clear" + NewLine;
 
             // Being transient, line nodes never appear in the tree, so this node type is never
             // built.
@@ -60,7 +59,7 @@ namespace Conversation.Content
                 | choose
                 | label
                 | exit
-                | cleat;
+                | clear;
 
             var convo = new NonTerminal("conversation", typeof(_conversation));
             // At least one line is required; blank lines count as lines.
