@@ -14,10 +14,9 @@ namespace Conversation.Content
     {
         public override Conversation Process(string input, ContentProcessorContext context)
         {
-            Compiler compiler = new Compiler();
             // A fresh Compiler per asset keeps labels, strings and code from one script out of the
             // next.
-            return compiler.Compile(input);
+            return new Compiler().Compile(input);
         }
     }
 }
