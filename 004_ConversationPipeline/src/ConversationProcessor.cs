@@ -10,8 +10,7 @@ namespace Conversation.Pipeline
     {
         public override global::Conversation.Conversation Process(string input, ContentProcessorContext context)
         {
-            Compiler compiler = new Compiler();
-            return compiler.Compile(input);
+            return new Compiler().Compile(input);
         }
 
     }
