@@ -18,7 +18,7 @@ namespace Conversation.Pipeline
         public override void CompileFirstPass(Compiler context)
         {
             // Save the exit point if it is new.
-            int Id = context.ExitPoints.FindIndex(delegate(string A) { return A == ChildNodes[0].AsString; });
+            int Id = context.ExitPoints.FindIndex(delegate(string name) { return name == ChildNodes[0].AsString; });
             if (Id == -1)
             {
                 Id = context.ExitPoints.Count;
