@@ -116,28 +116,28 @@ namespace Ralrarex.Renderer
         /// Round end caps are drawn only for the untextured line and use a solid dot whose size is
         /// half the line width.
         /// </summary>
-        public void DrawElementLine(Line Spline, Texture2D Texture)
+        public void DrawElementLine(Line Line, Texture2D Texture)
         {
             if (Texture == null)
             {
                 Texture = LineTexture;
 
-                if (Spline.RoundEnds)
+                if (Line.RoundEnds)
                 {
                     Renderer.DrawSprite(MatrixStack.Peek(), SolidPointTexture,
                         Vector4.One,
-                        Spline[0].Position, new Vector2(Spline.Width * .5f, Spline.Width * .5f),
+                        Line[0].Position, new Vector2(Line.Width * .5f, Line.Width * .5f),
                         0, false, false);
                     Renderer.DrawSprite(MatrixStack.Peek(), SolidPointTexture,
                         Vector4.One,
-                        Spline[1].Position, new Vector2(Spline.Width * .5f, Spline.Width * .5f),
+                        Line[1].Position, new Vector2(Line.Width * .5f, Line.Width * .5f),
                         0, false, false);
                 }
             }
 
             Renderer.DrawElementLine(MatrixStack.Peek(), Texture,
                 Vector4.One,
-                Spline.Decomposed);
+                Line.Decomposed);
         }
 
         public void DrawSpline(Spline Spline, Texture2D Texture)
@@ -154,7 +154,7 @@ namespace Ralrarex.Renderer
                 Spline.Decomposed, Spline.Segments);
         }
 
-        public void DrawEditorPolygon(EditorPolygon Polygon, Texture2D Texture, bool _drawDecomposed)
+        public void DrawEditorPolygon(EditorPolygon Polygon, Texture2D Texture, bool DrawDecomposed)
         {
             // Texture
             if (Texture != null)
@@ -166,7 +166,7 @@ namespace Ralrarex.Renderer
                     Renderer.TexturedRuntimePolygon(MatrixStack.Peek(), DecomposedPolygon, Texture, Polygon.Alignment);
             }
 
-            if (_drawDecomposed)
+            if (DrawDecomposed)
             {
                 if (Polygon.DecomposedRuntimePolygons == null)
                     Polygon.UpdateDecomposedCache();
@@ -207,7 +207,7 @@ namespace Ralrarex.Renderer
             }
         }
 
-        public void DrawRuntimePolygon(EditorPolygon Polygon, Texture2D Texture, bool _drawDecomposed)
+        public void DrawRuntimePolygon(EditorPolygon Polygon, Texture2D Texture, bool DrawDecomposed)
         {
             // Texture
             if (Texture != null)
