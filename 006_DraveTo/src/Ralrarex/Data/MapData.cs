@@ -100,16 +100,16 @@ namespace Ralrarex.Data
         /// </summary>
         private void PreProcess(List<MapElement> Elements)
         {
-            int Temp = 0;
+            int NextID = 0;
             foreach (var E in Elements)
             {
-                Temp = E.AssignInputIDs(Temp);
+                NextID = E.AssignInputIDs(NextID);
             }
 
-            Temp = 0;
+            NextID = 0;
             foreach (var E in Elements)
             {
-                Temp = E.AssignTargetIDs(Temp);
+                NextID = E.AssignTargetIDs(NextID);
             }
 
             foreach (var E in Elements)
@@ -140,13 +140,11 @@ namespace Ralrarex.Data
 
             // Going through the copy constructor clones the chosen elements and the header, so the
             // result does not share them with this map.
-            MapData Ret = new MapData(new MapData()
+            return new MapData(new MapData()
             {
                 Elements = CopyElements,
                 Header = Header
             });
-
-            return Ret;
         }
     }
 }
