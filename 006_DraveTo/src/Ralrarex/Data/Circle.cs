@@ -58,18 +58,18 @@ namespace Ralrarex.Data
 		/// </summary>
 		public Vector2[] GetVerticies()
 		{
-			var Some = new Vector2[Segments];
+			var Points = new Vector2[Segments];
 			var Vertex = new Vector2(0, Radius);		
 
 			var SegmentRotation = Matrix.CreateRotationZ(MathHelper.ToRadians(360.0f / Segments));
 
 			for (int i = 0; i < Segments; i++)
 			{
-				Some[i] = Vertex + Position;
+				Points[i] = Vertex + Position;
 				Vertex = Vector2.Transform(Vertex, SegmentRotation);
 			}
 
-			return Some;
+			return Points;
 		}
 
 		[ContentSerializerIgnore]
@@ -123,7 +123,7 @@ namespace Ralrarex.Data
 		public void MarkUsedTextures(int[] TextureReferenceCounts)
 		{}
 
-		public void RemapTextures(List<string> OT, List<string> NT)
+		public void RemapTextures(List<string> OldTextures, List<string> NewTextures)
 		{}
 
 		public void Draw(int ID, EditorDrawData Context, SelectionType Selected)
