@@ -29,8 +29,7 @@ namespace Ralrarex.Data
 		void Translatable.ApplyTranslation(object Tag, Vector2 MouseDelta)
 		{
 			VertexTranslateTag PTag = (Tag as VertexTranslateTag);
-			Vector2 V = PTag.Position;
-			Position = V + MouseDelta;
+			Position = PTag.Position + MouseDelta;
 			PTag.Owner.ClearDecomposedCache();
 		}
 		void Translatable.Snap(Snapper Snapper)

@@ -30,8 +30,7 @@ namespace Ralrarex.Data
 
 		void Rotatable.ApplyRotation(object Tag, float Rotation)
 		{
-			float Angle_ = (float)Tag;
-			Angle = Angle_ + Rotation;
+			Angle = (float)Tag + Rotation;
 		}
 
 		void Rotatable.Snap(Snapper Snapper)
