@@ -216,9 +216,9 @@ namespace Ralrarex.Data
 		{
 			// Tag must come from PrepareToTranslate on this polygon with the same vertex count.
 			// Positions are rebuilt from that copy plus the whole delta.
-			List<Vector2> Me = Tag as List<Vector2>;
+			List<Vector2> InitialPositions = Tag as List<Vector2>;
 			for (int i = 0; i < Data.Count; i++)
-				Data[i].Position = Me[i] + MouseDelta;
+				Data[i].Position = InitialPositions[i] + MouseDelta;
 			ClearDecomposedCache();
 		}
 
@@ -239,16 +239,16 @@ namespace Ralrarex.Data
 
 		void Rotatable.ApplyRotation(object Tag, float Rotation)
 		{
-			List<Vector2> Me = Tag as List<Vector2>;
+			List<Vector2> InitialPositions = Tag as List<Vector2>;
 
 			// The pivot is the vertex average at drag start, not the entity origin.
 			Vector2 Center = new Vector2(0, 0);
-			foreach (Vector2 V in Me) Center += V;
-			Center /= Me.Count;
+			foreach (Vector2 V in InitialPositions) Center += V;
+			Center /= InitialPositions.Count;
 
-			Matrix Rotation_ = Matrix.CreateRotationZ(Rotation);
-			for (int i = 0; i < Me.Count; i++)
-				Data[i].Position = Center + Vector2.Transform(Me[i] - Center, Rotation_);
+			Matrix RotationMatrix = Matrix.CreateRotationZ(Rotation);
+			for (int i = 0; i < InitialPositions.Count; i++)
+				Data[i].Position = Center + Vector2.Transform(InitialPositions[i] - Center, RotationMatrix);
 			ClearDecomposedCache();
 		}
 
@@ -291,14 +291,14 @@ namespace Ralrarex.Data
 
 		void Scalable.ApplyScale(object Tag, float Delta)
 		{
-			List<Vector2> Me = Tag as List<Vector2>;
+			List<Vector2> InitialPositions = Tag as List<Vector2>;
 
 			Vector2 Center = new Vector2(0, 0);
-			foreach (Vector2 V in Me) Center += V;
-			Center /= Me.Count;
+			foreach (Vector2 V in InitialPositions) Center += V;
+			Center /= InitialPositions.Count;
 
-			float MinY = Me[0].Y, MaxY = Me[0].Y;
-			foreach (Vector2 V in Me)
+			float MinY = InitialPositions[0].Y, MaxY = InitialPositions[0].Y;
+			foreach (Vector2 V in InitialPositions)
 			{
 				if (V.Y > MaxY) MaxY = V.Y;
 				if (V.Y < MinY) MinY = V.Y;
@@ -308,12 +308,12 @@ namespace Ralrarex.Data
 			// instead, and vertices that all coincide stay as they are.
 			float Height = MaxY - MinY;
 			if (Height == 0)
-				Height = Me.Max(V => V.X) - Me.Min(V => V.X);
+				Height = InitialPositions.Max(V => V.X) - InitialPositions.Min(V => V.X);
 			float NewHeight = Height + Delta;
 
-			Matrix Scale_ = Matrix.CreateScale(Height == 0 ? 1 : NewHeight / Height);
-			for (int i = 0; i < Me.Count; i++)
-				Data[i].Position = Center + Vector2.Transform(Me[i] - Center, Scale_);
+			Matrix ScaleMatrix = Matrix.CreateScale(Height == 0 ? 1 : NewHeight / Height);
+			for (int i = 0; i < InitialPositions.Count; i++)
+				Data[i].Position = Center + Vector2.Transform(InitialPositions[i] - Center, ScaleMatrix);
 			ClearDecomposedCache();
 		}
 
