@@ -322,7 +322,7 @@ namespace Ralrarex.Data
             Vector2 Average = Vector2.Zero;
             foreach (var V in InitialPositions)
                 Average += V;
-            Average /= (float)InitialPositions.Count;
+            Average /= InitialPositions.Count;
 
             Matrix M = Matrix.CreateRotationZ(Rotation);
 
@@ -335,8 +335,7 @@ namespace Ralrarex.Data
 
         void Rotatable.Snap(Snapper Snapper)
         {
-            Translatable trans = this as Translatable;
-            trans.Snap(Snapper);
+            (this as Translatable).Snap(Snapper);
         }
 
         /// <summary>
@@ -393,7 +392,7 @@ namespace Ralrarex.Data
             Vector2 Average = Vector2.Zero;
             foreach (var V in InitialPositions)
                 Average += V;
-            Average /= (float)InitialPositions.Count;
+            Average /= InitialPositions.Count;
 
             float SelectionMin = InitialPositions[0].Y;
             float SelectionMax = InitialPositions[0].Y;
@@ -406,12 +405,12 @@ namespace Ralrarex.Data
                     SelectionMin = Pos.Y;
             }
 
-            float Width = SelectionMax - SelectionMin;
-            if (Width == 0)
-                Width = InitialPositions.Max(P => P.X) - InitialPositions.Min(P => P.X);
-            float NewWidth = Width + Delta;
+            float Height = SelectionMax - SelectionMin;
+            if (Height == 0)
+                Height = InitialPositions.Max(P => P.X) - InitialPositions.Min(P => P.X);
+            float NewHeight = Height + Delta;
 
-            Matrix M = Matrix.CreateScale(Width == 0 ? 1 : NewWidth / Width);
+            Matrix M = Matrix.CreateScale(Height == 0 ? 1 : NewHeight / Height);
 
             for (int i = 0; i < InitialPositions.Count; ++i)
                 Data[i].Position = Average + Vector2.Transform(InitialPositions[i] - Average, M);
@@ -421,8 +420,7 @@ namespace Ralrarex.Data
 
         void Scalable.Snap(Snapper Snapper)
         {
-            Translatable trans = this as Translatable;
-            trans.Snap(Snapper);
+            (this as Translatable).Snap(Snapper);
         }
     }
 }
