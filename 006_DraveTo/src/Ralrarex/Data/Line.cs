@@ -426,11 +426,11 @@ namespace Ralrarex.Data
                     minY = p.Y;
             }
 
-            float w = maxY - minY;
-            if (w == 0)
-                w = System.Math.Abs(points[1].X - points[0].X);
-            float newW = w + Delta;
-            Matrix scale = Matrix.CreateScale(w == 0 ? 1 : newW / w);
+            float height = maxY - minY;
+            if (height == 0)
+                height = System.Math.Abs(points[1].X - points[0].X);
+            float newHeight = height + Delta;
+            Matrix scale = Matrix.CreateScale(height == 0 ? 1 : newHeight / height);
 
             for (int i = 0; i < points.Count; i++)
             {
