@@ -18,15 +18,15 @@ namespace Ralrarex.Data.Dynamics
 
 		public override Box2D.XNA.JointDef GetJointDef()
 		{
-			var a = GetEntityBody(Anchors[0].Target);
-			var b = GetEntityBody(Anchors[1].Target);
+			var BodyA = GetEntityBody(Anchors[0].Target);
+			var BodyB = GetEntityBody(Anchors[1].Target);
 
-			if (a == null || b == null)
+			if (BodyA == null || BodyB == null)
 				return null;
 			
 			var J = new DistanceJointDef();
 			// The rest length is taken from the current distance between the two anchor positions.
-			J.Initialize(a, b, Anchors[0].Position, Anchors[1].Position);
+			J.Initialize(BodyA, BodyB, Anchors[0].Position, Anchors[1].Position);
 			J.frequencyHz = frequencyHz;
 			J.dampingRatio = dampingRatio;
 

@@ -29,14 +29,14 @@ namespace Ralrarex.Data.Dynamics
 			if ((J1 = Dynamic.GetJoint(Anchors[0].Target)) == null) return null;
 			if ((J2 = Dynamic.GetJoint(Anchors[1].Target)) == null) return null;
 
-			Body Ent1, Ent2;
-			if ((Ent1 = J1.GetBodyB()) == null) return null;
-			if ((Ent2 = J2.GetBodyB()) == null) return null;
+			Body BodyA, BodyB;
+			if ((BodyA = J1.GetBodyB()) == null) return null;
+			if ((BodyB = J2.GetBodyB()) == null) return null;
 
 			var GearDef = new GearJointDef();
 			// The gear connects body B of each linked joint.
-			GearDef.bodyA = Ent1;
-			GearDef.bodyB = Ent2;
+			GearDef.bodyA = BodyA;
+			GearDef.bodyB = BodyB;
 			GearDef.joint1 = J1;
 			GearDef.joint2 = J2;
 			GearDef.ratio = ratio;

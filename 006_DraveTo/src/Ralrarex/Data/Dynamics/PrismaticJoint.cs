@@ -28,16 +28,16 @@ namespace Ralrarex.Data.Dynamics
 		/// </summary>
 		public override Box2D.XNA.JointDef GetJointDef()
 		{
-			var a = GetEntityBody(Anchors[0].Target);
-			var b = GetEntityBody(Anchors[1].Target);
+			var BodyA = GetEntityBody(Anchors[0].Target);
+			var BodyB = GetEntityBody(Anchors[1].Target);
 
-			if (a == null || b == null)
+			if (BodyA == null || BodyB == null)
 				return null;
 
 			var J = new PrismaticJointDef();
 			// The slide axis runs from the first anchor toward the second; if both anchors share a
 			// position the normalized axis is not a number.
-			J.Initialize(a, b, Anchors[0].Position, Vector2.Normalize(Anchors[1].Position - Anchors[0].Position));
+			J.Initialize(BodyA, BodyB, Anchors[0].Position, Vector2.Normalize(Anchors[1].Position - Anchors[0].Position));
 
 			J.enableLimit = enableLimit;
 			J.lowerTranslation = lowerTranslation;
