@@ -131,9 +131,9 @@ namespace Ralrarex.Data
 			if (Me == null)
 				return;
 
-			var m = Me.Sim.GetModule<ScriptModule>();
-			if (m != null)
-				m.FireTerminal(this, Payload, Delay);
+			var Scripts = Me.Sim.GetModule<ScriptModule>();
+			if (Scripts != null)
+				Scripts.FireTerminal(this, Payload, Delay);
 		}
 
 		public InputTerminal()
