@@ -82,10 +82,9 @@ namespace Ralrarex.Data
             Points[2] = new Vector2(0.5f, 0.5f);
             Points[3] = new Vector2(-0.5f, 0.5f);
 
-            Matrix M = Matrix.Identity;
             // Scale before rotation keeps the box edges aligned with its own axes; swapping the
             // order would skew the box.
-            M = Matrix.CreateScale(Scale.X, Scale.Y, 1) * Matrix.CreateRotationZ(Angle) * Matrix.CreateTranslation(Position.X, Position.Y, 0);
+            Matrix M = Matrix.CreateScale(Scale.X, Scale.Y, 1) * Matrix.CreateRotationZ(Angle) * Matrix.CreateTranslation(Position.X, Position.Y, 0);
 
             for (int i = 0; i < 4; i++)
             {
@@ -170,7 +169,7 @@ namespace Ralrarex.Data
 			{
 				// AspectRatio is taken from the texture so the sprite keeps its proportions. A
 				// null texture still changes the name but leaves the ratio as it was.
-				AspectRatio = ((float)Texture.Width / (float)Texture.Height);
+				AspectRatio = ((float)Texture.Width / Texture.Height);
 			}
 		}
 

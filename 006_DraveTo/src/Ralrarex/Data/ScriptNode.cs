@@ -327,7 +327,7 @@ namespace Ralrarex.Data
             // ends exactly on P3.
             int NumDivisions = 20;
 
-            float DistanceBetweenPoints = 1.0f / (float)NumDivisions;
+            float DistanceBetweenPoints = 1.0f / NumDivisions;
 
             for (int i = 0; i <= NumDivisions; i++)
             {
