@@ -347,9 +347,9 @@ namespace Ralrarex.Data
             // entities share the same component layout.
             for (int i = 0; i < AttachedElements.Count && i < To.AttachedElements.Count; i++)
             {
-                EntityComponent E = AttachedElements[i] as EntityComponent;
-                EntityComponent T = To.AttachedElements[i] as EntityComponent;
-                if (E != null && T != null) E.Reset(T);
+                EntityComponent Component = AttachedElements[i] as EntityComponent;
+                EntityComponent ToComponent = To.AttachedElements[i] as EntityComponent;
+                if (Component != null && ToComponent != null) Component.Reset(ToComponent);
             }
             Physics My = this.GetComponent<Physics>();
             // The physics body is moved back into place as well, since copying the properties
