@@ -19,10 +19,9 @@ namespace Ralrarex.Math
         /// </summary>
         public static float Normalize(float A)
         {
-            float Theta = (float)System.Math.Floor(A / PI2);
-            float Out = Theta * PI2;
-            float Final = (A - Out);
-            return Final;
+            float Turns = (float)System.Math.Floor(A / PI2);
+            float Out = Turns * PI2;
+            return A - Out;
         }
 
         /// <summary>
