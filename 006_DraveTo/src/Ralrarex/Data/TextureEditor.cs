@@ -28,8 +28,7 @@ namespace Ralrarex.Data
             // base converter.
             if (destinationType == typeof(String) && value is TextureAlignment)
             {
-                TextureAlignment Align = (TextureAlignment)value;
-                return Align.ToString();
+                return ((TextureAlignment)value).ToString();
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }
