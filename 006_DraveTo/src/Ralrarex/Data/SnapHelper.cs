@@ -22,17 +22,17 @@ namespace Ralrarex.Data
         /// Zero spacing yields NaN. Example: Snap(7, 5) gives 7/5 = 1.4, which rounds to 1, so the
         /// result is 5.
         /// </summary>
-        public static float Snap(float f, float p)
+        public static float Snap(float Value, float Spacing)
         {
-            f /= p;
-            f = (float)System.Math.Round(f);
-            f *= p;
-            return f;
+            Value /= Spacing;
+            Value = (float)System.Math.Round(Value);
+            Value *= Spacing;
+            return Value;
         }
 
-        public static Vector2 Snap(Vector2 f, float p)
+        public static Vector2 Snap(Vector2 V, float Spacing)
         {
-            return new Vector2(Snap(f.X, p), Snap(f.Y, p));
+            return new Vector2(Snap(V.X, Spacing), Snap(V.Y, Spacing));
         }
     }
 }
