@@ -26,7 +26,7 @@ namespace Ralrarex.Animation
         /// </summary>
         public void Play(int Rate, int Frames, bool Loop)
         {
-            this.rateSeconds = 1.0f / (float)Rate;
+            this.rateSeconds = 1.0f / Rate;
             this.frameCount = Frames;
             this.currentFrame = 0;
             this.totalElapsedSeconds = 0.0f;
@@ -39,7 +39,7 @@ namespace Ralrarex.Animation
         /// </summary>
         public void HotPlay(int Rate, int Frames, bool Loop)
         {
-            this.rateSeconds = 1.0f / (float)Rate;
+            this.rateSeconds = 1.0f / Rate;
             this.frameCount = Frames;
             if (this.currentFrame >= Frames)
                 currentFrame = 0;
