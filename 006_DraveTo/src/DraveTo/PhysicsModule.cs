@@ -132,7 +132,7 @@ namespace DraveTo
 		{
 			RayCastResult Result = new RayCastResult();
 			// Hit stays false when no fixture passes the filter.
-			PhysicsSimulator.RayCast((A, B, C, D) => { return RayCastCallback(A, B, C, D, Result, Filter); }, Start, End);
+			PhysicsSimulator.RayCast((fixture, point, normal, fraction) => { return RayCastCallback(fixture, point, normal, fraction, Result, Filter); }, Start, End);
 			return Result;
 		}
 
@@ -176,8 +176,7 @@ namespace DraveTo
 
 				Physics PhysComp = Mover.Entity.GetComponent<Physics>();
 
-				Vector2 ToDest = Mover.Destination.Position;
-				Vector2 dp = ToDest - Mover.Entity.Position;
+				Vector2 dp = Mover.Destination.Position - Mover.Entity.Position;
 				// t is the time in seconds to arrive at Speed. For example, 30 units at speed 60
 				// gives 0.5 s. Anything under one 60 Hz frame snaps to the waypoint.
 				float t = dp.Length() / Mover.Originator.Speed;
@@ -215,18 +214,18 @@ namespace DraveTo
 				float da = Angle.Delta(Mover.Entity.Angle, Mover.Destination.Angle);
 				// Spreads the angle change over the travel time. For example, 1 rad over 0.5 s
 				// gives 2 rad/s.
-				float dt = da / t;
+				float AngularVelocity = da / t;
 
 				if (PhysComp != null)
 				{
 					PhysComp.PhysicsBody.SetLinearVelocity(dp);
-					PhysComp.PhysicsBody.SetAngularVelocity(dt);
+					PhysComp.PhysicsBody.SetAngularVelocity(AngularVelocity);
 				}
 				else
 				{
 					// Entities without physics move by one 60 Hz frame whatever ElapsedSeconds is.
 					Mover.Entity.Position += dp / 60.0f;
-					Mover.Entity.Angle += dt / 60.0f;
+					Mover.Entity.Angle += AngularVelocity / 60.0f;
 				}
 				i++;
 			}
@@ -265,8 +264,7 @@ namespace DraveTo
 						// per update is clamped to 0.2 rad.
 						float Desired = -Vector.AngleBetweenVectors(Actors[i].Gravity, new Vector2(0, -1));
 						Desired = Angle.Normalize(Desired);
-						float d = Angle.Delta(Angle.Normalize(Actors[i].PhysicsBody.Rotation), Desired);
-						float rot = d;
+						float rot = Angle.Delta(Angle.Normalize(Actors[i].PhysicsBody.Rotation), Desired);
 						if (rot > 0.2f) rot = 0.2f;		// Let's dampen things a bit
 						if (rot < -0.2f) rot = -0.2f;	// Let's dampen things a bit
 																// If we don't dampen it with high enough gravity values, actors start doing backflips :(
@@ -286,8 +284,6 @@ namespace DraveTo
 						});
 				}
 			}
-
-			DebugModule Debugger = Sim.GetModule<DebugModule>();
 
 			// Fix other entities that we aren't tracking.
 			for (Body BodyRef = PhysicsSimulator.GetBodyList(); BodyRef != null; BodyRef = BodyRef.GetNext())
