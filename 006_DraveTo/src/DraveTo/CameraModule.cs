@@ -89,8 +89,7 @@ namespace DraveTo
         /// </summary>
         public Vector2 TransformScreenVelocityToWorld(Vector2 V)
         {
-            Matrix M = Matrix.CreateRotationZ(-(float)Camera.rotation);
-            return Vector2.Transform(V, M);
+            return Vector2.Transform(V, Matrix.CreateRotationZ(-Camera.rotation));
         }
     }
 }
