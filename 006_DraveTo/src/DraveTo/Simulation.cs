@@ -90,24 +90,24 @@ namespace DraveTo
 			return FileName.Substring(0, FileName.IndexOf('.'));
 		}
 
-		public void DefaultElementHandler(MapElement A)
+		public void DefaultElementHandler(MapElement Element)
 		{
-			if (A is EntityRecord)
+			if (Element is EntityRecord)
 			{
-				(A as EntityRecord).state = EntityRecord.State.Limbo;
-				_created.Add(A as EntityRecord);
+				(Element as EntityRecord).state = EntityRecord.State.Limbo;
+				_created.Add(Element as EntityRecord);
 
-				foreach (EntityElement E in (A as EntityRecord).AttachedElements)
+				foreach (EntityElement E in (Element as EntityRecord).AttachedElements)
 				{
 					Chunk C = E as Chunk;
 					// Chunks with an effect go to every module, and DrawEntity does not draw them.
 					if (C != null && C.Effect != null && C.Effect.Length > 0)
 						foreach (Module m in Modules)
-							m.EffectChunk(E as Chunk, A as EntityRecord);
+							m.EffectChunk(C, Element as EntityRecord);
 				}
 			}
-			if (A is Dynamic)
-				_createdJoints.Add(A as Dynamic);
+			if (Element is Dynamic)
+				_createdJoints.Add(Element as Dynamic);
 		}
 
 		public bool ImportMap(out MapData Import, string MapName, Vector2 Offset, bool IsBaseMap, Action<MapElement> ElementHandler)
@@ -153,10 +153,10 @@ namespace DraveTo
 			AddModule(CameraModule);
 		}
 
-		public void AddModule(Module _m)
+		public void AddModule(Module NewModule)
 		{
-			Modules.Add(_m);
-			_m.Sim = this;
+			Modules.Add(NewModule);
+			NewModule.Sim = this;
 		}
 
 		public T GetModule<T>() where T : class
