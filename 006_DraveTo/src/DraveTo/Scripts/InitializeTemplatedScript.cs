@@ -16,31 +16,31 @@ namespace DraveTo.Scripts
     {
         public override void Initialize_NewItem(object Element, EditorStateInterface ESI)
         {
-            var B = (Element as TemplatedScript);
+            var Script = Element as TemplatedScript;
             // This attribute only works on TemplatedScript, so any other element throws.
-            if (B == null) throw new InvalidProgramException();
+            if (Script == null) throw new InvalidProgramException();
             // Clear drops every terminal and collected template node, so the reload starts from an
             // empty node.
-            B.Clear();
+            Script.Clear();
 
             Initialize_EditorLoad(Element, ESI);
         }
         public override void Initialize_EditorLoad(object Element, EditorStateInterface ESI)
         {
-            var B = (Element as TemplatedScript);
-            if (B == null) throw new InvalidProgramException();
+            var Script = Element as TemplatedScript;
+            if (Script == null) throw new InvalidProgramException();
             try
             {
                 // With no template name, the node keeps whatever terminals it already has, which
                 // is none after Clear.
-                if (string.IsNullOrEmpty(B.TemplateName))
+                if (string.IsNullOrEmpty(Script.TemplateName))
                     return;
 
                 // The template is read from the file named TemplateName plus ".map" in the
                 // editor's working directory.
-                B.Template = ESI.ReadMap(Path.Combine(ESI.WorkingDirectory(), B.TemplateName + ".map"));
+                Script.Template = ESI.ReadMap(Path.Combine(ESI.WorkingDirectory(), Script.TemplateName + ".map"));
 
-                B.EditorInitialize();
+                Script.EditorInitialize();
             }
             catch(Exception)
             {
@@ -104,9 +104,9 @@ namespace DraveTo.Scripts
         /// </summary>
         internal void EditorInitialize()
         {
-            foreach (var i in Template.Elements)
+            foreach (var Element in Template.Elements)
             {
-                ElementHandler(i);
+                ElementHandler(Element);
             }
 
             InputTerminalInfo.Clear();
@@ -151,17 +151,17 @@ namespace DraveTo.Scripts
             if (Element is ScriptNode == false)
                 throw new MustOnlyContainNodes();
             // Special nodes are collected in map order, and that order fixes the terminal indices.
-            if ((Element as ScriptNode) is TemplateInput)
+            if (Element is TemplateInput)
             {
-                TemplateInputs.Add((Element as ScriptNode) as TemplateInput);
+                TemplateInputs.Add(Element as TemplateInput);
             }
-            if ((Element as ScriptNode) is TemplateOutput)
+            if (Element is TemplateOutput)
             {
-                TemplateOutputs.Add((Element as ScriptNode) as TemplateOutput);
+                TemplateOutputs.Add(Element as TemplateOutput);
             }
-            if ((Element as ScriptNode) is TemplateReference)
+            if (Element is TemplateReference)
             {
-                TemplateReferences.Add((Element as ScriptNode) as TemplateReference);
+                TemplateReferences.Add(Element as TemplateReference);
             }
         }
         new public void EnumerateTargets(List<InputTerminal> Inputs, List<ReferenceTarget> Targets)
@@ -209,11 +209,11 @@ namespace DraveTo.Scripts
 
             // Links to placeholders are redirected to the outer terminal at the same index. A node
             // that referenced the second TemplateReference gets ReferenceTerminals[1].Target.
-            foreach (var i in Template.Elements)
+            foreach (var Element in Template.Elements)
             {
-                // SN is never null here, because ElementHandler already rejected non-nodes.
-                ScriptNode SN = i as ScriptNode;
-                foreach (var Referer in SN.ReferenceTerminals)
+                // Node is never null here, because ElementHandler already rejected non-nodes.
+                ScriptNode Node = Element as ScriptNode;
+                foreach (var Referer in Node.ReferenceTerminals)
                 {
                     for (int c = 0; c < TemplateReferences.Count; ++c)
                     {
@@ -223,7 +223,7 @@ namespace DraveTo.Scripts
                         }
                     }
                 }
-                foreach (var Outputter in SN.OutputTerminals)
+                foreach (var Outputter in Node.OutputTerminals)
                 {
                     for (int c = 0; c < TemplateOutputs.Count; ++c)
                     {
