@@ -22,8 +22,7 @@ namespace DraveTo.Scripts
 		/// </summary>
 		public override void FireTerminal(int InputID, ScriptPayload Payload)
 		{
-			var Physics = Sim.GetModule<PhysicsModule>();
-			Physics.AddMover(this, Payload);
+			Sim.GetModule<PhysicsModule>().AddMover(this, Payload);
 		}
 
 	}

@@ -25,13 +25,13 @@ namespace DraveTo.Scripts
 		/// </summary>
 		public override void FireTerminal(int InputID, ScriptPayload Payload)
 		{
-			var tEnt = ReferenceTerminals[0].GetTarget(Payload) as EntityRecord;
-			if (tEnt == null)
+			var Entity = ReferenceTerminals[0].GetTarget(Payload) as EntityRecord;
+			if (Entity == null)
 				return;
-			Physics tActor = tEnt.GetComponent<Physics>();
+			Physics PhysicsComponent = Entity.GetComponent<Physics>();
 
-			if (tActor != null && tActor.PhysicsBody != null)
-				tActor.PhysicsBody.ApplyLinearImpulse(Direction, tActor.PhysicsBody.Position);
+			if (PhysicsComponent != null && PhysicsComponent.PhysicsBody != null)
+				PhysicsComponent.PhysicsBody.ApplyLinearImpulse(Direction, PhysicsComponent.PhysicsBody.Position);
 		}
 	}
 }

@@ -24,7 +24,7 @@ namespace DraveTo.Scripts
         {
             // Every output fires with the same payload, One through Four, and the input ID is
             // ignored.
-            foreach (var i in OutputTerminals) i.Fire(Payload);
+            foreach (var Terminal in OutputTerminals) Terminal.Fire(Payload);
         }
 
     }

@@ -71,11 +71,11 @@ namespace DraveTo.Scripts
 
 			if (Entity != null)
 			{
-				foreach (var elm in Entity.AttachedElements)
+				foreach (var Element in Entity.AttachedElements)
 				{
-					if (elm is TexturedObject && (elm as TexturedObject).Texture == Texture)
+					if (Element is TexturedObject && (Element as TexturedObject).Texture == Texture)
 					{
-						(elm as TexturedObject).SetTexture(ChangeTo, texture);
+						(Element as TexturedObject).SetTexture(ChangeTo, texture);
 					}
 				}
 			}				
