@@ -49,23 +49,23 @@ namespace DraveTo
 			if (Node.ReferenceTerminals[0].Target is EntityRecord)
 			{
 				EntityRecord Entity = Node.ReferenceTerminals[0].GetTarget(Payload) as EntityRecord;
-				Mover NewMover = null;
+				Mover EntityMover = null;
 				foreach (Mover m in Movers)
 				{
 					// The object casts force a reference comparison.
 					if ((object)m.Entity == (object)Entity)
-						NewMover = m;
+						EntityMover = m;
 				}
-				if (NewMover == null)
+				if (EntityMover == null)
 				{
-					NewMover = new Mover() { Entity = Entity };
-					Movers.Add(NewMover);
+					EntityMover = new Mover() { Entity = Entity };
+					Movers.Add(EntityMover);
 				}
 				
-				NewMover.Originator = Node;
-				NewMover.Payload = Payload;
-				NewMover.Destination = Node.ReferenceTerminals[1].GetTarget(Payload) as Waypoint;
-				NewMover.Delay = 0;
+				EntityMover.Originator = Node;
+				EntityMover.Payload = Payload;
+				EntityMover.Destination = Node.ReferenceTerminals[1].GetTarget(Payload) as Waypoint;
+				EntityMover.Delay = 0;
 				Node.OutputTerminals[0].Fire(Payload, -1);
 			}
 		}
@@ -326,16 +326,16 @@ namespace DraveTo
 
 				// A CenterSensor fires only when the trigger body's position lies inside its
 				// polygon.
-				bool DoIt = true;
+				bool Deliver = true;
 				{
-					var T = A as PolygonPhysics;
-					if (T != null && T.PhysicsType == PolygonPhysicsType.CenterSensor)
+					var Polygon = A as PolygonPhysics;
+					if (Polygon != null && Polygon.PhysicsType == PolygonPhysicsType.CenterSensor)
 					{
-						DoIt = T.TestPoint(B.PhysicsBody.GetPosition());
+						Deliver = Polygon.TestPoint(B.PhysicsBody.GetPosition());
 					}
 				}
 
-				if (DoIt)
+				if (Deliver)
 				{
 					A.OnContact(B, Vector2.Zero, Vector2.Zero);
 				}
