@@ -71,9 +71,9 @@ namespace DraveTo
 		{
 			// Me is kept across CopyProperties, so the component stays attached to its own entity
 			// even when To belongs to another.
-			EntityRecord Tmp = Me;
+			EntityRecord Owner = Me;
 			CopyProperties(To);
-			Me = Tmp;
+			Me = Owner;
 		}
 	}
 }

@@ -24,10 +24,10 @@ namespace DraveTo.Scripts
             ReferenceTarget Target = ReferenceTerminals[0].GetTarget(Payload);
             if(Target is Dynamic)
             {
-                Dynamic Din = Target as Dynamic;
+                Dynamic DynamicTarget = Target as Dynamic;
                 // Only revolute joints are toggled; a non-Dynamic target or any other joint type
                 // does nothing.
-                RevoluteJoint Joint = Din.Joint as RevoluteJoint;
+                RevoluteJoint Joint = DynamicTarget.Joint as RevoluteJoint;
 
                 if(Joint != null)
                 {
