@@ -98,13 +98,12 @@ namespace DraveTo
                         }
                         // The comparer is created on every lookup and needs a public parameterless
                         // constructor.
-                        object Search = Activator.CreateInstance((Tweak as TweakableCollectionAttribute).ComparerType);
-                        TweakableCollectionSearch SearchAsAssoc = Search as TweakableCollectionSearch;
-                        if (SearchAsAssoc == null)
+                        TweakableCollectionSearch Searcher = Activator.CreateInstance((Tweak as TweakableCollectionAttribute).ComparerType) as TweakableCollectionSearch;
+                        if (Searcher == null)
                         {
                             return null;
                         }
-                        object ActualObject = SearchAsAssoc.Search(Field.GetValue(On), Tokens[StartIndex + 1]);
+                        object ActualObject = Searcher.Search(Field.GetValue(On), Tokens[StartIndex + 1]);
                         if (ActualObject == null)
                         {
                             return null;
