@@ -9,10 +9,10 @@ namespace DraveTo
 {
 	class EntityListSearcher : TweakableCollectionSearch
 	{
-		public object Search(object Collection, string str)
+		public object Search(object Collection, string Key)
 		{
 			foreach (EntityRecord E in Collection as List<EntityRecord>)
-				if (String.Compare(E.Name, str) == 0)
+				if (String.Compare(E.Name, Key) == 0)
 					return E;
 			return null;
 		}

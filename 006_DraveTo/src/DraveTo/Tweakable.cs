@@ -171,18 +171,18 @@ namespace DraveTo
     public class TweakableProperty : Tweakable
     {
         PropertyInfo Property;
-        object _object;
-        public TweakableProperty(PropertyInfo Property, object _object)
+        object Owner;
+        public TweakableProperty(PropertyInfo Property, object Owner)
         {
             this.Property = Property;
-            this._object = _object;
+            this.Owner = Owner;
         }
 
         public override string GetValue()
         {
             // A null value gives null. Other values must be convertible to string through
             // Convert.ChangeType.
-            return Convert.ChangeType(Property.GetValue(_object, null), typeof(string)) as string;
+            return Convert.ChangeType(Property.GetValue(Owner, null), typeof(string)) as string;
         }
 
         public override void SetValue(string NewValue)
@@ -190,7 +190,7 @@ namespace DraveTo
             // Convert.ChangeType uses the current culture, so the same number text can parse
             // differently on different machines. A type without IConvertible throws
             // InvalidCastException.
-            Property.SetValue(_object, Convert.ChangeType(NewValue, Property.PropertyType), null);
+            Property.SetValue(Owner, Convert.ChangeType(NewValue, Property.PropertyType), null);
         }
     }
 
@@ -200,22 +200,22 @@ namespace DraveTo
     public class TweakableField : Tweakable
     {
         FieldInfo Field;
-        object _object;
-        public TweakableField(FieldInfo Field, object _object)
+        object Owner;
+        public TweakableField(FieldInfo Field, object Owner)
         {
             this.Field = Field;
-            this._object = _object;
+            this.Owner = Owner;
         }
 
         public override string GetValue()
         {
-            return Convert.ChangeType(Field.GetValue(_object), typeof(string)) as string;
+            return Convert.ChangeType(Field.GetValue(Owner), typeof(string)) as string;
         }
 
         public override void SetValue(string NewValue)
         {
             // Follows the same conversion rules as TweakableProperty.SetValue.
-            Field.SetValue(_object, Convert.ChangeType(NewValue, Field.FieldType));
+            Field.SetValue(Owner, Convert.ChangeType(NewValue, Field.FieldType));
         }
     }
 }

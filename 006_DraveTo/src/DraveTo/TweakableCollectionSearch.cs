@@ -12,6 +12,6 @@ namespace DraveTo
 	/// </summary>
 	public interface TweakableCollectionSearch
 	{
-		object Search(object Collection, string str);
+		object Search(object Collection, string Key);
 	}
 }
