@@ -13,7 +13,7 @@ namespace DraveTo
 
 		public int Count { get { return _front.Count; } }
 
-		public T this[int _index] { get { return _front[_index]; } }
+		public T this[int Index] { get { return _front[Index]; } }
 
 		public void Swap()
 		{
@@ -27,9 +27,9 @@ namespace DraveTo
 			_front.Clear();
 		}
 
-		public void Add(T _t)
+		public void Add(T Item)
 		{
-			_back.Add(_t);
+			_back.Add(Item);
 		}
 	}
 }
