@@ -8,12 +8,12 @@ namespace Ralrarex.MapEditor
 	{	
 		static float Sin( float angle )
 		{
-			return (float)System.Math.Sin( (double)angle );
+			return (float)System.Math.Sin( angle );
 		}
 		
 		static float Cos( float angle )
 		{
-			return (float)System.Math.Cos( (double)angle );
+			return (float)System.Math.Cos( angle );
 		}
 		
 		public static EditorPolygon CreateGear( float radius, int numberOfTeeth, float tipPercentage, float toothHeight )
@@ -21,7 +21,7 @@ namespace Ralrarex.MapEditor
 			EditorPolygon Output = new EditorPolygon();
 			
 			// One tooth plus gap per step: 8 teeth gives a step of about 0.785 radians.
-			float teethAngle = MathHelper.TwoPi / (float)numberOfTeeth;
+			float teethAngle = MathHelper.TwoPi / numberOfTeeth;
 			// tipPercentage 1 makes the tip half the step; 0 makes a pointed tip.
 			float toothAngle = teethAngle / 2.0f * tipPercentage;
 			// Whatever the tip leaves is split evenly into the rise and the fall of each tooth.
