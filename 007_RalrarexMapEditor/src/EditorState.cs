@@ -344,12 +344,12 @@ namespace Ralrarex.MapEditor
                         }
                         if ((Selected.Type == Selection.Types.EntityElement || Selected.Type == Selection.Types.Vertex) && Selected.TopIndex == i && Selected.MiddleIndex == j)
                         {
-                            HasVerticies eX = Record.AttachedElements[j] as HasVerticies;
-                            if (eX != null)
+                            HasVerticies Vertices = Record.AttachedElements[j] as HasVerticies;
+                            if (Vertices != null)
                             {
-                                for (int k = 0; k < eX.Count; k++)
+                                for (int k = 0; k < Vertices.Count; k++)
                                 {
-                                    if (PointInItem(new Vector2(1, 1), eX[k].Position, RelativePosition))
+                                    if (PointInItem(new Vector2(1, 1), Vertices[k].Position, RelativePosition))
                                     {
                                         Selections.Add(new Selection(Selection.Types.Vertex, i, j, k));
                                     }
@@ -360,14 +360,14 @@ namespace Ralrarex.MapEditor
                 }
                 else if (Element is Dynamic)
                 {
-                    Dynamic dX = Element as Dynamic;
+                    Dynamic Dyn = Element as Dynamic;
                     if (PointInItem(Element.GetDimensions(), Element.GetPosition(), Position))
                     {
                         Selections.Add(new Selection(Selection.Types.MapElement, i, 0, 0));
                     }
-                    for (int j = 0; j < dX.Anchors.Count; j++)
+                    for (int j = 0; j < Dyn.Anchors.Count; j++)
                     {
-                        if (PointInItem(new Vector2(1,1), dX.Anchors[j].Position, Position))
+                        if (PointInItem(new Vector2(1,1), Dyn.Anchors[j].Position, Position))
                         {
                             Selections.Add(new Selection(Selection.Types.Anchor, i, j, 0));
                         }
@@ -469,8 +469,7 @@ namespace Ralrarex.MapEditor
         /// </summary>
         public string GetRelativeResourceName(string FileName)
         {
-            string tmp_directory = FileName.Substring(0, Directory.Length);
-            if (tmp_directory != Directory)
+            if (FileName.Substring(0, Directory.Length) != Directory)
             {
                 throw new InvalidProgramException("Resources must be in subdir.");
             }
@@ -588,8 +587,7 @@ namespace Ralrarex.MapEditor
         private static string PrepareConfigFile()
         {
             System.IO.Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrarex", "Editor"));
-            string configLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrarex", "Editor", "config.txt");
-            return configLocation;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrarex", "Editor", "config.txt");
         }
 
         /// <summary>
