@@ -59,13 +59,13 @@ namespace Ralrarex.MapEditor.Operations
                         (ES.Map.Elements[_object.TopIndex] as EntityRecord).AttachedElements.RemoveAt(_object.MiddleIndex);
                         break;
                     case Selection.Types.Vertex:
-                        EditorPolygon p_entity = ES.GetMiddleObject(_object) as EditorPolygon;
-                        if (p_entity == null)
+                        EditorPolygon Polygon = ES.GetMiddleObject(_object) as EditorPolygon;
+                        if (Polygon == null)
                             return ReturnCode.DoNotAddToUndoStack;
-                        p_entity.RemoveAt(_object.BottomIndex);
+                        Polygon.RemoveAt(_object.BottomIndex);
                         // The decomposed shape depends on the vertex list, so the cache must be
                         // dropped after any vertex change.
-                        p_entity.ClearDecomposedCache();
+                        Polygon.ClearDecomposedCache();
                         break;
                     default: // abort
                         return ReturnCode.DoNotAddToUndoStack;
