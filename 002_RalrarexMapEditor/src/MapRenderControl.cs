@@ -345,9 +345,8 @@ namespace Ralrarex.MapEditor
                     // are drawn after EndScene with a plain SpriteBatch.
                     SpriteBatch.Begin();
 
-                    foreach (ScreenLabel i in Labels)
+                    foreach (ScreenLabel L in Labels)
                     {
-                        ScreenLabel L = i;
                         Vector2 Size = LabelFont.MeasureString(L.Text);
                         // Font scale is zoom/16, so text is drawn at native size at zoom 16 and at
                         // half size at zoom 8. RealSize is the on-screen size. Pad is 8 pixels at
@@ -679,19 +678,19 @@ namespace Ralrarex.MapEditor
                 // This relies on InputState not already being DraggingTerminal on entry.
                 if (InputState != InputStates.DraggingTerminal)
                 {
-                    List<Data.ReferenceTerminal> Outputs2 = Thing.ReferenceTerminals;
-                    for (int i = 0; i < Outputs2.Count; i++)
+                    List<Data.ReferenceTerminal> References = Thing.ReferenceTerminals;
+                    for (int i = 0; i < References.Count; i++)
                     {
                         Vector2 Offset = Thing.GetReferenceOffset(i);
                         Vector2 WorldPos = Thing.GetWorldPosition();
                         if (EditorState.PointInItem(new Vector2(1), WorldPos + Offset, EditorState.RawMousePosition))
                         {
-                            SourceReference = Outputs2[i];
+                            SourceReference = References[i];
                             SourceTerminalType = Thing.ReferenceTerminalInfo[i].Type;
                             TerminalSourcePosition = WorldPos + Offset;
                             TerminalDragEndpoint = EditorState.RawMousePosition;
                             TerminalDragVisualEndpoint = EditorState.RawMousePosition;
-                            i = Outputs2.Count;
+                            i = References.Count;
                             InputState = InputStates.DraggingReference;
                         }
                     }
@@ -1010,13 +1009,13 @@ namespace Ralrarex.MapEditor
                     for (int j = 0; j < N.InputTerminals.Count; j++)
                     {
                         InputTerminal T = N.InputTerminals[j];
-                        Vector2 Position2 = N.GetWorldPosition() + N.GetInputOffset(T.LocalID);
-                        float Dist = (Position2 - Point).Length();
+                        Vector2 TerminalPosition = N.GetWorldPosition() + N.GetInputOffset(T.LocalID);
+                        float Dist = (TerminalPosition - Point).Length();
                         if (Best == null || Dist < BestDist)
                         {
                             BestDist = Dist;
                             Best = T;
-                            Position = Position2;
+                            Position = TerminalPosition;
                             TerminalName = N.InputTerminalInfo[j].Name;
                         }
                     }
@@ -1034,13 +1033,13 @@ namespace Ralrarex.MapEditor
                             for (int j = 0; j < N2.InputTerminals.Count; j++)
                             {
                                 InputTerminal T = N2.InputTerminals[j];
-                                Vector2 Position2 = N2.GetWorldPosition() + N2.GetInputOffset(T.LocalID);
-                                float Dist = (Position2 - Point).Length();
+                                Vector2 TerminalPosition = N2.GetWorldPosition() + N2.GetInputOffset(T.LocalID);
+                                float Dist = (TerminalPosition - Point).Length();
                                 if (Best == null || Dist < BestDist)
                                 {
                                     BestDist = Dist;
                                     Best = T;
-                                    Position = Position2;
+                                    Position = TerminalPosition;
                                     TerminalName = N2.InputTerminalInfo[j].Name;
                                 }
                             }
