@@ -63,8 +63,7 @@ namespace Ralrarex.MapEditor
         public void AddContent(string filename, string name, string importer, string processor)
         {
             // Only the first returned item gets the metadata below.
-            IList<ProjectItem> Items = Project.AddItem("Compile", filename);
-            ProjectItem Item = Items[0];
+            ProjectItem Item = Project.AddItem("Compile", filename)[0];
 
             // Link keeps just the file name, so the item appears without its source folders.
             Item.SetMetadataValue("Link", Path.GetFileName(filename));
