@@ -162,13 +162,9 @@ namespace Ralrarex.MapEditor.Controls
         /// </summary>
         private void EnumerateHelpDirectory(string Directory, TreeNodeCollection ParentNode)
         {
-            string[] Entries = System.IO.Directory.GetFileSystemEntries(Directory);
-
-            foreach (string Entry in Entries)
+            foreach (string Entry in System.IO.Directory.GetFileSystemEntries(Directory))
             {
-                var Attrb = System.IO.File.GetAttributes(Entry);
-
-                if ((Attrb & System.IO.FileAttributes.Directory) != 0)
+                if ((System.IO.File.GetAttributes(Entry) & System.IO.FileAttributes.Directory) != 0)
                 {
                     TreeNode Node = new TreeNode(System.IO.Path.GetFileName(Entry));
                     // Tag holds the URL that is opened when the node is clicked.
