@@ -97,11 +97,11 @@ namespace Ralrarex.MapEditor
                 ///Then zoom is set to the old zoom + the scale factor. It is constrained between
                 ///a minimum and a maximum.</remarks>
                 case InputStates.Zoom:
-                	Vector2 NewZoom = new Vector2(Args.X, Args.Y) - DragStart;
-                    float Scale = NewZoom.Length();
+                	Vector2 Drag = new Vector2(Args.X, Args.Y) - DragStart;
+                    float Scale = Drag.Length();
                     // Dragging down zooms out and dragging up zooms in; the distance alone sets
                     // the size of the change.
-                    if(NewZoom.Y > 0) Scale *= -1;
+                    if(Drag.Y > 0) Scale *= -1;
                     // Each 100 pixels of drag changes zoom by 1; a 300 pixel drag upward from zoom
                     // 2 gives 5.
                     Scale *= .01f;
