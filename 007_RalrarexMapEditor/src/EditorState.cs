@@ -189,8 +189,7 @@ namespace Ralrarex.MapEditor
             string Text = null;
             if (Element is ScriptNode)
             {
-                ScriptNode node = Element as ScriptNode;
-                Text = node.Name;
+                Text = (Element as ScriptNode).Name;
             }
             if (string.IsNullOrEmpty(Text))
             {
@@ -415,8 +414,7 @@ namespace Ralrarex.MapEditor
             if (Operations.Count > 0)
             {
                 Changes = true;
-                Operation op = Operations[Operations.Count - 1];
-                op.Undo(this);
+                Operations[Operations.Count - 1].Undo(this);
                 Operations.RemoveAt(Operations.Count - 1);
                 if (OnOperationStackChange != null) { OnOperationStackChange(Operations); }
             }
@@ -651,15 +649,15 @@ namespace Ralrarex.MapEditor
             // The elements name their textures by asset name: the file of each name under the new
             // map's folder is rebuilt, and TextureTable is refilled in step with Textures. A name
             // with no such file keeps its pattern (name.*) and gets an empty slot.
-            List<string> TmpList = new List<string>();
+            List<string> TextureFiles = new List<string>();
             foreach (string Pattern in Map.Elements.OfType<EntityRecord>().SelectMany(E => E.AttachedElements).OfType<TexturedObject>()
                 .Where(T => !string.IsNullOrEmpty(T.Texture)).Select(T => T.Texture + ".*").Distinct())
             {
                 string[] Found = System.IO.Directory.Exists(Path.GetDirectoryName(Path.Combine(Directory, Pattern))) ? System.IO.Directory.GetFiles(Directory, Pattern) : new string[0];
-                TmpList.Add(Found.Length > 0 ? GetRelativeResourceName(Found[0]) : Pattern);
+                TextureFiles.Add(Found.Length > 0 ? GetRelativeResourceName(Found[0]) : Pattern);
             }
             Textures.Clear();
-            LoadTexturesRelative(TmpList);
+            LoadTexturesRelative(TextureFiles);
 
             /*****************************
              * POST PROCESS
