@@ -250,9 +250,9 @@ namespace Ralrarex.MapEditor
                     // line width is 1 / zoom in world units, for example 0.125 at zoom 8.
                     if (EditorState._config.ShowGrid)
                     {
-                        Vector4 VBlue = Color.DarkSalmon.ToVector4();
-                        VBlue.W = 0.33f;
-                        RenderContext.Color = VBlue;
+                        Vector4 GridColor = Color.DarkSalmon.ToVector4();
+                        GridColor.W = 0.33f;
+                        RenderContext.Color = GridColor;
                         RenderContext.DrawGrid(Vector2.Zero, Vector2.UnitX * EditorState._config.GridSpacing.X, Vector2.UnitY * EditorState._config.GridSpacing.Y, EditorState._config.GridSize, 1f / EditorState.Camera.zoom);
 
                     }
@@ -264,15 +264,14 @@ namespace Ralrarex.MapEditor
 
 
                 SpriteBatch.Begin();
-                foreach (var _Label in Labels)
+                foreach (ScreenLabel Label in Labels)
                 {
-                    ScreenLabel Label = _Label;
                     Vector2 Dimentions = LabelFont.MeasureString(Label.Text);
                     // Label size follows the camera zoom, with 16 as the 1:1 point. At the default
                     // zoom of 8, text is drawn at half size and the gap from the anchor is 8 * 8 /
                     // 16 = 4 pixels.
                     Vector2 ScaledDimentions = Dimentions * EditorState.Camera.zoom / 16.0f;
-                    float ScaledSpacing = ((float)8 * EditorState.Camera.zoom / 16.0f);
+                    float ScaledSpacing = (8 * EditorState.Camera.zoom / 16.0f);
                     switch (Label.Type)
                     {
                         case LabelType.FollowingCursor:
@@ -327,7 +326,7 @@ namespace Ralrarex.MapEditor
                                 Label.Text,
                                 Label.Position + new Vector2(0, -ScaledSpacing),
                                 Color.White,
-                                90 * 3.141592654f / 180.0f,
+                                90 * MathHelper.Pi / 180.0f,
                                 new Vector2(Dimentions.X, Dimentions.Y / 2),
                                 EditorState.Camera.zoom / 16.0f,
                                 SpriteEffects.None,

@@ -47,7 +47,7 @@ namespace Ralrarex.MapEditor.Operations
             // an entity at (2,1) gets (3,4).
             Grid.Position = Position - ES.Map.Elements[Selected.TopIndex].GetPosition();
             // The scale is set to the width in tiles.
-            Grid.Scale = (float)Width;
+            Grid.Scale = Width;
             Grid.Angle = 0;
 
             Entity.AttachedElements.Add(Grid);

@@ -38,7 +38,7 @@ namespace Ralrarex.MapEditor.Operations
         /// </summary>
         public float SnapRotation(float r)
         {
-            return Data.SnapHelper.Snap(r, MathHelper.ToRadians((float)ES._config.RotationSnapIncrement));
+            return Data.SnapHelper.Snap(r, MathHelper.ToRadians(ES._config.RotationSnapIncrement));
         }
     }
 }
