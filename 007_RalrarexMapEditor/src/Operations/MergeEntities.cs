@@ -68,9 +68,9 @@ namespace Ralrarex.MapEditor.Operations
     		}
     		
     		// The merged list holds A's components first, then B's, in their original order.
-    		List<EntityElement> List = new List<EntityElement>();
-    		List.AddRange(ElementsA);
-    		List.AddRange(ElementsB);
+    		List<EntityElement> Merged = new List<EntityElement>();
+    		Merged.AddRange(ElementsA);
+    		Merged.AddRange(ElementsB);
     		
     		// B's components are shifted by the offset between the two entity positions so they
     		// keep their place in the world when they belong to A.
@@ -83,7 +83,7 @@ namespace Ralrarex.MapEditor.Operations
     			}
     		}
     		// Every component now points back to A, including those moved from B.
-    		EntityA.AttachedElements = List;
+    		EntityA.AttachedElements = Merged;
     		foreach(EntityElement Item in EntityA.AttachedElements)
     			if(Item is EntityComponent)
     				(Item as EntityComponent).Me = EntityA;
