@@ -36,7 +36,7 @@ namespace Ralrarex.MapEditor
 
             // The right panel holds Entities, Properties and Build. The bottom panel holds Output,
             // Config and Undo Stack.
-            IDockingPanel TopPanel = Panels[DockingType.RightDocked].InsertPanel(0);
+            IDockingPanel RightPanel = Panels[DockingType.RightDocked].InsertPanel(0);
             IDockingPanel BottomPanel = Panels[DockingType.BottomDocked].InsertPanel(0);
 
             // Initialize output control
@@ -52,7 +52,7 @@ namespace Ralrarex.MapEditor
 
             // Initialize EntityList
             EntityListControl = new EntityList();
-            EntityListDock = TopPanel.DockedControls.Add("Entities", EntityListControl);
+            EntityListDock = RightPanel.DockedControls.Add("Entities", EntityListControl);
             EntityListDock.AutoHide = true;
 
             // Initialize OperationList
@@ -62,12 +62,12 @@ namespace Ralrarex.MapEditor
 
             // Initialize Properties
             PropertiesControl = new Controls.Properties();
-            PropertiesDock = TopPanel.DockedControls.Add("Properties", PropertiesControl);
+            PropertiesDock = RightPanel.DockedControls.Add("Properties", PropertiesControl);
             PropertiesDock.AutoHide = true;
 
             // Initialize Build
             BuildControl = new BuildDialog();
-            BuildDock = TopPanel.DockedControls.Add("Build", BuildControl);
+            BuildDock = RightPanel.DockedControls.Add("Build", BuildControl);
             BuildDock.AutoHide = true;
         }
 
