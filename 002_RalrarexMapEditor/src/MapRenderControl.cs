@@ -547,14 +547,14 @@ namespace Ralrarex.MapEditor
                 Translatable t = Owner as Translatable;
                 if (t != null)
                 {
-                    object o = t.PrepareToTranslate();
+                    object TranslationTag = t.PrepareToTranslate();
                     if (t is Vertex)
                     {
-                        VertexTranslateTag vtt = o as VertexTranslateTag;
+                        VertexTranslateTag vtt = TranslationTag as VertexTranslateTag;
                         vtt.Owner = EditorState.GetSelectionObject(new Selection(Selection.Types.EntityElement, sel.TopIndex, sel.MiddleIndex, 0)) as HasVerticies;
                     }
 
-                    MultiSelectTransforms.Add(new TransformItem() { TransformationTag = o, Transformee = t });
+                    MultiSelectTransforms.Add(new TransformItem() { TransformationTag = TranslationTag, Transformee = t });
                 }
             }
 
