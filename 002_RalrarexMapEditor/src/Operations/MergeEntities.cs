@@ -48,8 +48,8 @@ namespace Ralrarex.MapEditor.Operations
             {
                 if (x is Translatable)
                 {
-                    object input = (x as Translatable).PrepareToTranslate();
-                    (x as Translatable).ApplyTranslation(input, EntityB.Position - EntityA.Position);
+                    object State = (x as Translatable).PrepareToTranslate();
+                    (x as Translatable).ApplyTranslation(State, EntityB.Position - EntityA.Position);
                 }
             }
 
@@ -86,8 +86,8 @@ namespace Ralrarex.MapEditor.Operations
             {
                 if (x is Translatable)
                 {
-                    object input = (x as Translatable).PrepareToTranslate();
-                    (x as Translatable).ApplyTranslation(input, EntityA.Position - EntityB.Position);
+                    object State = (x as Translatable).PrepareToTranslate();
+                    (x as Translatable).ApplyTranslation(State, EntityA.Position - EntityB.Position);
                 }
             }
 
