@@ -362,15 +362,15 @@ namespace Ralrarex.MapEditor
 
         private void DrawSelection(Selection Selected, SelectionType Type)
         {
-            Object obj = EditorState.GetTopObject(Selected);
+            Object Owner = EditorState.GetTopObject(Selected);
             // Selection types without a case here draw nothing.
             switch (Selected.Type)
             {
                case Selection.Types.MapElement:
-                    (obj as EditorDrawable).Draw(Selected.TopIndex, DrawData, Type);
+                    (Owner as EditorDrawable).Draw(Selected.TopIndex, DrawData, Type);
                     break;
                case Selection.Types.Dynamic:
-                    Dynamic dyn = obj as Dynamic;
+                    Dynamic dyn = Owner as Dynamic;
                     // Only the active selection redraws its whole parent as Selected.
                     // Multi-selected entries draw just their anchor, attachment or vertex
                     // highlight.
@@ -380,13 +380,13 @@ namespace Ralrarex.MapEditor
                     break;
                 case Selection.Types.EntityRecordAttachment:
                     if (Type == SelectionType.ActiveSelection)
-                        (obj as EditorDrawable).Draw(Selected.TopIndex, DrawData, SelectionType.Selected);
-                    (obj as EntityRecord).DrawSelectedAttachment(DrawData, Selected.MiddleIndex, Type);
+                        (Owner as EditorDrawable).Draw(Selected.TopIndex, DrawData, SelectionType.Selected);
+                    (Owner as EntityRecord).DrawSelectedAttachment(DrawData, Selected.MiddleIndex, Type);
                     break;
                 case Selection.Types.EntityRecordAttachmentVertex:
                     if (Type == SelectionType.ActiveSelection)
-                        (obj as EditorDrawable).Draw(Selected.TopIndex, DrawData, SelectionType.Selected);
-                    (obj as EntityRecord).DrawVertexSelection(DrawData, Selected.MiddleIndex, Selected.BottomIndex, Type);
+                        (Owner as EditorDrawable).Draw(Selected.TopIndex, DrawData, SelectionType.Selected);
+                    (Owner as EntityRecord).DrawVertexSelection(DrawData, Selected.MiddleIndex, Selected.BottomIndex, Type);
                     break;
             }
         }
