@@ -465,11 +465,11 @@ namespace Ralrarex.MapEditor
 
             foreach (Selection Select in EditorState.MultiSelection)
             {
-                object Obj = EditorState.GetSelectionObject(Select);
-                if (Obj as Translatable != null)
+                object Owner = EditorState.GetSelectionObject(Select);
+                if (Owner as Translatable != null)
                 {
-                    object Tag = (Obj as Translatable).PrepareToTranslate();
-                    if (Obj is Vertex)
+                    object Tag = (Owner as Translatable).PrepareToTranslate();
+                    if (Owner is Vertex)
                     {
                         // A vertex's tag needs the polygon that owns it. That polygon is fetched
                         // by reusing the vertex's top and middle indices as an
@@ -479,7 +479,7 @@ namespace Ralrarex.MapEditor
                     }
 
 
-                    MultiSelectTransforms.Add(new TransformItem() { TransformationTag = Tag, Transformee = Obj as Translatable });
+                    MultiSelectTransforms.Add(new TransformItem() { TransformationTag = Tag, Transformee = Owner as Translatable });
                 }
             }
 
