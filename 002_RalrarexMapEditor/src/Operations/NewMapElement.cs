@@ -36,11 +36,11 @@ namespace Ralrarex.MapEditor.Operations
 
             // Initializers run after the element is in the map and the tree and is selected.
             object[] Attributes = ElementType.GetCustomAttributes(true);
-            foreach (object Ob in Attributes)
+            foreach (object Attribute in Attributes)
             {
-                if (Ob is EditorInitializationAttribute)
+                if (Attribute is EditorInitializationAttribute)
                 {
-                    (Ob as EditorInitializationAttribute).Initialize_NewItem(Element, new EditorStateInterface(ES));
+                    (Attribute as EditorInitializationAttribute).Initialize_NewItem(Element, new EditorStateInterface(ES));
                 }
             }
 
