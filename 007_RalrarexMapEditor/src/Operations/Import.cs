@@ -76,11 +76,11 @@ namespace Ralrarex.MapEditor.Operations
                     if (NeedsLoading && Element is EntityRecord)
                     {
                         EntityRecord Record = Element as EntityRecord;
-                        foreach (EntityElement Eel in Record.AttachedElements)
+                        foreach (EntityElement Attached in Record.AttachedElements)
                         {
-                            if (Eel is TexturedObject)
+                            if (Attached is TexturedObject)
                             {
-                                TexturedObject Tex = Eel as TexturedObject;
+                                TexturedObject Tex = Attached as TexturedObject;
                                 int Index = Tex.GetTexture();
 
                                 if (Index != -1)
