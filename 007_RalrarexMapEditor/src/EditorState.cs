@@ -189,8 +189,7 @@ namespace Ralrarex.MapEditor
             string Text = null;
             if (Element is ScriptNode)
             {
-                ScriptNode node = Element as ScriptNode;
-                Text = node.Name;
+                Text = (Element as ScriptNode).Name;
             }
             if (string.IsNullOrEmpty(Text))
             {
@@ -344,12 +343,12 @@ namespace Ralrarex.MapEditor
                         }
                         if ((Selected.Type == Selection.Types.EntityElement || Selected.Type == Selection.Types.Vertex) && Selected.TopIndex == i && Selected.MiddleIndex == j)
                         {
-                            HasVerticies eX = Record.AttachedElements[j] as HasVerticies;
-                            if (eX != null)
+                            HasVerticies Vertices = Record.AttachedElements[j] as HasVerticies;
+                            if (Vertices != null)
                             {
-                                for (int k = 0; k < eX.Count; k++)
+                                for (int k = 0; k < Vertices.Count; k++)
                                 {
-                                    if (PointInItem(new Vector2(1, 1), eX[k].Position, RelativePosition))
+                                    if (PointInItem(new Vector2(1, 1), Vertices[k].Position, RelativePosition))
                                     {
                                         Selections.Add(new Selection(Selection.Types.Vertex, i, j, k));
                                     }
@@ -360,14 +359,14 @@ namespace Ralrarex.MapEditor
                 }
                 else if (Element is Dynamic)
                 {
-                    Dynamic dX = Element as Dynamic;
+                    Dynamic Dyn = Element as Dynamic;
                     if (PointInItem(Element.GetDimensions(), Element.GetPosition(), Position))
                     {
                         Selections.Add(new Selection(Selection.Types.MapElement, i, 0, 0));
                     }
-                    for (int j = 0; j < dX.Anchors.Count; j++)
+                    for (int j = 0; j < Dyn.Anchors.Count; j++)
                     {
-                        if (PointInItem(new Vector2(1,1), dX.Anchors[j].Position, Position))
+                        if (PointInItem(new Vector2(1,1), Dyn.Anchors[j].Position, Position))
                         {
                             Selections.Add(new Selection(Selection.Types.Anchor, i, j, 0));
                         }
@@ -415,8 +414,7 @@ namespace Ralrarex.MapEditor
             if (Operations.Count > 0)
             {
                 Changes = true;
-                Operation op = Operations[Operations.Count - 1];
-                op.Undo(this);
+                Operations[Operations.Count - 1].Undo(this);
                 Operations.RemoveAt(Operations.Count - 1);
                 if (OnOperationStackChange != null) { OnOperationStackChange(Operations); }
             }
@@ -469,8 +467,7 @@ namespace Ralrarex.MapEditor
         /// </summary>
         public string GetRelativeResourceName(string FileName)
         {
-            string tmp_directory = FileName.Substring(0, Directory.Length);
-            if (tmp_directory != Directory)
+            if (FileName.Substring(0, Directory.Length) != Directory)
             {
                 throw new InvalidProgramException("Resources must be in subdir.");
             }
@@ -588,8 +585,7 @@ namespace Ralrarex.MapEditor
         private static string PrepareConfigFile()
         {
             System.IO.Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrarex", "Editor"));
-            string configLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrarex", "Editor", "config.txt");
-            return configLocation;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrarex", "Editor", "config.txt");
         }
 
         /// <summary>
@@ -653,15 +649,15 @@ namespace Ralrarex.MapEditor
             // The elements name their textures by asset name: the file of each name under the new
             // map's folder is rebuilt, and TextureTable is refilled in step with Textures. A name
             // with no such file keeps its pattern (name.*) and gets an empty slot.
-            List<string> TmpList = new List<string>();
+            List<string> TextureFiles = new List<string>();
             foreach (string Pattern in Map.Elements.OfType<EntityRecord>().SelectMany(E => E.AttachedElements).OfType<TexturedObject>()
                 .Where(T => !string.IsNullOrEmpty(T.Texture)).Select(T => T.Texture + ".*").Distinct())
             {
                 string[] Found = System.IO.Directory.Exists(Path.GetDirectoryName(Path.Combine(Directory, Pattern))) ? System.IO.Directory.GetFiles(Directory, Pattern) : new string[0];
-                TmpList.Add(Found.Length > 0 ? GetRelativeResourceName(Found[0]) : Pattern);
+                TextureFiles.Add(Found.Length > 0 ? GetRelativeResourceName(Found[0]) : Pattern);
             }
             Textures.Clear();
-            LoadTexturesRelative(TmpList);
+            LoadTexturesRelative(TextureFiles);
 
             /*****************************
              * POST PROCESS
