@@ -26,7 +26,7 @@ namespace Antioch.Base.PlayerStates
             // Friction of 0.8 lets the standing body grip the ground. Only the first fixture in
             // the list is changed.
             Machine.DrawComponent.Play("Stand", true);
-            ((Physics)Machine.PhysicsComponent).PhysicsBody.GetFixtureList().SetFriction(0.8f);
+            Machine.PhysicsComponent.PhysicsBody.GetFixtureList().SetFriction(0.8f);
         }
 
         public void Leave(StateMachine Machine)
@@ -67,7 +67,7 @@ namespace Antioch.Base.PlayerStates
             {
                 // Compares the ground normal with straight up. Anything steeper than pi/5 radians,
                 // which is 36 degrees, goes to SlopeSlide rather than standing.
-                float angle = Vector.AngleBetweenVectors(Vector.Normalize(-((Physics)Machine.PhysicsComponent).Gravity), Machine.PhysicsComponent.GroundNormal);
+                float angle = Vector.AngleBetweenVectors(Vector.Normalize(-Machine.PhysicsComponent.Gravity), Machine.PhysicsComponent.GroundNormal);
                 if (Math.Abs(angle) > (Math.PI / 5.0))
                 {
                     Machine.Transition(typeof(SlopeSlide));
@@ -86,7 +86,7 @@ namespace Antioch.Base.PlayerStates
                 OBB Box = new OBB();
                 Box.Center = Center;
                 Box.Extents = Machine.PhysicsComponent.Dimensions / 2;
-                Box.Angle = ((Physics)Machine.PhysicsComponent).PhysicsBody.GetAngle();
+                Box.Angle = Machine.PhysicsComponent.PhysicsBody.GetAngle();
 
                 System.Collections.Generic.List<PlayerNavigationNode> HitNodes = new System.Collections.Generic.List<PlayerNavigationNode>();
                 if (Machine.NavigationModule != null)
