@@ -49,8 +49,8 @@ namespace Antioch.Base.PlayerStates
             }
 
             // Apply force to the object we're pulling.
-            Box2D.XNA.Body pushed_body = Machine.Memory.PushPullPoint.GetPhysicsBody();
-            if (pushed_body != null)
+            Box2D.XNA.Body pulled_body = Machine.Memory.PushPullPoint.GetPhysicsBody();
+            if (pulled_body != null)
             {
                 // Only stick input pointing away from the facing direction counts as pulling;
                 // anything else, including a centred stick, switches to Grab.
@@ -63,7 +63,7 @@ namespace Antioch.Base.PlayerStates
                     // Impulse runs along the ground surface, not straight horizontal, and scales
                     // with stick deflection; a full stick of -1 gives an impulse of 64 along the
                     // perpendicular.
-                    pushed_body.ApplyLinearImpulse(applied_force * 64 * Machine.Input.Stick.X, pushed_body.Position);
+                    pulled_body.ApplyLinearImpulse(applied_force * 64 * Machine.Input.Stick.X, pulled_body.Position);
                 }
                 else
                 {
