@@ -78,7 +78,7 @@ namespace Antioch.Base
             ActiveBullets.Add(bullet);
         }
 
-        private bool BulletCollisionFilter(Physics Physics, Bullet _bullet)
+        private bool BulletCollisionFilter(Physics Physics, Bullet bullet)
         {
             // Environment shapes block every bullet, except polygons whose physics type is not
             // Normal (sensors), which are ignored.
@@ -94,14 +94,14 @@ namespace Antioch.Base
                 }
                 return true;
             }
-            else if (_bullet.Target == BulletTarget.Enemy)
+            else if (bullet.Target == BulletTarget.Enemy)
             {
                 // A bullet aimed at enemies is stopped by shapes in the EnemyProjectile group, and
                 // one aimed at the player by PlayerProjectile.
                 if (Physics.CollisionGroup == Physics.CollisionGroups.EnemyProjectile)
                     return true;
             }
-            else if (_bullet.Target == BulletTarget.Player)
+            else if (bullet.Target == BulletTarget.Player)
             {
                 if (Physics.CollisionGroup == Physics.CollisionGroups.PlayerProjectile)
                     return true;

@@ -103,7 +103,7 @@ namespace Antioch.Base
 		/// <summary>
 		/// Throws when the stack is empty. Input checks Count before using it.
 		/// </summary>
-		private InputMode _inputMode { get { return ModeStack.Peek(); } }
+		private InputMode CurrentInputMode { get { return ModeStack.Peek(); } }
 
 		/// <summary>
 		/// Switches to a particular input mode.
@@ -129,7 +129,7 @@ namespace Antioch.Base
 		/// <param name="Input">Input to pass.</param>
 		public void Input(EventBasedInput Input)
 		{
-			if (ModeStack.Count > 0) { _inputMode.Update(Input, Sim); }
+			if (ModeStack.Count > 0) { CurrentInputMode.Update(Input, Sim); }
 		}
 		
 		#endregion

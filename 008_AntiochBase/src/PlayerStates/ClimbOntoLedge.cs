@@ -78,8 +78,8 @@ namespace Antioch.Base.PlayerStates
                 return;
             }
 
-            Vector2 ledge_ptr = Machine.Memory.LedgeHangPoint.Me.TransformToWorldSpace(Machine.Memory.LedgeHangPoint.Position);
-            ledge_ptr = Machine.PlayerEntity.TransformToLocalSpace(ledge_ptr);
+            Vector2 ledge_point = Machine.Memory.LedgeHangPoint.Me.TransformToWorldSpace(Machine.Memory.LedgeHangPoint.Position);
+            ledge_point = Machine.PlayerEntity.TransformToLocalSpace(ledge_point);
 
             switch (State)
             {
@@ -87,7 +87,7 @@ namespace Antioch.Base.PlayerStates
                     // The lift ends once the ledge point is more than half the body height below
                     // the player's centre in local space; Over then gets 12 frames to move
                     // sideways.
-                    if (ledge_ptr.Y < -Machine.PhysicsComponent.Dimensions.Y/2)
+                    if (ledge_point.Y < -Machine.PhysicsComponent.Dimensions.Y/2)
                     {
                         State = ClimbState.Over;
                         ClimbTimer = 12;

@@ -42,19 +42,19 @@ namespace Antioch.Base.PlayerStates
 
         public int TimeInState { get; private set; }
 
-        internal void Transition(Type _stateType)
+        internal void Transition(Type stateType)
         {
-            if (StateDirectory.ContainsKey(_stateType))
+            if (StateDirectory.ContainsKey(stateType))
             {
-                CurrentState = StateDirectory[_stateType];
+                CurrentState = StateDirectory[stateType];
             }
             else
             {
                 // State types must have a parameterless constructor and implement IState.
-                IState state_instance = Activator.CreateInstance(_stateType) as IState;
+                IState state_instance = Activator.CreateInstance(stateType) as IState;
                 if (state_instance == null)
                     throw new InvalidProgramException("State type does not implement IState.");
-                StateDirectory.Add(_stateType, state_instance);
+                StateDirectory.Add(stateType, state_instance);
                 CurrentState = state_instance;
             }
         }
