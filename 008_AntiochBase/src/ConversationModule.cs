@@ -243,11 +243,11 @@ namespace Antioch.Base
             Batch.BorderExplodeBlit(
                 Frame,
                 64, 64, 672, Font.LineSpacing * 4 + 39 + 39, 39, 39, true);
-            Vector2 ADraw = new Vector2(103, 103);
+            Vector2 WritingHead = new Vector2(103, 103);
             foreach (string Line in SpeechBuffer)
             {
-                Batch.DrawString(Font, Line, ADraw, Color.White);
-                ADraw.Y += Font.LineSpacing;
+                Batch.DrawString(Font, Line, WritingHead, Color.White);
+                WritingHead.Y += Font.LineSpacing;
             }
 
             int choice;
@@ -259,12 +259,12 @@ namespace Antioch.Base
                     Color.White);
                 // Options start one line below the fourth speech line, which lines them up under
                 // the frame.
-                ADraw.Y = 103 + Font.LineSpacing * 5;
+                WritingHead.Y = 103 + Font.LineSpacing * 5;
                 choice = _choiceInput.CurrentChoice;
                 for (int i=0;i<Options.Count;i++)
                 {
-                    Batch.DrawString(Font, Options[i], ADraw, i == choice?Color.Red:Color.White);
-                    ADraw.Y += Font.LineSpacing;
+                    Batch.DrawString(Font, Options[i], WritingHead, i == choice?Color.Red:Color.White);
+                    WritingHead.Y += Font.LineSpacing;
                 }
             }
             if (State == ConversationVM.ReturnCode.WaitForInput)

@@ -298,33 +298,33 @@ namespace Antioch.Base
             }
 
             //Every player has a gamepad
-            GamePadState state2 = GamePad.GetState((PlayerIndex)pl, GamePadDeadZone.Circular);
+            GamePadState padState = GamePad.GetState((PlayerIndex)pl, GamePadDeadZone.Circular);
             // A disconnected pad stops the update here without saving its state, so when it
             // reconnects its edges are worked out against its last connected frame.
-            if (state2.IsConnected == false) return;
+            if (padState.IsConnected == false) return;
            
-            ProcessButton(pl, state2.Buttons.A, gamePadStates[pl].Buttons.A, Buttons.A, gameTime);
-            ProcessButton(pl, state2.Buttons.B, gamePadStates[pl].Buttons.B, Buttons.B, gameTime);
-            ProcessButton(pl, state2.Buttons.X, gamePadStates[pl].Buttons.X, Buttons.X, gameTime);
-            ProcessButton(pl, state2.Buttons.Y, gamePadStates[pl].Buttons.Y, Buttons.Y, gameTime);
-            ProcessButton(pl, state2.Buttons.LeftShoulder, gamePadStates[pl].Buttons.LeftShoulder, Buttons.LeftShoulder, gameTime);
-            ProcessButton(pl, state2.Buttons.RightShoulder, gamePadStates[pl].Buttons.RightShoulder, Buttons.RightShoulder, gameTime);
-            ProcessButton(pl, state2.Buttons.LeftStick, gamePadStates[pl].Buttons.LeftStick, Buttons.LeftStick, gameTime);
-            ProcessButton(pl, state2.Buttons.RightStick, gamePadStates[pl].Buttons.RightStick, Buttons.RightStick, gameTime);
-            ProcessButton(pl, state2.Buttons.Back, gamePadStates[pl].Buttons.Back, Buttons.Back, gameTime);
-            ProcessButton(pl, state2.Buttons.Start, gamePadStates[pl].Buttons.Start, Buttons.Start, gameTime);
-            ProcessButton(pl, state2.DPad.Up, gamePadStates[pl].DPad.Up, Buttons.DPadUp, gameTime);
-            ProcessButton(pl, state2.DPad.Right, gamePadStates[pl].DPad.Right, Buttons.DPadRight, gameTime);
-            ProcessButton(pl, state2.DPad.Down, gamePadStates[pl].DPad.Down, Buttons.DPadDown, gameTime);
-            ProcessButton(pl, state2.DPad.Left, gamePadStates[pl].DPad.Left, Buttons.DPadLeft, gameTime);
-            ProcessStick(pl, state2.ThumbSticks.Left, gamePadStates[pl].ThumbSticks.Left, Sticks.Left, gameTime);
-            ProcessStick(pl, state2.ThumbSticks.Right, gamePadStates[pl].ThumbSticks.Right, Sticks.Right, gameTime);
-            ProcessTrigger(pl, state2.Triggers.Left, gamePadStates[pl].Triggers.Left, Triggers.Left, gameTime);
-            ProcessTrigger(pl, state2.Triggers.Right, gamePadStates[pl].Triggers.Right, Triggers.Right, gameTime);
+            ProcessButton(pl, padState.Buttons.A, gamePadStates[pl].Buttons.A, Buttons.A, gameTime);
+            ProcessButton(pl, padState.Buttons.B, gamePadStates[pl].Buttons.B, Buttons.B, gameTime);
+            ProcessButton(pl, padState.Buttons.X, gamePadStates[pl].Buttons.X, Buttons.X, gameTime);
+            ProcessButton(pl, padState.Buttons.Y, gamePadStates[pl].Buttons.Y, Buttons.Y, gameTime);
+            ProcessButton(pl, padState.Buttons.LeftShoulder, gamePadStates[pl].Buttons.LeftShoulder, Buttons.LeftShoulder, gameTime);
+            ProcessButton(pl, padState.Buttons.RightShoulder, gamePadStates[pl].Buttons.RightShoulder, Buttons.RightShoulder, gameTime);
+            ProcessButton(pl, padState.Buttons.LeftStick, gamePadStates[pl].Buttons.LeftStick, Buttons.LeftStick, gameTime);
+            ProcessButton(pl, padState.Buttons.RightStick, gamePadStates[pl].Buttons.RightStick, Buttons.RightStick, gameTime);
+            ProcessButton(pl, padState.Buttons.Back, gamePadStates[pl].Buttons.Back, Buttons.Back, gameTime);
+            ProcessButton(pl, padState.Buttons.Start, gamePadStates[pl].Buttons.Start, Buttons.Start, gameTime);
+            ProcessButton(pl, padState.DPad.Up, gamePadStates[pl].DPad.Up, Buttons.DPadUp, gameTime);
+            ProcessButton(pl, padState.DPad.Right, gamePadStates[pl].DPad.Right, Buttons.DPadRight, gameTime);
+            ProcessButton(pl, padState.DPad.Down, gamePadStates[pl].DPad.Down, Buttons.DPadDown, gameTime);
+            ProcessButton(pl, padState.DPad.Left, gamePadStates[pl].DPad.Left, Buttons.DPadLeft, gameTime);
+            ProcessStick(pl, padState.ThumbSticks.Left, gamePadStates[pl].ThumbSticks.Left, Sticks.Left, gameTime);
+            ProcessStick(pl, padState.ThumbSticks.Right, gamePadStates[pl].ThumbSticks.Right, Sticks.Right, gameTime);
+            ProcessTrigger(pl, padState.Triggers.Left, gamePadStates[pl].Triggers.Left, Triggers.Left, gameTime);
+            ProcessTrigger(pl, padState.Triggers.Right, gamePadStates[pl].Triggers.Right, Triggers.Right, gameTime);
 
             // This must come after every Process call, which compare against the previous frame's
             // state.
-            gamePadStates[pl] = state2;
+            gamePadStates[pl] = padState;
         }
     }
 }
