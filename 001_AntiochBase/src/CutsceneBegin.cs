@@ -2,11 +2,10 @@ using Ralrarex.Data;
 
 namespace Antioch.Base
 {
-    using Attrib = DraveTo.NodeAttribute;
-    using Contentify = DraveTo.CategoryAttribute;
+    using DraveTo;
 
-    [Contentify("Antioch Cutscene")]
-    [Attrib]
+    [Category("Antioch Cutscene")]
+    [Node]
     public class CutsceneBegin : ScriptNode
     {
         public CutsceneBegin()

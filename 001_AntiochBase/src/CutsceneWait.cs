@@ -2,11 +2,10 @@ using Ralrarex.Data;
 
 namespace Antioch.Base
 {
-    using Attrib = DraveTo.NodeAttribute;
-    using Contentify = DraveTo.CategoryAttribute;
+    using DraveTo;
 
-    [Attrib]
-    [Contentify("Antioch Cutscene")]
+    [Node]
+    [Category("Antioch Cutscene")]
     public class CutsceneWait : ScriptNode
     {
         public CutsceneWait()

@@ -2,11 +2,10 @@ namespace Antioch.Base
 {
     using Ralrarex.Data;
 
-    using Attrib = DraveTo.NodeAttribute;
-    using Contentify = DraveTo.CategoryAttribute;
+    using DraveTo;
 
-    [Attrib]
-    [Contentify("Antioch System")]
+    [Node]
+    [Category("Antioch System")]
     public class GameOver : ScriptNode
     {
         public GameOver()

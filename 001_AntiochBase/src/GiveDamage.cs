@@ -1,11 +1,10 @@
 namespace Antioch.Base
 {
     using Ralrarex.Data;
-    using Attrib = DraveTo.NodeAttribute;
-    using Contentify = DraveTo.CategoryAttribute;
+    using DraveTo;
 
-    [Contentify("Antioch System")]
-    [Attrib]
+    [Category("Antioch System")]
+    [Node]
     public class GiveDamage : ScriptNode
     {
         public int Damage

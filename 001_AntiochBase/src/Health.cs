@@ -1,10 +1,9 @@
 namespace Antioch.Base
 {
-    using Attrib = DraveTo.ComponentAttribute;
-    using Contentify = DraveTo.CategoryAttribute;
+    using DraveTo;
 
-    [Attrib]
-    [Contentify("Antioch System")]
+    [Component]
+    [Category("Antioch System")]
     public class Health : DraveTo.EntityComponent
     {
         public int MaxHealth { get; set; }
