@@ -4,11 +4,10 @@ using Microsoft.Xna.Framework.Content;
 
 namespace Antioch.Base
 {
-    using Attrib = DraveTo.NodeAttribute;
-    using Contentify = DraveTo.CategoryAttribute;
+    using DraveTo;
 
-    [Attrib]
-    [Contentify("Antioch System")]
+    [Node]
+    [Category("Antioch System")]
     public class ChangeMap : ScriptNode
     {
         public string MapName { get; set; }
@@ -32,13 +31,13 @@ namespace Antioch.Base
             {
                 // Fire!
 
-                GameStateModule Hackjob = Sim.GetModule<GameStateModule>();
+                GameStateModule gsm = Sim.GetModule<GameStateModule>();
                 // Throws instead of silently ignoring the request, because a map change cannot
                 // happen without the state module.
-                if (Hackjob == null)
+                if (gsm == null)
                     throw new InvalidOperationException();
 
-                Hackjob.BeginChangeMap(this.MapName, this.NodeToFire);
+                gsm.BeginChangeMap(this.MapName, this.NodeToFire);
             }
         }
     }
