@@ -166,7 +166,7 @@ namespace Antioch.Base
 
             // Get ready to leave...
             // Create a new execution thread!
-            Thread loggerouter = new Thread(this.ChangeMapThreadFunc);
+            Thread NewThread = new Thread(this.ChangeMapThreadFunc);
             // Both names are stored before the thread starts so the worker always reads this
             // request's values.
             this._newMapName = newMapName;
@@ -175,7 +175,7 @@ namespace Antioch.Base
             this.UpdateLock.WaitOne();
             {
                 this.State = States.Loading;
-                loggerouter.Start();
+                NewThread.Start();
             }
             this.UpdateLock.ReleaseMutex();
         }

@@ -30,10 +30,10 @@ namespace Antioch.Base
 
             if (Target == null) return;
 
-            Health _health = Target.GetComponent<Health>();
+            Health HealthComponent = Target.GetComponent<Health>();
 
-            if(_health != null)
-                _health.TakeDamage(this.Damage);
+            if(HealthComponent != null)
+                HealthComponent.TakeDamage(this.Damage);
         }
     }
 }

@@ -42,17 +42,17 @@ namespace Antioch.Base
                 if (pc.OutputTerminals.Count != C.ExitPoints.Length)
                 {
                     pc.ClearOutputs();
-                    foreach (string E in C.ExitPoints)
+                    foreach (string ExitPoint in C.ExitPoints)
                     {
-                        pc.AddOutput(E, null);
+                        pc.AddOutput(ExitPoint, null);
                     }
                 }
                 else
                 {
                     pc.OutputTerminalInfo.Clear();
-                    foreach (string E in C.ExitPoints)
+                    foreach (string ExitPoint in C.ExitPoints)
                     {
-                        pc.OutputTerminalInfo.Add(new TerminalInfo(E, null));
+                        pc.OutputTerminalInfo.Add(new TerminalInfo(ExitPoint, null));
                     }
                 }
             }

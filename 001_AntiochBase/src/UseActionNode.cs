@@ -53,15 +53,15 @@ namespace Antioch.Base
                 return;
             }
             
-            var Game = Sim.GetModule<UseActionModule>();
+            var module = Sim.GetModule<UseActionModule>();
                
             // With no UseActionModule in the simulation the contact is dropped silently.
-            if (Game == null)
+            if (module == null)
             {
                 return;
             }
 
-            Game.SetAction(this, Payload);
+            module.SetAction(this, Payload);
         }
 
         public void Used(ScriptPayload Payload)

@@ -46,23 +46,23 @@ namespace Antioch.Base.PlayerStates
         internal PlayerNavigationModule NavigationModule;
         internal PhysicsModule PhysicsModule;
 
-        internal void Transition(Type _stateType)
+        internal void Transition(Type stateType)
         {
             // State instances are shared and reused, so states must keep per-player data in
             // Memory, not in their own fields.
-            if (this.StateDirectory.ContainsKey(_stateType))
+            if (this.StateDirectory.ContainsKey(stateType))
             {
-                this.CurrentState = this.StateDirectory[_stateType];
+                this.CurrentState = this.StateDirectory[stateType];
                 return;
             }
 
             // The state type needs a public parameterless constructor; a type that is not an
             // IState throws here.
-            IState _nextState = Activator.CreateInstance(_stateType) as IState;
+            IState _nextState = Activator.CreateInstance(stateType) as IState;
             if (_nextState == null)
                 throw new InvalidProgramException("State type does not implement IState.");
 
-            this.StateDirectory.Add(_stateType, _nextState);
+            this.StateDirectory.Add(stateType, _nextState);
             this.CurrentState = _nextState;
         }
 
@@ -72,10 +72,10 @@ namespace Antioch.Base.PlayerStates
         {
             this.TimeInState++;
 
-            IState HighlanderNamingMethod = this.CurrentState;
+            IState State = this.CurrentState;
 
-            if (HighlanderNamingMethod != null)
-                HighlanderNamingMethod.Update(this);
+            if (State != null)
+                State.Update(this);
         }
 
         internal _Settings Settings = new _Settings();
