@@ -45,7 +45,7 @@ namespace Antioch.Base
             if (nav == null)
                 return;
 
-            nav.RemoveLedgeHandPoint(this);
+            nav.RemoveLedgeHangPoint(this);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Antioch.Base
             LedgeHangPoints.Add(Point);
         }
 
-        internal void RemoveLedgeHandPoint(LedgeHangPoint Point)
+        internal void RemoveLedgeHangPoint(LedgeHangPoint Point)
         {
             LedgeHangPoints.Remove(Point);
         }
