@@ -68,12 +68,11 @@ namespace Antioch.Base
                 AffectedByGravity = true;
             }
 
-            public override void OnContact(Physics E, Vector2 A, Vector2 B)
+            public override void OnContact(Physics Other, Vector2 Normal, Vector2 Position)
             {
                 // _emitter is set every time the body is spawned, so contacts fire the owning
                 // PlasmaEmitter's OnContact output.
-                OutputTerminal t = _emitter.Component.OutputTerminals[0];
-                t.Fire(new ScriptPayload() { SenderRef = E.Me, Physics = E });
+                _emitter.Component.OutputTerminals[0].Fire(new ScriptPayload() { SenderRef = Other.Me, Physics = Other });
             }
         }
 
