@@ -207,10 +207,10 @@ namespace Antioch.Base
 			MapData Map = null;
 			// The element handler records the script node named NodeToFire while the map is
 			// imported. When the import fails, it falls back to "MainMenu" without that lookup.
-			if (!Sim.ImportMap(out Map, ActiveSaveState.MapName, Vector2.Zero, true, (MapElement A) =>
+			if (!Sim.ImportMap(out Map, ActiveSaveState.MapName, Vector2.Zero, true, (MapElement Element) =>
 				{
-					Sim.DefaultElementHandler(A);
-					if (A is ScriptNode && (A as ScriptNode).Name == ActiveSaveState.NodeToFire) { NodeToFire = A as ScriptNode; }
+					Sim.DefaultElementHandler(Element);
+					if (Element is ScriptNode && (Element as ScriptNode).Name == ActiveSaveState.NodeToFire) { NodeToFire = Element as ScriptNode; }
 				}))
 			{
 				// Failed to import map. Import the MainMenu map, that's our sane default.

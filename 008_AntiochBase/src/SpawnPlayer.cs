@@ -49,13 +49,13 @@ namespace Antioch.Base
 
                 MapData NewChunk = null;
                 Sim.ImportMap(out NewChunk, this.TemplateName, this.Position, false,
-                    delegate(MapElement A)
+                    delegate(MapElement Element)
                     {
                         // Every element still goes through the default handler, so the template is
                         // imported in full whether or not it is the player.
-                        Sim.DefaultElementHandler(A);
-                        if ((A is EntityRecord) && ((A as EntityRecord).Name == this.EntityName))
-                            PlayerEntity = (A as EntityRecord);
+                        Sim.DefaultElementHandler(Element);
+                        if ((Element is EntityRecord) && ((Element as EntityRecord).Name == this.EntityName))
+                            PlayerEntity = (Element as EntityRecord);
                     }
                 );
 
