@@ -135,9 +135,9 @@ namespace Antioch.Base
             return Drip;
         }
 
-        internal void RemoveEmitter(_PlasmaEmitter _drip)
+        internal void RemoveEmitter(_PlasmaEmitter Drip)
         {
-            Emitters.Remove(_drip);
+            Emitters.Remove(Drip);
         }
 
         /// <summary>

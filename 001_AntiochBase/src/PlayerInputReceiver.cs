@@ -46,10 +46,10 @@ namespace Antioch.Base
         /// Arms a one-shot wait; the next action press fires the node's first output with this
         /// payload.
         /// </summary>
-        internal void CutsceneWait(CutsceneWait _node, Ralrarex.Data.ScriptPayload Payload)
+        internal void CutsceneWait(CutsceneWait Node, Ralrarex.Data.ScriptPayload Payload)
         {
             Waiting = true;
-            WaitNode = _node;
+            WaitNode = Node;
             this.Payload = Payload;
         }
 
