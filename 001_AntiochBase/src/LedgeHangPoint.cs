@@ -87,8 +87,8 @@ namespace Antioch.Base
                 Context.Renderer.Color = Color.Gold.ToVector4();
                 // The two lines draw a 90° wedge, 45° either side of Angle, showing which way the
                 // hang point faces.
-                Context.Renderer.DrawLine(Position, Position + Vector2.Transform(new Vector2(0, 2), Matrix.CreateRotationZ(Angle - (float)Math.PI * .25f)), 0.2f);
-                Context.Renderer.DrawLine(Position, Position + Vector2.Transform(new Vector2(0, 2), Matrix.CreateRotationZ(Angle + (float)Math.PI * .25f)), 0.2f);
+                Context.Renderer.DrawLine(Position, Position + Vector2.Transform(new Vector2(0, 2), Matrix.CreateRotationZ(Angle - MathHelper.PiOver4)), 0.2f);
+                Context.Renderer.DrawLine(Position, Position + Vector2.Transform(new Vector2(0, 2), Matrix.CreateRotationZ(Angle + MathHelper.PiOver4)), 0.2f);
             }
         }
     }
