@@ -54,7 +54,7 @@ namespace Antioch.Base
             _stickMenu = new StickMenu(choices);
         }
 
-        public void Action(GameStateModule Module, Actions _action)
+        public void Action(GameStateModule Module, Actions action)
         {
             switch (_state)
             {

@@ -96,12 +96,12 @@ namespace Antioch.Base
             this.Receivers.Pop();
         }
 
-        public void InputAction(Actions _action)
+        public void InputAction(Actions action)
         {
             if (this.Receivers.Count == 0)
                 return;
 
-            this.InputReceiver.Action(this, _action);
+            this.InputReceiver.Action(this, action);
         }
 
         public void InputStick(Vector2 delta, EventBasedInput.EventTypes type, TimeSpan duration)

@@ -22,7 +22,7 @@ namespace Antioch.Base
     /// </summary>
     public interface InputReceiver
     {
-        void Action(GameStateModule GameState, Actions _action);
+        void Action(GameStateModule GameState, Actions action);
         void Stick(GameStateModule GameState, Vector2 delta, EventBasedInput.EventTypes Type, TimeSpan duration);
     }
 }

@@ -9,9 +9,9 @@ namespace Antioch.Base
     /// </summary>
     class PlayerInputReceiver : InputReceiver
     {
-        public void Action(GameStateModule Module, Actions _action)
+        public void Action(GameStateModule Module, Actions action)
         {
-            switch (_action)
+            switch (action)
             {
                 case Actions.Jump:
                     // Needs the player to have a PlayerController component and needs
@@ -53,7 +53,7 @@ namespace Antioch.Base
             this.Payload = Payload;
         }
 
-        public void Action(GameStateModule Module, Actions _action)
+        public void Action(GameStateModule Module, Actions action)
         {
             if (Waiting)
             {

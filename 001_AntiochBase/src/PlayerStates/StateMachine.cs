@@ -58,12 +58,12 @@ namespace Antioch.Base.PlayerStates
 
             // The state type needs a public parameterless constructor; a type that is not an
             // IState throws here.
-            IState _nextState = Activator.CreateInstance(stateType) as IState;
-            if (_nextState == null)
+            IState nextState = Activator.CreateInstance(stateType) as IState;
+            if (nextState == null)
                 throw new InvalidProgramException("State type does not implement IState.");
 
-            this.StateDirectory.Add(stateType, _nextState);
-            this.CurrentState = _nextState;
+            this.StateDirectory.Add(stateType, nextState);
+            this.CurrentState = nextState;
         }
 
         public int TimeInState { get; private set; }
