@@ -96,12 +96,12 @@ namespace Antioch.Base
             this.Receivers.Pop();
         }
 
-        public void InputAction(Actions _action)
+        public void InputAction(Actions action)
         {
             if (this.Receivers.Count == 0)
                 return;
 
-            this.InputReceiver.Action(this, _action);
+            this.InputReceiver.Action(this, action);
         }
 
         public void InputStick(Vector2 delta, EventBasedInput.EventTypes type, TimeSpan duration)
@@ -166,7 +166,7 @@ namespace Antioch.Base
 
             // Get ready to leave...
             // Create a new execution thread!
-            Thread loggerouter = new Thread(this.ChangeMapThreadFunc);
+            Thread NewThread = new Thread(this.ChangeMapThreadFunc);
             // Both names are stored before the thread starts so the worker always reads this
             // request's values.
             this._newMapName = newMapName;
@@ -175,7 +175,7 @@ namespace Antioch.Base
             this.UpdateLock.WaitOne();
             {
                 this.State = States.Loading;
-                loggerouter.Start();
+                NewThread.Start();
             }
             this.UpdateLock.ReleaseMutex();
         }

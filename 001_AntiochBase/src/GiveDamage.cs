@@ -1,11 +1,10 @@
 namespace Antioch.Base
 {
     using Ralrarex.Data;
-    using Attrib = DraveTo.NodeAttribute;
-    using Contentify = DraveTo.CategoryAttribute;
+    using DraveTo;
 
-    [Contentify("Antioch System")]
-    [Attrib]
+    [Category("Antioch System")]
+    [Node]
     public class GiveDamage : ScriptNode
     {
         public int Damage
@@ -31,10 +30,10 @@ namespace Antioch.Base
 
             if (Target == null) return;
 
-            Health _health = Target.GetComponent<Health>();
+            Health HealthComponent = Target.GetComponent<Health>();
 
-            if(_health != null)
-                _health.TakeDamage(this.Damage);
+            if(HealthComponent != null)
+                HealthComponent.TakeDamage(this.Damage);
         }
     }
 }

@@ -9,9 +9,9 @@ namespace Antioch.Base
     /// </summary>
     class PlayerInputReceiver : InputReceiver
     {
-        public void Action(GameStateModule Module, Actions _action)
+        public void Action(GameStateModule Module, Actions action)
         {
-            switch (_action)
+            switch (action)
             {
                 case Actions.Jump:
                     // Needs the player to have a PlayerController component and needs
@@ -46,14 +46,14 @@ namespace Antioch.Base
         /// Arms a one-shot wait; the next action press fires the node's first output with this
         /// payload.
         /// </summary>
-        internal void CutsceneWait(CutsceneWait _node, Ralrarex.Data.ScriptPayload Payload)
+        internal void CutsceneWait(CutsceneWait Node, Ralrarex.Data.ScriptPayload Payload)
         {
             Waiting = true;
-            WaitNode = _node;
+            WaitNode = Node;
             this.Payload = Payload;
         }
 
-        public void Action(GameStateModule Module, Actions _action)
+        public void Action(GameStateModule Module, Actions action)
         {
             if (Waiting)
             {
